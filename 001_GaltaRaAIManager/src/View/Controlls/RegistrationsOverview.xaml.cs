@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using DatS = GaltaRa.AIManager.Classes.Database.DatabaseStrings;
+
+namespace GaltaRa.AIManager.View.Controlls
+{
+    /// <summary>
+    /// Interaction logic for RegistrationsOverview.xaml
+    /// </summary>
+    public partial class RegistrationsOverview : UserControl
+    {
+
+        /// <summary>
+        /// The view is just the registrations data grid from the markup.
+        /// </summary>
+        public RegistrationsOverview()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

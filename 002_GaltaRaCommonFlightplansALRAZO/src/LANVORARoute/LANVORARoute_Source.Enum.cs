@@ -1,0 +1,9 @@
+namespace GaltaRa.Common.Flightplans.ALRAZO.LANVORARoute
+{
+
+    public enum LANVORARoute_Source
+    {
+        LOCAL = 0,
+        ONLINE = 1
+    }
+}
