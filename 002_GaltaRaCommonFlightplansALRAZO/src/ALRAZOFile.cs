@@ -4,6 +4,7 @@ using GaltaRa.Common.Flightplans.ALRAZO.LANVORARoute;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -169,8 +170,8 @@ namespace GaltaRa.Common.Flightplans.ALRAZO
                                     newleg.Departure_Airport = leg.Attributes["dep-apt"].Value;
                                     newleg.Arrival_Airport = leg.Attributes["arr-apt"].Value;
                                     newleg.CruiseAltitude = int.Parse(leg.Attributes["alt"].Value);
-                                    newleg.Arrival_Time = double.Parse(leg.Attributes["arr-time"].Value);
-                                    newleg.Departure_Time = double.Parse(leg.Attributes["dep-time"].Value);
+                                    newleg.Arrival_Time = double.Parse(leg.Attributes["arr-time"].Value, CultureInfo.InvariantCulture);
+                                    newleg.Departure_Time = double.Parse(leg.Attributes["dep-time"].Value, CultureInfo.InvariantCulture);
                                     newleg.LANVORARouteTitle = leg.Attributes["aigroute"].Value;
                                     if (leg.Attributes["callsign"] is not null)
                                     {
@@ -289,8 +290,8 @@ namespace GaltaRa.Common.Flightplans.ALRAZO
                         writer.WriteAttributeString("alt", leg.CruiseAltitude.ToString());
                         writer.WriteAttributeString("dep-apt", leg.Departure_Airport);
                         writer.WriteAttributeString("arr-apt", leg.Arrival_Airport);
-                        writer.WriteAttributeString("dep-time", leg.Departure_Time.ToString());
-                        writer.WriteAttributeString("arr-time", leg.Arrival_Time.ToString());
+                        writer.WriteAttributeString("dep-time", leg.Departure_Time.ToString(CultureInfo.InvariantCulture));
+                        writer.WriteAttributeString("arr-time", leg.Arrival_Time.ToString(CultureInfo.InvariantCulture));
                         if (leg.Callsign_Airline != "")
                         {
                             writer.WriteAttributeString("callsign", leg.Callsign_Airline);

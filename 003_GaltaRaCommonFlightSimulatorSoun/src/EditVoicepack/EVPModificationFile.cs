@@ -15,7 +15,7 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.EditVoicepack
 
         void read()
         {
-            foreach (XmlNode x in file.ChildNodes[1].ChildNodes)
+            foreach (XmlNode x in file.DocumentElement.ChildNodes)
             {
                 if (x.Name == "evp:modification")
                 {

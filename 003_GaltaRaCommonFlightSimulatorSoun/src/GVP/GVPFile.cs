@@ -457,7 +457,7 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.GVP
                     foreach (GVPSoundData wav in snd.SoundData)
                     {
                         bw.Write(snd.Phrase.Offset);
-                        bw.Write(wav.Offset);
+                        bw.Write(wav?.Offset ?? 0);
                     }
                 }
                 fs.Position = 32;
@@ -622,7 +622,7 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.GVP
 
                 GVPSoundEntry sound = new GVPSoundEntry() { ID = id, Phrase = phrase, Variation = (uint)modification.Variation };
                 sound.SoundData = new GVPSoundData[10];
-                foreach (EVPVoiceData voice in modification.Voices)
+                foreach (EVPVoiceData voice in modification.Voices.Where(n => n != null))
                 {
 
                     int segcounter = voice.SoundSegments.Count;

@@ -230,7 +230,7 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
 
                             // The end of the list is the position after the size field plus the
                             // size, because the size counts from the type ID onward.
-                            int list_end = (int)br.BaseStream.Position + br.ReadInt32();
+                            int list_end = br.ReadInt32() + (int)br.BaseStream.Position;
                             br.ReadInt32();
                             while (br.BaseStream.Position < list_end)
                             {
@@ -247,7 +247,7 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
                                         var labelChunk = new LabelChunk
                                         {
                                             CuePoint = CueChunk.CuePoints.Where(n => n.ID == labelCueID).Single(),
-                                            Text = ReadText(br, labelLength)
+                                            Text = ReadText(br, labelLength - 4)
                                         };
 
                                         AssociatedDataListChunk.Chunks.Add(labelChunk);
@@ -259,7 +259,7 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
                                         var noteChunk = new NoteChunk
                                         {
                                             CuePoint = CueChunk.CuePoints.Where(n => n.ID == noteCueID).Single(),
-                                            Text = ReadText(br, noteLength)
+                                            Text = ReadText(br, noteLength - 4)
                                         };
 
                                         AssociatedDataListChunk.Chunks.Add(noteChunk);
@@ -290,8 +290,8 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
         {
             if (length < 0)
                 throw new FileLoadException("The stream does not contain wave data");
-            // The length includes the 4-byte cue ID already read, so up to 4 more characters are
-            // read past the text; Trim removes spaces only, not the trailing null.
+            // Callers pass the chunk length less the 4-byte cue ID already read; Trim removes
+            // spaces only, not the trailing null.
             return new string(br.ReadChars((int)Math.Min(length, Remaining(br)))).Trim();
         }
 
@@ -488,12 +488,13 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
                                     }
                                     // Tracks the value the decoder will rebuild, not the input, so
                                     // errors do not build up across samples.
-                                    sample = (Int16)(snum + (iDelta * difference));
+                                    int iOut = snum + (iDelta * difference);
 
-                                    if (sample > 32767)
-                                        sample = 32767;
-                                    if (sample < -32768)
-                                        sample = -32768;
+                                    if (iOut > 32767)
+                                        iOut = 32767;
+                                    if (iOut < -32768)
+                                        iOut = -32768;
+                                    sample = (Int16)iOut;
                                     iDelta = (Int16)(iDelta * AdaptationTable[difference & 0x0f] / 256);
                                     if (iDelta < 16)
                                         iDelta = 16;

@@ -1,0 +1,49 @@
+using System;
+using System.Linq;
+using System.Text;
+using GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV;
+using Xunit;
+using static GaltaRa.Tests.Sounds.SoundFiles;
+
+namespace GaltaRa.Tests.Sounds
+{
+    public class RIFFFileTests
+    {
+        [Fact]
+        public void Pcm_SavesWhatItReads()
+        {
+            byte[] wav = Pcm(0, 1000, -1000, 32767, -32768);
+            var file = new RIFFFile();
+            file.Read(wav);
+            Assert.Equal(new short[] { 0, 1000, -1000, 32767, -32768 }, file.data);
+            Assert.Equal(wav, file.Save());
+        }
+
+        [Fact]
+        public void Pcm_DataAfterCueAndLabelList_IsRead()
+        {
+            var file = new RIFFFile();
+            file.Read(Riff(("fmt ", PcmFmt),
+                ("cue ", Bytes(w => { w.Write(1); w.Write(1); w.Write(0); w.Write(Encoding.ASCII.GetBytes("data")); w.Write(0); w.Write(0); w.Write(0); })),
+                ("list", Bytes(w => { w.Write(Encoding.ASCII.GetBytes("adtllabl")); w.Write(8); w.Write(1); w.Write(Encoding.ASCII.GetBytes("abc\0")); })),
+                ("data", Samples(5, 6, 7))));
+            Assert.Equal(new short[] { 5, 6, 7 }, file.data);
+        }
+
+        [Fact]
+        public void Adpcm_LoudInputEncodesSoItDecodesClose()
+        {
+            var file = new RIFFFile();
+            file.Read(Adpcm(2, new byte[256]));
+            var square = Enumerable.Range(0, 1000).Select(i => i / 20 % 2 == 0 ? (short)32767 : (short)-32768).ToArray();
+            file.data = square;
+
+            var again = new RIFFFile();
+            again.Read(file.Save());
+            Assert.Equal(square.Length, again.data.Length);
+            // A full-scale square wave jumps further than ADPCM can follow; the encoder must clamp
+            // its rebuilt value as the decoder does, or it wraps and runs away from the decoder.
+            Assert.True(square.Zip(again.data, (a, b) => Math.Abs(a - b)).Average() < 5000);
+        }
+    }
+}
