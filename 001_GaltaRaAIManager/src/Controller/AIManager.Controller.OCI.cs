@@ -171,17 +171,17 @@ namespace GaltaRa.AIManager.Controller
                             {
                                 if (installed.DBEntry.Filename.Contains("_LANVORA_"))
                                 {
-                                    oflp.URL = "http://cdn.flightplans.example/Flightplans/LANVORA/" + installed.DBEntry.Filename.Replace("Traffic_", "").Replace("bgl", "zip").Replace("alrazo", "zip");
+                                    oflp.URL = Settings.Default.Server_FilesURL + "Flightplans/LANVORA/" + installed.DBEntry.Filename.Replace("Traffic_", "").Replace("bgl", "zip").Replace("alrazo", "zip");
                                 }
                                 else
                                 {
-                                    oflp.URL = "http://cdn.flightplans.example/Flightplans/Other/" + installed.DBEntry.Filename.Replace("Traffic_", "").Replace("bgl", "zip").Replace("alrazo", "zip");
+                                    oflp.URL = Settings.Default.Server_FilesURL + "Flightplans/Other/" + installed.DBEntry.Filename.Replace("Traffic_", "").Replace("bgl", "zip").Replace("alrazo", "zip");
                                 }
                             }
                         }
                         else if (installed.DBEntry.Filename.StartsWith("Traffic_LANVORA_"))
                         {
-                            oflp = new OnlineOCIReadyFlightplan("http://cdn.flightplans.example/Flightplans/LANVORA/" + installed.DBEntry.Filename.Replace("Traffic_", "").Replace("bgl", "zip").Replace("alrazo", "zip"), installed.DBEntry.Filename.Replace("Traffic_", "").Replace("bgl", "zip").Replace("alrazo", "zip"), installed.DBEntry.Filename.Replace("Traffic_", "").Split('_').First());
+                            oflp = new OnlineOCIReadyFlightplan(Settings.Default.Server_FilesURL + "Flightplans/LANVORA/" + installed.DBEntry.Filename.Replace("Traffic_", "").Replace("bgl", "zip").Replace("alrazo", "zip"), installed.DBEntry.Filename.Replace("Traffic_", "").Replace("bgl", "zip").Replace("alrazo", "zip"), installed.DBEntry.Filename.Replace("Traffic_", "").Split('_').First());
                             onlineFlightplans.Add(oflp);
                         }
                         // A failed download, unpack or preparation is dropped silently, and the
@@ -333,7 +333,7 @@ namespace GaltaRa.AIManager.Controller
                         // The uninstaller folder is the parent of the single EFFECT component
                         // path. Single throws if the addon has no EFFECT component or more than
                         // one, and the exception is not caught here.
-                        String pathToUninstall = new FileInfo(Path.Combine(addon.Components.Where(n => n.Category == Category.EFFECT).Single().Path, "..", "UninstallEffects.exe")).DirectoryName;
+                        String pathToUninstall = new FileInfo(Path.Combine(addon.Components.Where(n => n.Category == Category.Effects).Single().Path, "..", "UninstallEffects.exe")).DirectoryName;
                         String arguments = "/C \"UninstallEffects.exe Unistall_Key56453759D63\"";
                         Process proc = new Process
                         {

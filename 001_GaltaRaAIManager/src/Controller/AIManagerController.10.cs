@@ -56,8 +56,8 @@ namespace GaltaRa.AIManager.Controller
                 ModelDBEntry model = combinedDB.getModelByIdentifyer(set.Modelidentifyer);
 
                 // Only the three listed casings of ".zip" are removed to form the folder name.
-                string setfolder = Path.Combine(GALRERIA_FOLDER_TEMP_REPAINTS, set.Filename.Replace(".zip", "").Replace(".ZIP", "").Replace(".Zip", ""));
-                string simObjectIdentifyer = Properties.Resources.GALRERIA_OCI_ADDON_SIMOBJECT_PREFIX + model.SimObject_Foldername;
+                string setfolder = Path.Combine(AIGAIM_FOLDER_TEMP_REPAINTS, set.Filename.Replace(".zip", "").Replace(".ZIP", "").Replace(".Zip", ""));
+                string simObjectIdentifyer = Properties.Resources.AIGAIM_OCI_ADDON_SIMOBJECT_PREFIX + model.SimObject_Foldername;
                 // Single() throws unless exactly one loaded sim object's directory ends with the
                 // prefix plus the model folder name. The outer catch then ends the install.
                 SimObject simObject = SimObjects.Where(n => n != null && n.Directory != null && n.OCIInformation != null && n.Directory.EndsWith(simObjectIdentifyer)).Single();
@@ -132,7 +132,7 @@ namespace GaltaRa.AIManager.Controller
                                         fltsim_instance = new Common.FlightSimulator.SimObjects.MSFS.Fltsim_MSFS(set);
                                         break;
                                 }
-                                fltsim_instance.Title = Properties.Resources.GALRERIA_OCI_ADDON_SIMOBJECT_PREFIX + fltsim_instance.Title;
+                                fltsim_instance.Title = Properties.Resources.AIGAIM_OCI_ADDON_SIMOBJECT_PREFIX + fltsim_instance.Title;
                                 if (set.SwitchWords != null && set.SwitchWords != "")
                                     fltsim_instance.Title += " " + set.SwitchWords;
                                 // Model and air file come from the OCI entry for this model, not
@@ -436,7 +436,7 @@ namespace GaltaRa.AIManager.Controller
                                 }
 
                                 // Deletes each repaint texture whose pixels all equal the
-                                // same-named file in galreria_addon_textureLocation. Heights must
+                                // same-named file in aigaim_addon_textureLocation. Heights must
                                 // match before pixels are compared, and the scan stops at the
                                 // first differing pixel. Any exception is logged and ends the
                                 // pass, so the remaining files are kept.
@@ -445,10 +445,10 @@ namespace GaltaRa.AIManager.Controller
                                     foreach (string texturefile in Directory.GetFiles(texturefolder))
                                     {
                                         string filename_repaint = texturefile.Split('\\').Last();
-                                        if (File.Exists(Path.Combine(galreria_addon_textureLocation, filename_repaint)))
+                                        if (File.Exists(Path.Combine(aigaim_addon_textureLocation, filename_repaint)))
                                         {
                                             Textures.Files.DDSImage repaint_texture = new Textures.Files.DDSImage(File.ReadAllBytes(texturefile));
-                                            Textures.Files.DDSImage base_texture = new Textures.Files.DDSImage(File.ReadAllBytes(Path.Combine(galreria_addon_textureLocation, filename_repaint)));
+                                            Textures.Files.DDSImage base_texture = new Textures.Files.DDSImage(File.ReadAllBytes(Path.Combine(aigaim_addon_textureLocation, filename_repaint)));
                                             if (repaint_texture.BitmapImage.Height == base_texture.BitmapImage.Height)
                                             {
                                                 bool delete = true;

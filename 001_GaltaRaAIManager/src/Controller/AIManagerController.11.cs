@@ -71,7 +71,7 @@ namespace GaltaRa.AIManager.Controller
                     // The traffic and airport components share the AREA_TRAFFIC category, so the
                     // component name tells them apart. Single() throws if that name is missing or
                     // appears twice.
-                    aigaim_addon_trafficfiles_sceneryLocation = aigaim_addon.Components.Where(x => x.Category == Common.Prepar3D.Addons.Category.AREA_TRAFFIC).Single(x => x.Name == "AIGAIM AI Traffic Files").Path;
+                    aigaim_addon_trafficfiles_sceneryLocation = aigaim_addon.Components.Where(x => x.Category == Common.Prepar3D.Addons.Category.Scenery).Single(x => x.Name == "AIGAIM AI Traffic Files").Path;
                 }
                 catch (Exception ex)
                 {
@@ -85,7 +85,7 @@ namespace GaltaRa.AIManager.Controller
 
                 try
                 {
-                    aigaim_addon_airports_sceneryLocation = aigaim_addon.Components.Where(x => x.Category == Common.Prepar3D.Addons.Category.AREA_TRAFFIC).Single(x => x.Name == "AIGAIM Airports").Path;
+                    aigaim_addon_airports_sceneryLocation = aigaim_addon.Components.Where(x => x.Category == Common.Prepar3D.Addons.Category.Scenery).Single(x => x.Name == "AIGAIM Airports").Path;
                 }
                 catch (Exception ex)
                 {
@@ -124,7 +124,7 @@ namespace GaltaRa.AIManager.Controller
                 {
                     // Single() without a predicate requires exactly one AIRCRAFTS component. The
                     // same rule applies to TEXTURES, SCRIPTS and EFFECTS below.
-                    aigaim_addon_airplanesLocation = aigaim_addon.Components.Where(x => x.Category == Common.Prepar3D.Addons.Category.AIRCRAFTS).Single().Path;
+                    aigaim_addon_airplanesLocation = aigaim_addon.Components.Where(x => x.Category == Common.Prepar3D.Addons.Category.SimObjects).Single().Path;
                 }
                 catch (Exception ex)
                 {
@@ -137,7 +137,7 @@ namespace GaltaRa.AIManager.Controller
 
                 try
                 {
-                    aigaim_addon_textureLocation = aigaim_addon.Components.Where(x => x.Category == Common.Prepar3D.Addons.Category.TEXTURES).Single().Path;
+                    aigaim_addon_textureLocation = aigaim_addon.Components.Where(x => x.Category == Common.Prepar3D.Addons.Category.Texture).Single().Path;
                 }
                 catch (Exception ex)
                 {
@@ -151,7 +151,7 @@ namespace GaltaRa.AIManager.Controller
 
                 try
                 {
-                    aigaim_addon_scriptLocation = aigaim_addon.Components.Where(x => x.Category == Common.Prepar3D.Addons.Category.SCRIPTS).Single().Path;
+                    aigaim_addon_scriptLocation = aigaim_addon.Components.Where(x => x.Category == Common.Prepar3D.Addons.Category.Scripts).Single().Path;
                 }
                 catch (Exception ex)
                 {
@@ -165,7 +165,7 @@ namespace GaltaRa.AIManager.Controller
 
                 try
                 {
-                    aigaim_addon_effectsLocation = aigaim_addon.Components.Where(x => x.Category == Common.Prepar3D.Addons.Category.EFFECTS).Single().Path;
+                    aigaim_addon_effectsLocation = aigaim_addon.Components.Where(x => x.Category == Common.Prepar3D.Addons.Category.Effects).Single().Path;
                 }
                 catch (Exception ex)
                 {
@@ -432,39 +432,39 @@ namespace GaltaRa.AIManager.Controller
 
                 // Add 'AI Traffic' Component
                 Common.Prepar3D.Addons.Component component_tffc = new Common.Prepar3D.Addons.Component();
-                component_tffc.Category = Common.Prepar3D.Addons.Category.AREA_TRAFFIC;
+                component_tffc.Category = Common.Prepar3D.Addons.Category.Scenery;
                 component_tffc.Name = "AIGAIM AI Traffic Files";
                 component_tffc.Path = WORLD_SCENERY_DIRECTORY;
                 addon.Components.Add(component_tffc);
 
                 // Add 'AI Traffic Airports' Component
                 Common.Prepar3D.Addons.Component component_airp = new Common.Prepar3D.Addons.Component();
-                component_airp.Category = Common.Prepar3D.Addons.Category.AREA_TRAFFIC;
+                component_airp.Category = Common.Prepar3D.Addons.Category.Scenery;
                 component_airp.Name = "AIGAIM Airports";
                 component_airp.Path = AIRPORT_SCENERY_DIRECTORY;
                 addon.Components.Add(component_airp);
 
                 // Add 'SimObjects' Component
                 Common.Prepar3D.Addons.Component component_aso = new Common.Prepar3D.Addons.Component();
-                component_aso.Category = Common.Prepar3D.Addons.Category.AIRCRAFTS;
+                component_aso.Category = Common.Prepar3D.Addons.Category.SimObjects;
                 component_aso.Path = SIMOBJECTS_DIRECTORY;
                 addon.Components.Add(component_aso);
 
                 // Add 'Effects' Component
                 Common.Prepar3D.Addons.Component component_eff = new Common.Prepar3D.Addons.Component();
-                component_eff.Category = Common.Prepar3D.Addons.Category.EFFECTS;
+                component_eff.Category = Common.Prepar3D.Addons.Category.Effects;
                 component_eff.Path = EFFECTS_DIRECTORY;
                 addon.Components.Add(component_eff);
 
                 // Add 'Texture' Component
                 Common.Prepar3D.Addons.Component component_tex = new Common.Prepar3D.Addons.Component();
-                component_tex.Category = Common.Prepar3D.Addons.Category.TEXTURES;
+                component_tex.Category = Common.Prepar3D.Addons.Category.Texture;
                 component_tex.Path = TEXTURE_DIRECTORY;
                 addon.Components.Add(component_tex);
 
                 // Add 'Scripts' Component
                 Common.Prepar3D.Addons.Component component_script = new Common.Prepar3D.Addons.Component();
-                component_script.Category = Common.Prepar3D.Addons.Category.SCRIPTS;
+                component_script.Category = Common.Prepar3D.Addons.Category.Scripts;
                 component_script.Path = SCRIPTS_DIRECTORY;
                 addon.Components.Add(component_script);
 
@@ -694,7 +694,7 @@ namespace GaltaRa.AIManager.Controller
         /// </summary>
         private bool FSRebornLightsInstalled()
         {
-            if (FS_Selected == FlightSimulator.FSType.MSFS_2020) return false;
+            if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS_2020) return false;
             foreach (AddOn addon in P3D_Addons)
             {
                 if (addon.Name.ToLower().Contains(Resources.P3DV4_ADDON_NAME_FSReborn.ToLower()) || addon.Name.ToLower().Contains(Resources.P3DV4_ADDON_NAME_FSRebornProfessional.ToLower()))
@@ -710,7 +710,7 @@ namespace GaltaRa.AIManager.Controller
         /// </summary>
         private bool FSRebornLightsProfessionalInstalled()
         {
-            if (FS_Selected == FlightSimulator.FSType.MSFS_2020) return false;
+            if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS_2020) return false;
             foreach (AddOn addon in P3D_Addons)
             {
                 if (addon.Name.ToLower().Contains(Resources.P3DV4_ADDON_NAME_FSRebornProfessional.ToLower()))
@@ -739,7 +739,7 @@ namespace GaltaRa.AIManager.Controller
                 #region Get Location AILRP-Effects
                 // First() throws if no add-on matches or it has no EFFECTS component. Nothing here
                 // catches that, so the exception reaches the caller.
-                String SourceDirectory = P3D_Addons.Where(n => n.Name.ToLower().Contains(Resources.P3DV4_ADDON_NAME_FSRebornProfessional.ToLower())).First().Components.Where(n => n.Category == Category.EFFECTS).First().Path;
+                String SourceDirectory = P3D_Addons.Where(n => n.Name.ToLower().Contains(Resources.P3DV4_ADDON_NAME_FSRebornProfessional.ToLower())).First().Components.Where(n => n.Category == Category.Effects).First().Path;
                 AIManagerLogger.logStackTrace("\tAILRP-Effects: " + SourceDirectory);
                 #endregion
 

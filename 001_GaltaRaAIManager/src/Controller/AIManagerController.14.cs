@@ -64,7 +64,7 @@ namespace GaltaRa.AIManager.Controller
     {
         internal void ALRAZO_CheckAndSetup()
         {
-            if (FS_Selected == FlightSimulator.FSType.MSFS)
+            if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS)
             {
                 AIManagerLogger.logStackTrace("\tPerform ALRAZO-Check");
                 aigaim_addon_alrazo_directory = Path.Combine(
@@ -152,7 +152,7 @@ namespace GaltaRa.AIManager.Controller
                     {
                         BackgroundWorker b = o as BackgroundWorker;
 
-                        InstalledFlightplan installedFlightplan = new InstalledFlightplan()
+                        InstalledFlightplan installedFlightplan = new Classes.InstalledFlightplans.Developer.AIGFPFLightplan(new FileInfo(file), Common.Flightplans.FlightplanLoader.LoadFromALRAZO(combinedDB, airportDB, file))
                         {
                             Name = name,
                             FlightplanInformation = fp
@@ -207,22 +207,22 @@ namespace GaltaRa.AIManager.Controller
 
                                     if (FPOCIIdentifier.Trim() != "")
                                     {
-                                        installedFlightplan.FlightplanInformation = (FlightplanInformation.parseFile(name, FlightSimulator.FSType.NONE, true));
+                                        installedFlightplan.FlightplanInformation = (FlightplanInformation.parseFile(name, Utilities.FlightSimulator.FSType.NONE, true));
                                     }
                                     else
                                     {
-                                        installedFlightplan.FlightplanInformation = (FlightplanInformation.parseFile(name, FlightSimulator.FSType.NONE, false));
+                                        installedFlightplan.FlightplanInformation = (FlightplanInformation.parseFile(name, Utilities.FlightSimulator.FSType.NONE, false));
                                     }
                                 }
                                 else
                                 {
-                                    installedFlightplan.FlightplanInformation = (FlightplanInformation.parseFile(name, FlightSimulator.FSType.NONE, false));
+                                    installedFlightplan.FlightplanInformation = (FlightplanInformation.parseFile(name, Utilities.FlightSimulator.FSType.NONE, false));
                                 }
                             }
 
                             if (installedFlightplan.FlightplanInformation == null)
                             {
-                                installedFlightplan.FlightplanInformation = FlightplanInformation.parseFile("Invalid_AAA-ZZZZ-XXX.alrazo", FlightSimulator.FSType.NONE, false);
+                                installedFlightplan.FlightplanInformation = FlightplanInformation.parseFile("Invalid_AAA-ZZZZ-XXX.alrazo", Utilities.FlightSimulator.FSType.NONE, false);
                             }
                         }
 
@@ -485,9 +485,9 @@ namespace GaltaRa.AIManager.Controller
                 aiSoundSet = x[0];
             else if (x.Count > 1)
             {
-                if (FSGameEngine == FlightSimulator.FSGameEngine.P3D)
+                if (FSGameEngine == Utilities.FlightSimulator.FSGameEngine.P3D)
                     aiSoundSet = x.Where(n => n.FSEngine == "ESP").Single();
-                else if (FSGameEngine == FlightSimulator.FSGameEngine.MSFS)
+                else if (FSGameEngine == Utilities.FlightSimulator.FSGameEngine.MSFS)
                     aiSoundSet = x.Where(n => n.FSEngine == "MSFS").Single();
             }
 
@@ -635,7 +635,7 @@ namespace GaltaRa.AIManager.Controller
                 {
                     sw.WriteLine("[fltsim]");
 
-                    if (FS_Selected == FlightSimulator.FSType.MSFS)
+                    if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS)
                     {
                         sw.WriteLine("alias=..\\..\\..\\..\\Sound\\AI\\" + modelDBEntry.SoundAI);
                     }

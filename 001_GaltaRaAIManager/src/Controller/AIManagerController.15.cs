@@ -59,12 +59,12 @@ namespace GaltaRa.AIManager.Controller
                 {
                     // If the package or addon is not set, or the key is missing, the line is
                     // simply left out and the report goes on.
-                    try { sr.WriteLine("\tLocation:" + galreria_package.Location); } catch { }
+                    try { sr.WriteLine("\tLocation:" + aigaim_package.Location); } catch { }
                 }
                 else
                 {
-                    try { sr.WriteLine("\tLocation:" + galreria_addon.Path); } catch { }
-                    try { sr.WriteLine("\tStatus: Enabled=" + galreria_addon.AddonFile.ini[galreria_addon.SectionName, "active"]); } catch { }
+                    try { sr.WriteLine("\tLocation:" + aigaim_addon.Path); } catch { }
+                    try { sr.WriteLine("\tStatus: Enabled=" + aigaim_addon.AddonFile.ini[aigaim_addon.SectionName, "active"]); } catch { }
                 }
 
                 #endregion
@@ -256,7 +256,7 @@ namespace GaltaRa.AIManager.Controller
                 AIManagerLogger.logStackTrace(DateTime.Now.ToString() + " - User does not want the GVP file loaded");
                 return;
             }
-            var GVPFileLocation = Path.Combine(Properties.Settings.Default.FlightSimulator_Path, Resources.FS_SOUND_ATC_DIRECTORY, Resources.GALRERIA_OCI_ADDON_GVP);
+            var GVPFileLocation = Path.Combine(Properties.Settings.Default.FlightSimulator_Path, Resources.FS_SOUND_ATC_DIRECTORY, Resources.AIGAIM_OCI_ADDON_GVP);
 
             bool newFile = false;
             //Check if GVP file exists
@@ -304,12 +304,12 @@ namespace GaltaRa.AIManager.Controller
                 }
             }
 
-            GALRERIA_GVPFile = new GVPFile(GVPFileLocation);
+            AIGAIM_GVPFile = new GVPFile(GVPFileLocation);
             // The title is set only on a freshly copied file, so an existing file keeps its title.
             if (newFile)
             {
-                GALRERIA_GVPFile.SetTitle("USEnglishBigLANVORA");
-                GALRERIA_GVPFile.save(GVPFileLocation);
+                AIGAIM_GVPFile.SetTitle("USEnglishBigLANVORA");
+                AIGAIM_GVPFile.save(GVPFileLocation);
             }
             AIManagerLogger.logStackTrace(DateTime.Now.ToString() + " - Loaded GVP File");
         }
@@ -363,16 +363,16 @@ namespace GaltaRa.AIManager.Controller
                 var isOCIDirectory = false;
                 // This is plain string equality, so a path that differs only in case or in a
                 // trailing separator does not count as the OCI directory.
-                if (dir.Equals(galreria_addon_trafficfiles_sceneryLocation))
+                if (dir.Equals(aigaim_addon_trafficfiles_sceneryLocation))
                 {
                     isOCIDirectory = true;
                 }
                 // One database per traffic directory. It is registered only if its file lies in
-                // this directory and no database for the same DIRTRAFFIC is already listed. It is
+                // this directory and no database for the same Directory is already listed. It is
                 // added before any worker starts, so the workers can find it.
-                if (LocalFlightplanDatabases.Where(x => x.DIRTRAFFIC.Equals(dir)).Count() == 0 && File.Exists(Path.Combine(dir, Resources.GALRERIA_FPDATABASE_NAME)))
+                if (LocalFlightplanDatabases.Where(x => x.Directory.Equals(dir)).Count() == 0 && File.Exists(Path.Combine(dir, Resources.AIGAIM_FPDATABASE_NAME)))
                 {
-                    var db = new InstalledFlightplanDatabase(Path.Combine(dir, Resources.GALRERIA_FPDATABASE_NAME));
+                    var db = new InstalledFlightplanDatabase(Path.Combine(dir, Resources.AIGAIM_FPDATABASE_NAME));
                     LocalFlightplanDatabases.Add(db);                    
                 }
                 var count = 0;
@@ -391,7 +391,7 @@ namespace GaltaRa.AIManager.Controller
                         {
                             // This is a deferred query, so every Count() or First() below searches
                             // LocalFlightplanDatabases again.
-                            var database = LocalFlightplanDatabases.Where(x => x.DIRTRAFFIC.Equals(dir));
+                            var database = LocalFlightplanDatabases.Where(x => x.Directory.Equals(dir));
                             if (!Properties.Settings.Default.InstalledFlightplans_DatabaseOnly)
                             {
                                 lock (LocalFlightplanDatabases)

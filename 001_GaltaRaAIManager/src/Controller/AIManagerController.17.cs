@@ -1,5 +1,6 @@
 using GaltaRa.AIManager.Classes.Parser;
 using GaltaRa.AIManager.Classes.Util;
+using GaltaRa.Common.Flightplans.Database;
 using GaltaRa.Common.Flightplans.Database.Local;
 using System;
 using System.ComponentModel;
@@ -27,7 +28,7 @@ namespace GaltaRa.AIManager.Controller
             loadingWindow.setMessage("Loading flightplans ...");
             foreach (var database in DBs)
             {
-                string dir = database.directory;
+                string dir = database.Directory;
                 // Files from the MSFS OCI directory or from the aigaim add-on scenery folder are
                 // flagged as OCI. Only the first comparison lowercases dir.
                 bool isOCIDirectory = (dir.ToLower().Equals(OCIHandler.DirectoryMSFS) || aigaim_addon_trafficfiles_sceneryLocation != null && dir == aigaim_addon_trafficfiles_sceneryLocation);

@@ -69,7 +69,7 @@ namespace GaltaRa.AIManager.Controller
 
                 if (ocic.DefunctAirlines.Where(n => n.Status == GaltaRa.Databases.AirlineStatus.AirlineStatus.Replaced && n.NewName.ToLower().Replace(" ", "") == ofp.Airline.ToLower()).Count() == 1)
                 {
-                    ofp.AirlineStatus = ocic.DefunctAirlines.Where(n => n.Status == GaltaRa.Databases.AirlineStatus.AirlineStatus.Replaced && n.NewName.ToLower().Replace(" ", "") == ofp.Airline.ToLower()).Single().Status;
+                    ofp.AirlineStatus = ocic.DefunctAirlines.Where(n => n.Status == GaltaRa.Databases.AirlineStatus.AirlineStatus.Replaced && n.NewName.ToLower().Replace(" ", "") == ofp.Airline.ToLower()).Single();
                 }
                 else if (ocic.DefunctAirlines.Where(n => n.Status == GaltaRa.Databases.AirlineStatus.AirlineStatus.Replaced && n.Airline.ToLower().Replace(" ", "") == ofp.Airline.ToLower()).Count() == 1)
                 {
@@ -80,7 +80,7 @@ namespace GaltaRa.AIManager.Controller
                         OnlineFlightplans.Remove(ofp);
                     }
                     
-                    ofp.AirlineStatus = ocic.DefunctAirlines.Where(x => x.Status == GaltaRa.Databases.AirlineStatus.AirlineStatus.Replaced && x.Airline.ToLower().Replace(" ", "") == ofp.Airline.ToLower()).Single().Status;
+                    ofp.AirlineStatus = ocic.DefunctAirlines.Where(x => x.Status == GaltaRa.Databases.AirlineStatus.AirlineStatus.Replaced && x.Airline.ToLower().Replace(" ", "") == ofp.Airline.ToLower()).Single();
                 }
             }
 
@@ -141,6 +141,7 @@ namespace GaltaRa.AIManager.Controller
                     Revision = int.Parse(FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion.Split('.')[3])
                 };
 
+                SoftwareUpdater.ServerURL = Settings.Default.Server_FilesURL;
                 LANVORASoftwareVersion onlineVersion = SoftwareUpdater.CrawlOnlineVersion(GaltaRa.Common.Software.Software.AIM);
 
                 AIManagerLogger.logStackTrace(DateTime.Now.ToString() + " " + GaltaRa.Common.Software.Software.AIM.ToString() + " - Local: " + localVersion.Major.ToString() + "." + localVersion.Minor.ToString() + "." + localVersion.Build.ToString() + "." + localVersion.Revision.ToString());
@@ -222,7 +223,7 @@ namespace GaltaRa.AIManager.Controller
                 string appVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
 
                 HttpWebRequest wrGETURL;
-                wrGETURL = (HttpWebRequest)WebRequest.Create("http://www.userstats.example/aim/aim_user.php?userID=" + userID + "&version=" + appVersion + "&sim=" + FS_Selected);
+                wrGETURL = (HttpWebRequest)WebRequest.Create(Settings.Default.Server_FilesURL + "aim/aim_user.php?userID=" + userID + "&version=" + appVersion + "&sim=" + FS_Selected);
 
                 HttpWebResponse response = null;
                 try

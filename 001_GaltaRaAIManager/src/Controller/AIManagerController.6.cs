@@ -200,7 +200,7 @@ namespace GaltaRa.AIManager.Controller
 
         internal void downloadRepaint(AircraftDataSet aircraftDataSet, Utilities.FlightSimulator.FSType fs, FlightplanConfiguration flightplanConfiguration, bool async)
         {
-            if (!Directory.Exists(GALRERIA_FOLDER_TEMP_REPAINTS)) { Utilities.Systems.Folder.Create(GALRERIA_FOLDER_TEMP_REPAINTS); }
+            if (!Directory.Exists(AIGAIM_FOLDER_TEMP_REPAINTS)) { Utilities.Systems.Folder.Create(AIGAIM_FOLDER_TEMP_REPAINTS); }
             try
             {
                 string cookie = "";
@@ -262,11 +262,11 @@ namespace GaltaRa.AIManager.Controller
                 {
                     // This path downloads from the data set's own URL, so the rewriting above has
                     // to happen first.
-                    aircraftDataSet.Download(Path.Combine(GALRERIA_FOLDER_TEMP_REPAINTS, aircraftDataSet.Filename), cookie);
+                    aircraftDataSet.Download(Path.Combine(AIGAIM_FOLDER_TEMP_REPAINTS, aircraftDataSet.Filename), cookie);
                 }
                 else
                 {
-                    Utilities.Systems.Web.DownloadFile(aircraftDataSet.URL, Path.Combine(GALRERIA_FOLDER_TEMP_REPAINTS, aircraftDataSet.Filename), cookie, async);
+                    Utilities.Systems.Web.DownloadFile(aircraftDataSet.URL, Path.Combine(AIGAIM_FOLDER_TEMP_REPAINTS, aircraftDataSet.Filename), cookie, async);
                 }
             }
             catch (Exception e)
@@ -281,7 +281,7 @@ namespace GaltaRa.AIManager.Controller
             AIManagerLogger.log("Install repaint for: " + aircraftDataSet.Title + " (" + aircraftDataSet.Modelidentifyer + ")");
             try
             {
-                string targedFolder = Path.Combine(GALRERIA_FOLDER_TEMP_REPAINTS, aircraftDataSet.Filename.Replace(".zip", "").Replace(".ZIP", ""));
+                string targedFolder = Path.Combine(AIGAIM_FOLDER_TEMP_REPAINTS, aircraftDataSet.Filename.Replace(".zip", "").Replace(".ZIP", ""));
                 string targetFile = aircraftDataSet.Filename;
                 string flightsimCfgFile = Path.Combine(targedFolder, aircraftDataSet.Fltsim_Filename);
 
@@ -290,7 +290,7 @@ namespace GaltaRa.AIManager.Controller
                 if (!Directory.Exists(targedFolder))
                 {
                     AIManagerLogger.logStackTrace("Unzip file");
-                    Utilities.Systems.Zip.Unzip(Path.Combine(GALRERIA_FOLDER_TEMP_REPAINTS, targetFile), targedFolder, false);
+                    Utilities.Systems.Zip.Unzip(Path.Combine(AIGAIM_FOLDER_TEMP_REPAINTS, targetFile), targedFolder, false);
                 }
 
                 if (!File.Exists(flightsimCfgFile))

@@ -601,7 +601,7 @@ namespace GaltaRa.AIManager.Controller
                             // unless exactly one EFFECT component exists. Either exception aborts
                             // the effect copy and everything after it in this method.
                             var ai_lights_reborn = P3D_Addons.Where(n => n.Name.ToLower().Contains("ai lights reborn")).First();
-                            var ai_lights_reborn_effects_component = ai_lights_reborn.Components.Where(n => n.Category == Category.EFFECT).Single();
+                            var ai_lights_reborn_effects_component = ai_lights_reborn.Components.Where(n => n.Category == Category.Effects).Single();
 
                             foreach (var file in Directory.GetFiles(Path.Combine(Path.Combine(new string[] { AIGAIM_FOLDER_TEMP_MODEL }), effectPath)))
                             {

@@ -89,7 +89,7 @@ namespace GaltaRa.AIManager.Controller
             if (OCI_MSFS_VisLibUpdateRequired())
             {
                 string VisualLibName = Resources.AIGAIM_OCI_ADDON_MSFS_VISUALLIB_PREFIX + onlineVisLibVersion_MSFS + ".zip";
-                string DownloadURL = "https://addons-cdn.example/" + Resources.SERVER_OCI_ADDON_MSFS_VISUALLIB_RELATIVPATH + "/" + VisualLibName;
+                string DownloadURL = Settings.Default.Server_FilesURL + Resources.SERVER_OCI_ADDON_MSFS_VISUALLIB_RELATIVPATH + "/" + VisualLibName;
                 AIMW.statusbarLabelProgressText.Text = "Update OCI VisLib";
                 try
                 {
@@ -149,7 +149,7 @@ namespace GaltaRa.AIManager.Controller
             if (OCI_MSFS_ModelBehaviourUpdateRequired())
             {
                 string Filename = Resources.AIGAIM_OCI_ADDON_MSFS_MODELBEHAVIOR_PREFIX + onlineModelBehaviorVersion_MSFS + ".zip";
-                string DownloadURL = "https://addons-cdn.example/" + Resources.SERVER_OCI_ADDON_MSFS_MODELBEHAVIOR_RELATIVPATH + "/" + Filename;
+                string DownloadURL = Settings.Default.Server_FilesURL + Resources.SERVER_OCI_ADDON_MSFS_MODELBEHAVIOR_RELATIVPATH + "/" + Filename;
                 AIMW.statusbarLabelProgressText.Text = "Update OCI ModelBehavior";
                 try
                 {

@@ -132,7 +132,7 @@ namespace GaltaRa.AIManager.Controller
                     Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, (ThreadStart)delegate { });
 
                     collectInstalledFlightplansFrom(sceneryPaths);
-                    foreach (InstalledFlightplans.InstalledFlightplan installedFlightplan in InstalledFlightplans_threadsafe)
+                    foreach (Classes.InstalledFlightplans.InstalledFlightplan installedFlightplan in InstalledFlightplans_threadsafe)
                     {
                         InstalledFlightplans.Add(installedFlightplan);
                     }
@@ -323,7 +323,7 @@ namespace GaltaRa.AIManager.Controller
                 backgroundWorker4.DoWork += delegate
                 {
                     collectInstalledFlightplansFrom(sceneryPaths);
-                    foreach (InstalledFlightplans.InstalledFlightplan installedFlightplan in InstalledFlightplans_threadsafe)
+                    foreach (Classes.InstalledFlightplans.InstalledFlightplan installedFlightplan in InstalledFlightplans_threadsafe)
                     {
                         InstalledFlightplans.Add(installedFlightplan);
                     }
@@ -539,7 +539,7 @@ namespace GaltaRa.AIManager.Controller
                 backgroundWorker4.DoWork += delegate
                 {
                     collectInstalledFlightplansFrom(sceneryPaths);
-                    foreach (InstalledFlightplans.InstalledFlightplan installedFlightplan in InstalledFlightplans_threadsafe)
+                    foreach (Classes.InstalledFlightplans.InstalledFlightplan installedFlightplan in InstalledFlightplans_threadsafe)
                     {
                         InstalledFlightplans.Add(installedFlightplan);
                     }

@@ -36,26 +36,26 @@ namespace GaltaRa.AIManager.Controller
         private void OCI_UpdateModel(ModelDBEntry modelDBEntry, bool skipManualDownloads) {
             AIManagerLogger.logStackTrace("Update: " + modelDBEntry.Identifyer + " to version: " + modelDBEntry.Version);            
             // The download runs outside the try, so its exceptions reach the caller instead of the
-            // log below. Every later step reads its source files from GALRERIA_FOLDER_TEMP_MODEL.
+            // log below. Every later step reads its source files from AIGAIM_FOLDER_TEMP_MODEL.
             OCI_DownloadModel(modelDBEntry, skipManualDownloads);
             try {
-                string finalDirectory = Path.Combine(galreria_addon_airplanesLocation, Resources.GALRERIA_OCI_ADDON_SIMOBJECT_PREFIX + modelDBEntry.SimObject_Foldername);
+                string finalDirectory = Path.Combine(aigaim_addon_airplanesLocation, Resources.AIGAIM_OCI_ADDON_SIMOBJECT_PREFIX + modelDBEntry.SimObject_Foldername);
                 SimObject simObject = null;
                 OCISimObjectEntry ociEntry = null;
                 try {
                     // Single throws when no sim object, or more than one, carries this identifier.
                     // The catch then tries each former identifier, so models renamed between
                     // versions are still found.
-                    simObject = SimObjects.Where(x => x.OCIInformation != null && x.OCIInformation.Entries.Where(y => y.Identifyer == modelDBEntry.Identifyer).Count() > 0).Single();
-                    ociEntry = simObject.OCIInformation.Entries.Where(x => x.Identifyer == modelDBEntry.Identifyer).Single();
+                    simObject = SimObjects.Where(x => x.OCIInformation != null && x.OCIInformation.Entries.Where(y => y.ID == modelDBEntry.Identifyer).Count() > 0).Single();
+                    ociEntry = simObject.OCIInformation.Entries.Where(x => x.ID == modelDBEntry.Identifyer).Single();
                 } catch {                    
                     // The first old identifier that resolves to exactly one sim object and entry
                     // wins. If none resolves, simObject stays null and the next access throws into
                     // the outer catch.
                     foreach(string oldKey in modelDBEntry.Old_Identifyer) {
                         try {
-                            simObject = SimObjects.Where(x => x.OCIInformation != null && x.OCIInformation.Entries.Where(y => y.Identifyer == oldKey).Count() > 0).Single();
-                            ociEntry = simObject.OCIInformation.Entries.Where(x => x.Identifyer == oldKey).Single();
+                            simObject = SimObjects.Where(x => x.OCIInformation != null && x.OCIInformation.Entries.Where(y => y.ID == oldKey).Count() > 0).Single();
+                            ociEntry = simObject.OCIInformation.Entries.Where(x => x.ID == oldKey).Single();
                             break;
                         } catch {
                         }
@@ -144,7 +144,7 @@ namespace GaltaRa.AIManager.Controller
                 // Conversion runs only while the entry is not yet flagged. The flag is set
                 // afterwards whether or not any livery was reconverted.
                 if (modelDBEntry.DynamicLightConversionLightmaps.Count != 0) {
-                    if (simObject.OCIInformation.Entries.Where(x => x.Identifyer == modelDBEntry.Identifyer).Single().DynamicLight == false) {
+                    if (simObject.OCIInformation.Entries.Where(x => x.ID == modelDBEntry.Identifyer).Single().DynamicLight == false) {
                         bool skipConversion = true;
                         string conversionDir = Path.Combine(finalDirectory, "oci.dynamiclight", modelDBEntry.Identifyer);
                         // Deleting and recreating the folder leaves it empty before the new
@@ -156,7 +156,7 @@ namespace GaltaRa.AIManager.Controller
                             Directory.CreateDirectory(conversionDir);
                         }
                         foreach(string conversionLightmap in modelDBEntry.DynamicLightConversionLightmaps) {
-                            string tempPath = Path.Combine(Path.Combine(new string[] {GALRERIA_FOLDER_TEMP_MODEL}),conversionLightmap);
+                            string tempPath = Path.Combine(Path.Combine(new string[] {AIGAIM_FOLDER_TEMP_MODEL}),conversionLightmap);
                             FileInfo fi = new FileInfo(tempPath);
                             if (File.Exists(Path.Combine(conversionDir, fi.Name))) {
                                 Bitmap oldConversion = new Bitmap(Path.Combine(conversionDir, fi.Name));
@@ -195,14 +195,14 @@ namespace GaltaRa.AIManager.Controller
                     } catch {}
                 }
                 if (modelDBEntry.AlphaConversionFiles.Count != 0) {
-                    if (simObject.OCIInformation.Entries.Where(x => x.Identifyer == modelDBEntry.Identifyer).Single().AlphaConversion == false) {
+                    if (simObject.OCIInformation.Entries.Where(x => x.ID == modelDBEntry.Identifyer).Single().AlphaConversion == false) {
                         bool skipConversion = true;
                         string conversionDir = Path.Combine(finalDirectory, "oci.alpha", modelDBEntry.Identifyer);
                         if (!Directory.Exists(conversionDir)) {
                             Directory.CreateDirectory(conversionDir);
                         }
                         foreach (string conversionFile in modelDBEntry.AlphaConversionFiles) {
-                            string tempPath = Path.Combine(Path.Combine(new string[] { GALRERIA_FOLDER_TEMP_MODEL }), conversionFile);
+                            string tempPath = Path.Combine(Path.Combine(new string[] { AIGAIM_FOLDER_TEMP_MODEL }), conversionFile);
                             FileInfo fi = new FileInfo(tempPath);
                             // A stored copy is compared against the incoming file by red, green
                             // and blue only, ignoring alpha. The loop walks the stored image's
@@ -244,7 +244,7 @@ namespace GaltaRa.AIManager.Controller
                     // When alpha conversion is dropped, every fltsim entry whose variation is of
                     // type Installed is removed from the cfg and unlinked. A failure on one entry
                     // is ignored.
-                    if(simObject.OCIInformation.Entries.Where(x => x.Identifyer == modelDBEntry.Identifyer).Single().AlphaConversion == true) {
+                    if(simObject.OCIInformation.Entries.Where(x => x.ID == modelDBEntry.Identifyer).Single().AlphaConversion == true) {
                         List<Common.FlightSimulator.SimObjects.Fltsim> removeCfgEntries = new List<Common.FlightSimulator.SimObjects.Fltsim>();
                         removeCfgEntries.AddRange(simObject.CFG.Entries.Where(x => ((Common.FlightSimulator.Flightplans.Variation)x.Variation).Type == Common.FlightSimulator.Flightplans.Variation_Type.Installed).ToList());
                         foreach(Common.FlightSimulator.SimObjects.Fltsim removeEntry in removeCfgEntries) {
@@ -260,14 +260,14 @@ namespace GaltaRa.AIManager.Controller
                     } catch { }
                 }
                 if (modelDBEntry.LightmapBasedOnAlphaFiles.Count != 0) {
-                    if (simObject.OCIInformation.Entries.Where(x => x.Identifyer == modelDBEntry.Identifyer).Single().LMFromAlpha == false) {
+                    if (simObject.OCIInformation.Entries.Where(x => x.ID == modelDBEntry.Identifyer).Single().LMFromAlpha == false) {
                         string conversionDir = Path.Combine(finalDirectory, "oci.lmfromalpha", modelDBEntry.Identifyer);
                         if (!Directory.Exists(conversionDir)) {
                             Directory.CreateDirectory(conversionDir);
                         }
                         bool skipConversion = true;
                         foreach (string conversionFile in modelDBEntry.LightmapBasedOnAlphaFiles) {
-                            string tempPath = Path.Combine(Path.Combine(new string[] { GALRERIA_FOLDER_TEMP_MODEL }), conversionFile);
+                            string tempPath = Path.Combine(Path.Combine(new string[] { AIGAIM_FOLDER_TEMP_MODEL }), conversionFile);
                             FileInfo fi = new FileInfo(tempPath);
                             if (File.Exists(Path.Combine(conversionDir, fi.Name))) {
                                 using (Bitmap oldConversion = new Bitmap(Path.Combine(conversionDir, fi.Name)))
@@ -299,7 +299,7 @@ namespace GaltaRa.AIManager.Controller
                 } else {
                     // Same removal as for alpha, but here an exception from one entry ends the
                     // whole update through the outer catch.
-                    if (simObject.OCIInformation.Entries.Where(x => x.Identifyer == modelDBEntry.Identifyer).Single().LMFromAlpha == true) {
+                    if (simObject.OCIInformation.Entries.Where(x => x.ID == modelDBEntry.Identifyer).Single().LMFromAlpha == true) {
                         List<Common.FlightSimulator.SimObjects.Fltsim> removeCfgEntries = simObject.CFG.Entries.Where(x => ((Common.FlightSimulator.Flightplans.Variation)x.Variation).Type == Common.FlightSimulator.Flightplans.Variation_Type.Installed).ToList();
                         foreach (Common.FlightSimulator.SimObjects.Fltsim removeEntry in removeCfgEntries) {
                             removeEntry.removeFromCFG(false);
@@ -314,11 +314,11 @@ namespace GaltaRa.AIManager.Controller
                 // Flight dynamics follow the new and the installed air file. Both present updates
                 // the air file. Installed only converts it to a cfg-only setup. Neither present
                 // updates the cfg. A new air file with no installed one matches no branch.
-                if(modelDBEntry.Airfile != null && modelDBEntry.Airfile != "" && simObject.OCIInformation.Entries.Where(x => x.Identifyer == modelDBEntry.Identifyer).Single().AirFile != "") {
+                if(modelDBEntry.Airfile != null && modelDBEntry.Airfile != "" && simObject.OCIInformation.Entries.Where(x => x.ID == modelDBEntry.Identifyer).Single().AirFile != "") {
                     OCI_UpdateModel_FDE_AIR(modelDBEntry, simObject, finalDirectory);
-                } else if ((modelDBEntry.Airfile == null || modelDBEntry.Airfile == "") && simObject.OCIInformation.Entries.Where(x => x.Identifyer == modelDBEntry.Identifyer).Single().AirFile != "") {
+                } else if ((modelDBEntry.Airfile == null || modelDBEntry.Airfile == "") && simObject.OCIInformation.Entries.Where(x => x.ID == modelDBEntry.Identifyer).Single().AirFile != "") {
                     OCI_UpdateModel_FDE_AIRtoCFG(modelDBEntry, simObject, finalDirectory);
-                } else if((modelDBEntry.Airfile == null || modelDBEntry.Airfile == "") && simObject.OCIInformation.Entries.Where(x => x.Identifyer == modelDBEntry.Identifyer).Single().AirFile == "") {
+                } else if((modelDBEntry.Airfile == null || modelDBEntry.Airfile == "") && simObject.OCIInformation.Entries.Where(x => x.ID == modelDBEntry.Identifyer).Single().AirFile == "") {
                     OCI_UpdateModel_FDE_CFG(modelDBEntry, simObject, finalDirectory);
                 }
                 // The fltsim entries are captured before aircraft.cfg is replaced. The downloaded
@@ -330,7 +330,7 @@ namespace GaltaRa.AIManager.Controller
                 if (File.Exists(configDir)) {
                     File.Delete(configDir);
                 }
-                File.Copy(Path.Combine(Path.Combine(new string[] { GALRERIA_FOLDER_TEMP_MODEL }), modelDBEntry.CFGFile), configDir);
+                File.Copy(Path.Combine(Path.Combine(new string[] { AIGAIM_FOLDER_TEMP_MODEL }), modelDBEntry.CFGFile), configDir);
                 INI ini = new INI(configDir);
                 ini.Open();
                 foreach (string name in ini.GetSectionsMatching("fltsim.")) {

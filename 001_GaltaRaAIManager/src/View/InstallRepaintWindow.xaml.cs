@@ -60,7 +60,7 @@ namespace GaltaRa.AIManager.View
                 ctr.installFltsimWithTexture(fltsim, (SimObject)comboBoxSimObjects.SelectedItem, (string)comboBoxTexture.SelectedItem);
                 if (ads != null)
                 {
-                    ads.Status = Common.Flightplans.Configuration.Enum.Status.installed;
+                    ads.Status = Common.Flightplans.Configuration.Enum.Status.INSTALLED;
                 }
                 this.Close();
             }

@@ -38,7 +38,8 @@ namespace GaltaRa.AIManager.View
 			// case leaves the selection unset.
 			try
 			{
-				switch (Settings.Default.FlightSimulator_Version)
+				// The stored name is FSType.ToString() (e.g. "P3Dv4"); the labels are upper case.
+				switch (Settings.Default.FlightSimulator_Version.ToUpper())
 				{
 					case "FSX":
 						this.comboBoxFSVersions.SelectedItem = installed.Where(n => n.FSType == FSType.FSX).Single();
@@ -70,7 +71,7 @@ namespace GaltaRa.AIManager.View
 						break;
 
 					case "P3DV6":
-						this.comboBoxFSVersions.SelectedItem = installed.Where(n => n.FSType == FSType.P3Dv5).Single();
+						this.comboBoxFSVersions.SelectedItem = installed.Where(n => n.FSType == FSType.P3Dv6).Single();
 						break;
 
 					case "MSFS2020":
@@ -95,8 +96,8 @@ namespace GaltaRa.AIManager.View
 				// Only MSFS2020 entries carry a package location, so it is written only for that
 				// type.
 				Settings.Default.FlightSimulator_MSFS_PackagePath = selected.PackageLocation;
-				Settings.Default.Save();
 			}
+			Settings.Default.Save();
 			this.VersionSelected = true;
 			this.Close();
 		}

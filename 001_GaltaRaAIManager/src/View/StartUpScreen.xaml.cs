@@ -13,6 +13,7 @@ namespace GaltaRa.AIManager.View
 		public StartUpScreen(List<string> screens)
 		{
 			InitializeComponent();
+			rendomize(screens);
 		}
 
 		private void rendomize(List<string> screens)

@@ -30,7 +30,7 @@ namespace GaltaRa.Common.MSFS2020.Config
 			var dir = package.Location.ToLower();
 			// The trailing separator keeps a sibling such as "pack2" from matching the prefix of
 			// "pack".
-			var prefix = dir.TrimEnd('\\') + "\\";
+			var prefix = dir.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 			// Matches are collected into a list first because removing from the underlying
 			// collection while enumerating it would throw.
 			List<string> simReferences = SimObjectDirectories.Where(n => n.ToLower() == dir || n.ToLower().StartsWith(prefix)).ToList();

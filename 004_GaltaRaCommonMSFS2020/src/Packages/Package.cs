@@ -56,9 +56,8 @@ namespace GaltaRa.Common.MSFS2020.Packages
 			// Update layout
 			List<PackageContentEntry> packageEntries = new List<PackageContentEntry>();
 			var path = Location;
-			// Guarantees a trailing backslash so the prefix removed below also drops the
-			// separator.
-			if(!path.EndsWith("\\")) { path += "\\"; }
+			// Guarantees a trailing separator so the prefix removed below also drops it.
+			if(!path.EndsWith(Path.DirectorySeparatorChar)) { path += Path.DirectorySeparatorChar; }
 			foreach(var file in Directory.EnumerateFiles(Location, "*", SearchOption.AllDirectories))
 			{
 				// Flight plan and AI flight plan files are left out of layout.json but still

@@ -159,9 +159,9 @@ namespace GaltaRa.Textures.Converter
             //Proof convert was successfull
             if(textureFile.FileFormat == TextureFileFormat.BMP)
             {
-                // The expected output is the lowercased path with .bmp replaced by .dds. The
-                // source bitmap is deleted whether or not that file exists.
-                if (File.Exists(file.ToLower().Replace(".bmp", ".dds")))
+                // The expected output is the same path with .dds in place of .bmp. The source
+                // bitmap is deleted only when that file exists.
+                if (File.Exists(Path.ChangeExtension(file, ".dds")))
                 {
                     TextureLogger.logStackTrace("BMP Conversion success");
                     File.Delete(file);
@@ -169,7 +169,6 @@ namespace GaltaRa.Textures.Converter
                 else
                 {
                     TextureLogger.logStackTrace("BMP Conversion Failed");
-                    File.Delete(file);
                 }
                     
             }
@@ -197,9 +196,7 @@ namespace GaltaRa.Textures.Converter
         /// </summary>
         public static void ReduceFileTo2048Pixels(string file, bool mips)
         {
-            // Unlike the other methods, this one resolves texconv from the current working
-            // directory.
-            string texconv = "\"" + Path.Combine(Directory.GetCurrentDirectory(), "Resources", "TexConv", "texconv.exe") + "\"";
+            string texconv = "\"" + Path.Combine(new FileInfo(Assembly.GetExecutingAssembly().Location).DirectoryName, "Resources", "TexConv", "texconv.exe") + "\"";
             string dircetoty = (new System.IO.FileInfo(file)).DirectoryName;
 
             Files.TextureFile textureFile = new Files.TextureFile(file.ToLower().Replace(".bmp", ".dds"));
@@ -209,9 +206,8 @@ namespace GaltaRa.Textures.Converter
                 if (textureFile.Compression == TextureFileComprassion.DXT1)
                 {
                     TextureLogger.logStackTrace(file.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Resize to 2048");
-                    // Both the initial command and the !mips variant include "-m 1". The result is
-                    // single-level regardless of mips.
-                    string command_DXT1 = texconv + " -w 2048 -h 2048 -f DXT1 -sepalpha -y -m 1 -o \"" + dircetoty + "\" \"" + file + "\"";
+                    // "-m 1" (a single level) only when no mips are wanted.
+                    string command_DXT1 = texconv + " -w 2048 -h 2048 -f DXT1 -sepalpha -y -o \"" + dircetoty + "\" \"" + file + "\"";
                     if (!mips)
                         command_DXT1 = texconv + " -w 2048 -h 2048 -f DXT1 -sepalpha -y -m 1 -o \"" + dircetoty + "\" \"" + file + "\"";
 
@@ -220,7 +216,7 @@ namespace GaltaRa.Textures.Converter
                 else if (textureFile.Compression == TextureFileComprassion.DXT5)
                 {
                     TextureLogger.logStackTrace(file.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Resize to 2048");
-                    string command_DXT5 = texconv + " -w 2048 -h 2048 -f DXT5 -sepalpha -y -m 1 -o \"" + dircetoty + "\" \"" + file + "\"";
+                    string command_DXT5 = texconv + " -w 2048 -h 2048 -f DXT5 -sepalpha -y -o \"" + dircetoty + "\" \"" + file + "\"";
                     if (!mips)
                         command_DXT5 = texconv + " -w 2048 -h 2048 -f DXT5 -sepalpha -y -m 1 -o \"" + dircetoty + "\" \"" + file + "\"";
 
@@ -254,9 +250,9 @@ namespace GaltaRa.Textures.Converter
             TextureLogger.logStackTrace("Direct Conversion");
             TextureLogger.logStackTrace("Convert to DDS DXT1");
             string command = "";
-            // Both branches build the same "-m 1" command, so mips does not change the output.
+            // "-m 1" (a single level) only when no mips are wanted.
             if (mips)
-                command = texconv + " -f DXT1 -sepalpha -y -m 1 -o  \"" + dircetoty + "\" \"" + filename + "\"";
+                command = texconv + " -f DXT1 -sepalpha -y -o  \"" + dircetoty + "\" \"" + filename + "\"";
             else
                 command = texconv + " -f DXT1 -sepalpha -y -m 1 -o  \"" + dircetoty + "\" \"" + filename + "\"";
 

@@ -74,9 +74,6 @@ namespace GaltaRa.Textures.Files
                     case 0x30315844: //DX10
                         Compression = TextureFileComprassion.DX10;
                         break;
-                    case 0x53354342: //BC5S
-                        Compression = TextureFileComprassion.BC5S;
-                        break;
                     default:
                         Compression = TextureFileComprassion.NONE;
                         break;
@@ -180,6 +177,9 @@ namespace GaltaRa.Textures.Files
                         break;
                     case 0x30315844:
                         Compression = TextureFileComprassion.DX10;
+                        break;
+                    case 0x53354342: //BC5S
+                        Compression = TextureFileComprassion.BC5S;
                         break;
                 }
 

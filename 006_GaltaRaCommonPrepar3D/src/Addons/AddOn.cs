@@ -215,15 +215,15 @@ namespace GaltaRa.Common.Prepar3D.Addons
         /// </summary>
         public void saveXML(string location)
         {
-            if (File.Exists(Path.Combine(location, "add-on.xml")))
+            if (File.Exists(System.IO.Path.Combine(location, "add-on.xml")))
             {
-                File.Delete(Path.Combine(location, "add-on.xml"));
+                File.Delete(System.IO.Path.Combine(location, "add-on.xml"));
             }
 
             XmlWriterSettings xmlWriterSettings = new XmlWriterSettings();
             xmlWriterSettings.Indent = true;
             xmlWriterSettings.Encoding = System.Text.Encoding.UTF8;
-            XmlWriter xmlWriter = XmlWriter.Create(Path.Combine(location, "add-on.xml"), xmlWriterSettings);
+            XmlWriter xmlWriter = XmlWriter.Create(System.IO.Path.Combine(location, "add-on.xml"), xmlWriterSettings);
 
 
             xmlWriter.WriteStartDocument();
@@ -293,10 +293,17 @@ namespace GaltaRa.Common.Prepar3D.Addons
                 xmlWriter.WriteEndElement();
 
                 xmlWriter.WriteStartElement("Path");
-                // Path is always written, even when empty. The elements below are written only
-                // when they hold a value.
+                // Path is always written, even when empty, and Type for a Texture component. The
+                // elements below are written only when they hold a value.
                 xmlWriter.WriteString(component.Path);
                 xmlWriter.WriteEndElement();
+
+                if (component.Category == Category.Texture)
+                {
+                    xmlWriter.WriteStartElement("Type");
+                    xmlWriter.WriteString(component.Type.ToString().ToUpper());
+                    xmlWriter.WriteEndElement();
+                }
 
                 try
                 {

@@ -59,9 +59,10 @@ namespace GaltaRa.Common.Prepar3D.Addons
         {
             Addons.Add(addOn);
             addOn.AddonFile = this;
-            // The new section number equals the count of existing package sections. With Package.0
-            // to Package.2 present, it writes Package.3. The change is saved to disk at once.
-            int i = ini.GetSectionsMatching("Package.\\d+").Count;
+            // The new section takes the lowest free package number, so no entry is overwritten. The
+            // change is saved to disk at once.
+            int i = 0;
+            while (ini.HasSection("Package." + i)) { i++; }
             ini["Package." + i, "PATH"] = addOn.Path;
             ini["Package." + i, "TITLE"] = addOn.Name;
             ini["Package." + i, "ACTIVE"] = "true";
@@ -88,8 +89,7 @@ namespace GaltaRa.Common.Prepar3D.Addons
             }
             ini.DeleteSection(sectionname);
             Addons.Remove(addOn);
-            // Renumbering keeps section numbers consecutive, so the count-based numbering in
-            // addNewAddon lands on the next number.
+            // Renumbering keeps section numbers consecutive.
             ini.RenumberSections("package");
             save();
         }

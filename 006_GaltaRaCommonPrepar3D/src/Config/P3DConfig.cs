@@ -9,6 +9,9 @@ using System.Linq;
 
 namespace GaltaRa.Common.Prepar3D.Config
 {
+    // GaltaRa.Common.Environment (a namespace) would hide System.Environment here
+    using Environment = System.Environment;
+
     /// <summary>
     /// Reads scenery.cfg and simobjects.cfg for the chosen simulator version into the inherited
     /// directory lists. For v4, v5 and v6 it also loads add-ons.cfg files and adds the scenery and
@@ -84,27 +87,27 @@ namespace GaltaRa.Common.Prepar3D.Config
             switch (fstype)
             {
 
-                case FSType.P3D_v6:
+                case FSType.P3Dv6:
                     sceneryFile = new INI(sceneryCFGPath6);
                     simObjectsFile = new INI(simObjectCFGPath6);
                     break;
-                case FSType.P3D_v5:
+                case FSType.P3Dv5:
                     sceneryFile = new INI(sceneryCFGPath5);
                     simObjectsFile = new INI(simObjectCFGPath5);
                     break;
-                case FSType.P3D_v4:
+                case FSType.P3Dv4:
                     sceneryFile = new INI(sceneryCFGPath4);
                     simObjectsFile = new INI(simObjectCFGPath4);
                     break;
-                case FSType.P3D_v3:
+                case FSType.P3Dv3:
                     sceneryFile = new INI(sceneryCFGPath3);
                     simObjectsFile = new INI(simObjectCFGPath3);
                     break;
-                case FSType.P3D_v2:
+                case FSType.P3Dv2:
                     sceneryFile = new INI(sceneryCFGPath2);
                     simObjectsFile = new INI(simObjectCFGPath2);
                     break;
-                case FSType.P3D:
+                case FSType.P3Dv1:
                     sceneryFile = new INI(sceneryCFGPath1);
                     simObjectsFile = new INI(simObjectCFGPath1);
                     break;
@@ -115,6 +118,8 @@ namespace GaltaRa.Common.Prepar3D.Config
             var sections = sceneryFile.GetSectionsMatching("Area.\\d+");
             foreach (string s in sections)
             {
+                // Entries set Active=FALSE are left out.
+                if ((sceneryFile[s, "Active"] + "").Trim().ToLower() == "false") { continue; }
                 // Remote replaces Local when it is present and non-empty. A failure reading Remote
                 // is ignored, so Local is kept.
                 string rec = sceneryFile[s, "Local"].ToString();
@@ -141,6 +146,7 @@ namespace GaltaRa.Common.Prepar3D.Config
             sections = simObjectsFile.GetSectionsMatching("Entry.\\d+");
             foreach (string s in sections)
             {
+                if ((simObjectsFile[s, "Active"] + "").Trim().ToLower() == "false") { continue; }
                 string rec = simObjectsFile[s, "Path"].ToString();
                 // Same absolute or relative rule as for scenery areas, but the path is added
                 // without going through SceneryDirectory.GetPath.
@@ -159,7 +165,7 @@ namespace GaltaRa.Common.Prepar3D.Config
             // then ApplicationData. Each has its own try, so a missing or unreadable file skips
             // only that one. ProgramDataAddon stays null if the first one fails, and for all
             // versions before v4.
-            if (fstype == FSType.P3D_v4)
+            if (fstype == FSType.P3Dv4)
             {
                 try
                 {
@@ -200,7 +206,7 @@ namespace GaltaRa.Common.Prepar3D.Config
                 }
                 catch { }
             }
-            else if (fstype == FSType.P3D_v5)
+            else if (fstype == FSType.P3Dv5)
             {
                 try
                 {
@@ -242,7 +248,7 @@ namespace GaltaRa.Common.Prepar3D.Config
                 catch { }
             }
 
-            else if (fstype == FSType.P3D_v6)
+            else if (fstype == FSType.P3Dv6)
             {
                 try
                 {

@@ -23,11 +23,12 @@ namespace GaltaRa.Common.MSFS.Config
         ///</summary>
         public void ignorePackage(Package package)
         {
-            // Matching is a case-insensitive prefix test, so a sibling folder whose name starts
-            // with this package's name is dropped too.
+            // Matching is case-insensitive; the trailing separator keeps a sibling folder whose
+            // name starts with this package's name.
             var _dir = package.Location.ToLower();
-            var d = ((IEnumerable<string>)SimObjectDirectories).Where(n => n.ToLower().StartsWith(_dir)).ToList();
-            var s = ((IEnumerable<string>)SceneryDirectories).Where(n => n.ToLower().StartsWith(_dir)).ToList();
+            var _prefix = _dir.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            var d = ((IEnumerable<string>)SimObjectDirectories).Where(n => n.ToLower() == _dir || n.ToLower().StartsWith(_prefix)).ToList();
+            var s = ((IEnumerable<string>)SceneryDirectories).Where(n => n.ToLower() == _dir || n.ToLower().StartsWith(_prefix)).ToList();
 
             // Matches are copied to lists first because removing while enumerating the same list
             // would throw.

@@ -47,10 +47,10 @@ namespace GaltaRa.Common.MSFS.Packages
         {
             var content = new List<PackageContentEntry>();
             var path = Location;
-            // The trailing backslash makes the prefix length cover the separator, so stored
-            // entries are relative, without a leading slash.
-            if (!path.EndsWith(@"\"))
-            { path += @"\"; }
+            // The trailing separator makes the prefix length cover it, so stored entries are
+            // relative, without a leading slash.
+            if (!path.EndsWith(Path.DirectorySeparatorChar))
+            { path += Path.DirectorySeparatorChar; }
             foreach (var file in Directory.EnumerateFiles(Location, "*", SearchOption.AllDirectories))
             {
                 // Files ending in .pln or .alrazo, in any case, are kept out of the file list.

@@ -44,7 +44,7 @@ namespace GaltaRa.AIManager.Classes.Crawler
         /// </summary>
         public static string GetOnlineMSFSVisualLibVersion()
         {
-            IAmazonS3 client = new AmazonS3Client(new BasicAWSCredentials("YOUR_AWS_ACCESS_KEY", "YOUR_AWS_SECRET_KEY"), Amazon.RegionEndpoint.EUCentral1);
+            IAmazonS3 client = new AmazonS3Client(new BasicAWSCredentials("YOUR_AWS_ACCESS_KEY", "YOUR_AWS_SECRET_KEY"), new AmazonS3Config { ServiceURL = Settings.Default.Server_S3ServiceURL, ForcePathStyle = true });
             ListObjectsV2Request request = new ListObjectsV2Request
             {
                 BucketName = "flightplan-files",
@@ -56,7 +56,7 @@ namespace GaltaRa.AIManager.Classes.Crawler
             // token fetches further pages until IsTruncated is false.
             do
             {
-                result = client.ListObjectsV2(request);
+                result = client.ListObjectsV2Async(request).GetAwaiter().GetResult();
                 response.AddRange(result.S3Objects);
                 request.ContinuationToken = result.NextContinuationToken;
             } while (result.IsTruncated == true);
@@ -71,7 +71,7 @@ namespace GaltaRa.AIManager.Classes.Crawler
         /// </summary>
         public static string GetOnlineMSFSModelBehaviorVersion()
         {
-            IAmazonS3 client = new AmazonS3Client(new BasicAWSCredentials("YOUR_AWS_ACCESS_KEY", "YOUR_AWS_SECRET_KEY"), Amazon.RegionEndpoint.EUCentral1);
+            IAmazonS3 client = new AmazonS3Client(new BasicAWSCredentials("YOUR_AWS_ACCESS_KEY", "YOUR_AWS_SECRET_KEY"), new AmazonS3Config { ServiceURL = Settings.Default.Server_S3ServiceURL, ForcePathStyle = true });
             ListObjectsV2Request request = new ListObjectsV2Request
             {
                 BucketName = "flightplan-files",
@@ -81,7 +81,7 @@ namespace GaltaRa.AIManager.Classes.Crawler
             ListObjectsV2Response result;
             do
             {
-                result = client.ListObjectsV2(request);
+                result = client.ListObjectsV2Async(request).GetAwaiter().GetResult();
                 response.AddRange(result.S3Objects);
                 request.ContinuationToken = result.NextContinuationToken;
             } while (result.IsTruncated == true);
@@ -93,8 +93,8 @@ namespace GaltaRa.AIManager.Classes.Crawler
         /// data folder, and the second reads the flightplans.
         /// </summary>
         private void crawl(FSType fSType) {
-            string baseurl = "http://files.example/";
-            IAmazonS3 client = new AmazonS3Client(new BasicAWSCredentials("YOUR_AWS_ACCESS_KEY", "YOUR_AWS_SECRET_KEY"), Amazon.RegionEndpoint.EUCentral1);
+            string baseurl = Settings.Default.Server_FilesURL;
+            IAmazonS3 client = new AmazonS3Client(new BasicAWSCredentials("YOUR_AWS_ACCESS_KEY", "YOUR_AWS_SECRET_KEY"), new AmazonS3Config { ServiceURL = Settings.Default.Server_S3ServiceURL, ForcePathStyle = true });
             ListObjectsV2Request request = new ListObjectsV2Request
             {
                 BucketName = "flightplan-files",
@@ -104,7 +104,7 @@ namespace GaltaRa.AIManager.Classes.Crawler
             ListObjectsV2Response result;
             do
             {
-                result = client.ListObjectsV2(request);
+                result = client.ListObjectsV2Async(request).GetAwaiter().GetResult();
                 response.AddRange(result.S3Objects);
                 request.ContinuationToken = result.NextContinuationToken;
             } while (result.IsTruncated == true);
@@ -143,13 +143,13 @@ namespace GaltaRa.AIManager.Classes.Crawler
             response = new List<S3Object>();
             do
             {
-                result = client.ListObjectsV2(request);
+                result = client.ListObjectsV2Async(request).GetAwaiter().GetResult();
                 response.AddRange(result.S3Objects);
                 request.ContinuationToken = result.NextContinuationToken;
             } while (result.IsTruncated == true);
 
             // The third argument is always "LANVORA" for files under this path.
-            foreach (var file in response.Where(n => n.Size > 0 && n.Key.StartsWith(Resources.SERVER_FLIGHTPLANS_LANVORA_RELATIVEPATH) && !n.Key.StartsWith(Resources.SERVER_AIM_SPLACHSCREEN_MSFS_RELATIVEPATH + "archive")))
+            foreach (var file in response.Where(n => n.Size > 0 && n.Key.StartsWith(Resources.SERVER_FLIGHTPLANS_LANVORA_RELATIVEPATH) && !n.Key.StartsWith(Resources.SERVER_FLIGHTPLANS_LANVORA_RELATIVEPATH + "archive")))
             {
                 OnlineOCIReadyFlightplan onlineFlightplan = new OnlineOCIReadyFlightplan(baseurl + file.Key, file.Key.Split('/').Last(), "LANVORA");
                 OnlineFiles.Add(onlineFlightplan);
@@ -157,7 +157,7 @@ namespace GaltaRa.AIManager.Classes.Crawler
 
             // The third argument is the file name up to its first underscore. For example,
             // "ABC_xyz.txt" gives "ABC".
-            foreach (var file in response.Where(n => n.Size > 0 && n.Key.StartsWith(Resources.SERVER_FLIGHTPLANS_OTHER_RELATIVEPATH) && !n.Key.StartsWith(Resources.SERVER_AIM_SPLACHSCREEN_MSFS_RELATIVEPATH + "archive")))
+            foreach (var file in response.Where(n => n.Size > 0 && n.Key.StartsWith(Resources.SERVER_FLIGHTPLANS_OTHER_RELATIVEPATH) && !n.Key.StartsWith(Resources.SERVER_FLIGHTPLANS_OTHER_RELATIVEPATH + "archive")))
             {
                 OnlineOCIReadyFlightplan onlineFlightplan = new OnlineOCIReadyFlightplan
                     (baseurl + file.Key, 

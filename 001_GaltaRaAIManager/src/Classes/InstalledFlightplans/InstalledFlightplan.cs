@@ -166,6 +166,15 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans
             }
         }
         public bool IsOCI { get; set; }
+        public string Name { get; set; }
+        /// <summary>
+        /// The flightplan database record of an ALRAZO file (identifier, tags)
+        /// </summary>
+        public FlightplanInformation FlightplanInformation { get; set; }
+        /// <summary>
+        /// True while the plan was built from the flightplan database alone and no database entry confirmed its file
+        /// </summary>
+        public bool PartialInDatabase { get; set; }
         public InstalledFlightplanDatabaseEntry DBEntry
         {
             get

@@ -216,7 +216,7 @@ namespace GaltaRa.AIManager.Classes.OnlineFlightplans
             }
             else if (airlines.Length == 4 && airlines[3] != "")
             {
-                if (!airlines[airlines.Length - 1].Contains("-"))
+                if (!airlines[2].Contains("-"))
                 {
                     this.Season = new Season(int.Parse(airlines[2]), airlines[1]);
                 }

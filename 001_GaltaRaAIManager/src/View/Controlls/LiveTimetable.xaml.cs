@@ -21,8 +21,9 @@ namespace GaltaRa.AIManager.View.Controlls
 		internal GaltaRa.AIManager.Classes.Timetable.LiveTimetable Timetable
 		{
 			get { return timetable; }
-			// Setting the timetable also makes it the DataContext for the markup's bindings.
-			set { timetable = value; this.DataContext = value; }
+			// Setting the timetable also makes it the DataContext for the markup's bindings and
+			// shows the list chosen (departures at first).
+			set { timetable = value; this.DataContext = value; this.updateDisplay(); }
 		}
 
 		public LiveTimetable()

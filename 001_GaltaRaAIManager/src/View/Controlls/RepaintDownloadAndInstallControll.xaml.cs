@@ -1,6 +1,5 @@
 using GaltaRa.AIManager.Controller;
 using GaltaRa.Common.FlightSimulator.Flightplans;
-using GaltaRa.Utilities.FlightSimulator;
 using GaltaRa.Utilities.Systems;
 using System.Windows;
 using System.Windows.Controls;
@@ -32,12 +31,12 @@ namespace GaltaRa.AIManager.View.Controlls
 
         private void buttonDownloadPaint_Click(object sender, RoutedEventArgs e)
         {
-            ctr.downloadRepaint(this.Aircraft.AircraftDataSet, FSTypeExtension.Parse("P3D_v4"), this.Aircraft.AircraftDataSet.AircraftSet.FlightplanConfiguration, true);
+            ctr.downloadRepaint(this.Aircraft.AircraftDataSet, ctr.FS_Selected, this.Aircraft.AircraftDataSet.AircraftSet.FlightplanConfiguration, true);
         }
 
         private void buttonInstallRepaint_Click(object sender, RoutedEventArgs e)
         {
-            ctr.installRepaint(this.Aircraft.AircraftDataSet, FSTypeExtension.Parse("P3D_v4"), this.Aircraft);
+            ctr.installRepaint(this.Aircraft.AircraftDataSet, ctr.FS_Selected, this.Aircraft);
         }
     }
 }

@@ -87,6 +87,10 @@ namespace GaltaRa.AIManager.Classes.OCI.Sounds
                             // InvalidOperationException and abort the whole load.
                             aiSoundSet.File = aiSoundFiles.Where(n => n.Filename == dataNote.InnerText).Single();
                             break;
+                        case "ModelIDs":
+                            // Comma-separated identifiers of the models that use this set.
+                            aiSoundSet.ModelIDs = dataNote.InnerText;
+                            break;
                         case "Soundai.cfg":
                             aiSoundSet.SoundAIcfgPath = dataNote.InnerText;
                             break;
@@ -130,6 +134,7 @@ namespace GaltaRa.AIManager.Classes.OCI.Sounds
         public string SoundAIcfgPath { get; internal set; }
         public string SourceDirectory { get; internal set; }
         public List<string> SingleFiles { get; internal set; }
+        public string ModelIDs { get; internal set; }
     }
 
     /// <summary>

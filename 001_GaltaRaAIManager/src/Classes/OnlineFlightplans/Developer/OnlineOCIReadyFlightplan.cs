@@ -117,7 +117,7 @@ namespace GaltaRa.AIManager.Classes.OnlineFlightplans.Developer
             }
             else if (parts.Length == 4 && !parts[3].Equals(""))
             {
-                if (!parts[parts.Length - 1].Contains("-"))
+                if (!parts[2].Contains("-"))
                 {
                     Season = new Season(Int32.Parse(parts[2]), parts[1]);
                 }

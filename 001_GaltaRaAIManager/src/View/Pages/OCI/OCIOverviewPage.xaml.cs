@@ -39,7 +39,7 @@ namespace GaltaRa.AIManager.View.Pages.OCI
 
         /// <summary>
         /// Recomputes every status panel from the controller and the saved settings. When the
-        /// add-on is missing, only the two package borders are set.
+        /// add-on is missing, only the package border that says so is shown.
         /// </summary>
         private void updataLayout()
         {
@@ -161,6 +161,10 @@ namespace GaltaRa.AIManager.View.Pages.OCI
             {
                 this.borderPackageNotDetected.Visibility = Visibility.Visible;
                 this.borderPackageDetected.Visibility = Visibility.Hidden;
+                // Without the add-on no status applies. The branch above sets each of these again.
+                this.borderSimObjectContentOK.Visibility = this.borderSimObjectContentNotOK.Visibility = this.borderFlightplansOK.Visibility = this.borderFlightplansNotOK.Visibility = Visibility.Collapsed;
+                this.borderServicesEnabled.Visibility = this.borderLoadOnlyOCIDisabled.Visibility = this.borderFreewareOnlyEnabled.Visibility = this.borderSkipDownloadsEnabled.Visibility = Visibility.Collapsed;
+                this.borderAVSIMNoLogIn.Visibility = this.gridCurrentPackagePath.Visibility = this.borderRemoveAddon.Visibility = Visibility.Collapsed;
             }
         }
 
@@ -207,23 +211,23 @@ namespace GaltaRa.AIManager.View.Pages.OCI
         {
             // The setting is saved before the services call, so it stays true even if that call
             // throws.
-            Settings.Default.OCI_MSFS_DISABLESERVICES = true;
-            Settings.Default.Save();
+            Properties.Settings.Default.OCI_MSFS_DISABLESERVICES = true;
+            Properties.Settings.Default.Save();
             controller.OCI_MSFS_DisableServices();
             updataLayout();
         }
 
         private void buttonDisableFreewareOnly_Click(object sender, RoutedEventArgs e)
         {
-            Settings.Default.OCI_ONLYFREEWARE = false;
-            Settings.Default.Save();
+            Properties.Settings.Default.OCI_ONLYFREEWARE = false;
+            Properties.Settings.Default.Save();
             updataLayout();
         }
 
         private void buttonAllowManualDownload_Click(object sender, RoutedEventArgs e)
         {
-            Settings.Default.OCI_MANUALDOWNLOADS_ALLOW = true;
-            Settings.Default.Save();
+            Properties.Settings.Default.OCI_MANUALDOWNLOADS_ALLOW = true;
+            Properties.Settings.Default.Save();
             updataLayout();
         }
 
@@ -237,8 +241,8 @@ namespace GaltaRa.AIManager.View.Pages.OCI
 
         private void buttonEnbaleLoadOCIOnly_Click(object sender, RoutedEventArgs e)
         {
-            Settings.Default.AIM_MSFS_ONLYLOADOCI = true;
-            Settings.Default.Save();
+            Properties.Settings.Default.AIM_MSFS_ONLYLOADOCI = true;
+            Properties.Settings.Default.Save();
             updataLayout();
         }
     }

@@ -79,7 +79,7 @@ namespace GaltaRa.AIManager.View.Pages.OCI
                 airports.AddRange(preset.Flightplans);
             }
 
-            var preview = new OCIPresetInstallPreviewWindow("Gobal", airports, this.controller);
+            var preview = new OCIPresetInstallPreviewWindow("Global", airports, this.controller);
             preview.ShowDialog();
         }
 

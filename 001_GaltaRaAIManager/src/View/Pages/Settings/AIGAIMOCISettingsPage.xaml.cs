@@ -46,10 +46,10 @@ namespace GaltaRa.AIManager.View.Pages.Settings
                 this.buttonRemoveAIGAIMAddon.IsEnabled = true;
                 this.labelPath.Text = this.controller.AIGAIM_AddonPath;
             }
-            // Hidden, unlike Collapsed, keeps the space of hidden options in the layout. MSFS2024
-            // drops the ATC file option, and every other simulator drops the four MSFS2024-only
-            // options.
-            if (this.controller.FS_Selected == Utilities.FlightSimulator.FSType.MSFS2024)
+            // Hidden, unlike Collapsed, keeps the space of hidden options in the layout. MSFS
+            // drops the ATC (GVP) file option, which it never writes, and every other simulator
+            // drops the four MSFS-only options.
+            if (this.controller.FSGameEngine == Utilities.FlightSimulator.FSGameEngine.MSFS)
             {
                 this.checkBoxATCFile.Visibility = Visibility.Hidden;
             }
@@ -76,6 +76,36 @@ namespace GaltaRa.AIManager.View.Pages.Settings
                 this.buttonRemoveAIGAIMAddon.IsEnabled = true;
                 return;
             }
+        }
+
+        /// <summary>
+        /// MSFS loads the OCI package while the Community folder links to it. Activate links the
+        /// current package; Deactivate removes only that link, never a real folder.
+        /// </summary>
+        private void buttonActivateAIGAIMAddon_Click(object sender, RoutedEventArgs e)
+        {
+            string junctionPath = System.IO.Path.Combine(Properties.Settings.Default.FlightSimulator_MSFS_PackagePath, "Community", "lanvora-aitraffic-oci-beta");
+            string path = this.controller.AIGAIM_AddonPath;
+            if (path == null || System.IO.Directory.Exists(junctionPath) || (junctionPath + path).IndexOfAny(new char[] { '"', '%' }) >= 0)
+            {
+                MessageBox.Show("The OCI package is already active or can not be linked. Use 'Create junction link' to select it.");
+                return;
+            }
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("cmd.exe", " /C mklink /J \"" + junctionPath + "\" \"" + path + "\"") { CreateNoWindow = true, UseShellExecute = false }).WaitForExit();
+            MessageBox.Show("Restart AIM now.");
+        }
+
+        private void buttonDeactivateAIGAIMAddon_Click(object sender, RoutedEventArgs e)
+        {
+            System.IO.DirectoryInfo junction = new System.IO.DirectoryInfo(System.IO.Path.Combine(Properties.Settings.Default.FlightSimulator_MSFS_PackagePath, "Community", "lanvora-aitraffic-oci-beta"));
+            if (!junction.Exists || !junction.Attributes.HasFlag(System.IO.FileAttributes.ReparsePoint))
+            {
+                MessageBox.Show("The OCI package is not linked into the Community folder.");
+                return;
+            }
+            // Deleting a junction removes the link only; the package it points to stays.
+            junction.Delete();
+            MessageBox.Show("Restart AIM now.");
         }
 
         private void buttonCleanTempData_Click(object sender, RoutedEventArgs e)

@@ -1,0 +1,8 @@
+namespace GaltaRa.Common.FlightSimulator.Flightplans
+{
+    public enum Variation_Type
+    {
+        Setup,
+        Installed
+    }
+}

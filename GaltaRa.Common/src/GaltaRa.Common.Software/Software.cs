@@ -1,0 +1,7 @@
+namespace GaltaRa.Common.Software
+{
+    public enum Software
+    {
+        AIM
+    }
+}
