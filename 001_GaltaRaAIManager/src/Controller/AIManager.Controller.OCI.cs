@@ -82,7 +82,7 @@ namespace GaltaRa.AIManager.Controller
                 AIManagerLogger.logStackTrace(e.Message);
                 AIManagerLogger.logStackTrace(e.StackTrace);
             }
-            if (FS_Selected == FSType.MSFS)
+            if (FS_Selected == FSType.MSFS2020)
             {
                 OCI_UpdateMSFSPackage();
                 OCI_MSFS_InstallVisualLibrary();
@@ -115,7 +115,7 @@ namespace GaltaRa.AIManager.Controller
                         // Only variations with status Installed are checked. Any exception inside
                         // either block below is swallowed, and the check for that variation stops
                         // there.
-                        if (Variation_Installed.Status == Status.Installed)
+                        if (Variation_Installed.Status == Status.INSTALLED)
                         {
                             if (!Variation_Installed.Title.Contains("NO PAINT"))
                             {
@@ -219,7 +219,7 @@ namespace GaltaRa.AIManager.Controller
                                     // The plan is queued once, at the first installed variation
                                     // that is a real paint and still has no replacement aircraft
                                     // after preparation.
-                                    if (Variation_Installed.Status == Status.Installed && !Variation_Installed.Title.Contains("NO PAINT") && !Variation_Installed.Title.Contains("NO MODEL") && Variation_Installed.AircraftDataSet.Replacement == null)
+                                    if (Variation_Installed.Status == Status.INSTALLED && !Variation_Installed.Title.Contains("NO PAINT") && !Variation_Installed.Title.Contains("NO MODEL") && Variation_Installed.AircraftDataSet.Replacement == null)
                                     {
                                         faultyFlightplans.Add(fp);
                                         break;
@@ -308,7 +308,7 @@ namespace GaltaRa.AIManager.Controller
                     AIManagerLogger.logStackTrace(e.StackTrace);
                 }
             }
-            if (FS_Selected == FSType.MSFS)
+            if (FS_Selected == FSType.MSFS2020)
             {
                 OCI_UpdateMSFSPackage();
                 OCI_MSFS_InstallVisualLibrary();
@@ -424,7 +424,7 @@ namespace GaltaRa.AIManager.Controller
                     {
                         if (ociEntry.Modelfolder != dbEntry.Folder)
                         {
-                            simObject.UpdateOCIInformation(dbEntry.Identifyer, OCIInformationType.MODELFOLDER, dbEntry.Folder);
+                            simObject.UpdateOCIInformation(dbEntry.Identifyer, OCIInformationType.FOLDER, dbEntry.Folder);
                         }
                     }
                     if (ociEntry.AirFile == null || ociEntry.AirFile == "")
@@ -433,7 +433,7 @@ namespace GaltaRa.AIManager.Controller
                         // For example, "models\\ABC.air" gives "ABC".
                         if (ociEntry.AirFile != dbEntry.Airfile.Split('\\').Last().Replace(".air", ""))
                         {
-                            simObject.UpdateOCIInformation(dbEntry.Identifyer, OCIInformationType.AIRFILE, dbEntry.Airfile.Split('\\').Last().Replace(".air", ""));
+                            simObject.UpdateOCIInformation(dbEntry.Identifyer, OCIInformationType.AIR, dbEntry.Airfile.Split('\\').Last().Replace(".air", ""));
                         }
                     }
                     // This shared texture folder per model short ID is the first fallback for
@@ -470,7 +470,7 @@ namespace GaltaRa.AIManager.Controller
                                 {
                                     sw.WriteLine("[fltsim]");
                                     sw.WriteLine("fallback.1=..\\oci.texture_" + dbEntry.Short_Identifyer);
-                                    if (FS_Selected == FSType.MSFS)
+                                    if (FS_Selected == FSType.MSFS2020)
                                     {
                                         sw.WriteLine("fallback.2=..\\..\\..\\..\\texture");
                                     }
@@ -503,7 +503,7 @@ namespace GaltaRa.AIManager.Controller
                                     using (StreamWriter sw = new StreamWriter(textureCFG))
                                     {
                                         sw.WriteLine("[fltsim]");
-                                        if (FS_Selected == FSType.MSFS)
+                                        if (FS_Selected == FSType.MSFS2020)
                                         {
                                             sw.WriteLine("fallback.1=..\\..\\..\\..\\texture");
                                         }
@@ -585,7 +585,7 @@ namespace GaltaRa.AIManager.Controller
                 foreach (Variation_Installed variation in InstalledFlightplans.Where(n => n.Flightplan.Schedule.Variations.Count(x => x.Title == fltsim.Title) > 0).Single().Flightplan.Schedule.Variations.Where(n => n.Title == fltsim.Title))
                 {
                     variation.Fltsim = null;
-                    variation.Status = Status.Installed;
+                    variation.Status = Status.INSTALLED;
                 }
             }
         }

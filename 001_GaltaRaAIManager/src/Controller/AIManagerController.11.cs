@@ -694,7 +694,7 @@ namespace GaltaRa.AIManager.Controller
         /// </summary>
         private bool FSRebornLightsInstalled()
         {
-            if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS_2020) return false;
+            if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS2020) return false;
             foreach (AddOn addon in P3D_Addons)
             {
                 if (addon.Name.ToLower().Contains(Resources.P3DV4_ADDON_NAME_FSReborn.ToLower()) || addon.Name.ToLower().Contains(Resources.P3DV4_ADDON_NAME_FSRebornProfessional.ToLower()))
@@ -710,7 +710,7 @@ namespace GaltaRa.AIManager.Controller
         /// </summary>
         private bool FSRebornLightsProfessionalInstalled()
         {
-            if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS_2020) return false;
+            if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS2020) return false;
             foreach (AddOn addon in P3D_Addons)
             {
                 if (addon.Name.ToLower().Contains(Resources.P3DV4_ADDON_NAME_FSRebornProfessional.ToLower()))

@@ -255,7 +255,7 @@ namespace GaltaRa.AIManager.Controller
 
 				simObject.CFG.backupAndSave();
 
-				if(FS_Selected == FSType.MSFS_2020 && Settings.Default.OCI_MSFS_DISABLESERVICES)
+				if(FS_Selected == FSType.MSFS2020 && Settings.Default.OCI_MSFS_DISABLESERVICES)
 				{
 					(simObject.CFG as AircraftCFG_MSFS).DisableServices();
 					simObject.CFG.backupAndSave();
@@ -348,7 +348,7 @@ namespace GaltaRa.AIManager.Controller
 				AIMW.IsEnabled = false;
 
 				// For MSFS the add-on file entry is not removed; only the folders are deleted.
-				if (FS_Selected != FSType.MSFS_2020)
+				if (FS_Selected != FSType.MSFS2020)
 					aigaim_addon.AddonFile.remove(aigaim_addon);
 
 				try

@@ -64,7 +64,7 @@ namespace GaltaRa.AIManager.Controller
     {
         internal void ALRAZO_CheckAndSetup()
         {
-            if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS)
+            if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS2020)
             {
                 AIManagerLogger.logStackTrace("\tPerform ALRAZO-Check");
                 aigaim_addon_alrazo_directory = Path.Combine(
@@ -485,7 +485,7 @@ namespace GaltaRa.AIManager.Controller
                 aiSoundSet = x[0];
             else if (x.Count > 1)
             {
-                if (FSGameEngine == Utilities.FlightSimulator.FSGameEngine.P3D)
+                if (FSGameEngine == Utilities.FlightSimulator.FSGameEngine.Prepar3D)
                     aiSoundSet = x.Where(n => n.FSEngine == "ESP").Single();
                 else if (FSGameEngine == Utilities.FlightSimulator.FSGameEngine.MSFS)
                     aiSoundSet = x.Where(n => n.FSEngine == "MSFS").Single();
@@ -555,7 +555,7 @@ namespace GaltaRa.AIManager.Controller
                         string cookie = "";
                         if (aiSoundFile.URL.Contains("avsim.net"))
                         {
-                            if (Common.Logins.Provider.LoginStatusAVSIM() == LoginStatus.FAILED)
+                            if (Common.Logins.Provider.LoginStatusAVSIM() == LoginStatus.LOGIN_FAILED)
                                 throw new ManualDownloadException();
                             else
                                 cookie = GaltaRa.Common.Logins.Provider.CookieAVSIM;
@@ -635,7 +635,7 @@ namespace GaltaRa.AIManager.Controller
                 {
                     sw.WriteLine("[fltsim]");
 
-                    if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS)
+                    if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS2020)
                     {
                         sw.WriteLine("alias=..\\..\\..\\..\\Sound\\AI\\" + modelDBEntry.SoundAI);
                     }
@@ -677,7 +677,7 @@ namespace GaltaRa.AIManager.Controller
             {
                 foreach (Common.FlightSimulator.SimObjects.OCI.OCISimObjectEntry entry in obj.OCIInformation.Entries)
                 {
-                    obj.UpdateOCIInformation(entry.ID, Common.FlightSimulator.SimObjects.OCI.OCIInformationType.MODEL_Version, 0);
+                    obj.UpdateOCIInformation(entry.ID, Common.FlightSimulator.SimObjects.OCI.OCIInformationType.INSTALLED, 0);
                 }
             }
 

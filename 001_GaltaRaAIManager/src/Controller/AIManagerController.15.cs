@@ -55,7 +55,7 @@ namespace GaltaRa.AIManager.Controller
                 sr.WriteLine("-----------------------------------------");
                 sr.WriteLine("Addon:");
                 #region OCI-Addon
-                if (FS_Selected == FSType.MSFS)
+                if (FS_Selected == FSType.MSFS2020)
                 {
                     // If the package or addon is not set, or the key is missing, the line is
                     // simply left out and the report goes on.
@@ -148,13 +148,13 @@ namespace GaltaRa.AIManager.Controller
                             }
 
                             // For MSFS no AIR line is written at all.
-                            if (File.Exists(Path.Combine(simobj.Directory, entry.AirFile + ".air")) && FS_Selected != FSType.MSFS)
+                            if (File.Exists(Path.Combine(simobj.Directory, entry.AirFile + ".air")) && FS_Selected != FSType.MSFS2020)
                             {
                                 sr.WriteLine("\t\tAIR-File: OK");
                             }
                             else
                             {
-                                if (FS_Selected != FSType.MSFS)
+                                if (FS_Selected != FSType.MSFS2020)
                                 {
                                     sr.WriteLine("\t\tAir-File: Missing");
                                 }
@@ -588,7 +588,7 @@ namespace GaltaRa.AIManager.Controller
                 List<String> airFiles = findAirFiles(cfg.Folder);
                 SimObject simObject = null;
 
-                if (FS_Selected == FSType.MSFS)
+                if (FS_Selected == FSType.MSFS2020)
                 {
                     simObject = new Common.FlightSimulator.SimObjects.MSFS.SimObject_MSFS(
                         (Common.FlightSimulator.SimObjects.MSFS.AircraftCFG_MSFS)cfg, models, airFiles);

@@ -179,7 +179,7 @@ namespace GaltaRa.AIManager.Controller {
 										// For other simulators, a file outside the simulator's own
 										// scenery folder is an addon. Paths are compared in lower
 										// case.
-										if (FS_Selected != FSType.FS_MSFS2020) {
+										if (FS_Selected != FSType.MSFS2020) {
 											if (!sceneryFile.ToLower().StartsWith(Path.Combine(Settings.Default.FlightSimulator_Path, "scenery").ToLower())) {
 												ap.IsAddon = true;
 											}

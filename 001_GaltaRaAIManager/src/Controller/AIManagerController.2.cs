@@ -271,7 +271,7 @@ namespace GaltaRa.AIManager.Controller
             {
                 Airport_FlightSimulator a = new Airport_FlightSimulator(airport.Code, airport.Name);
                 
-                if(FS_Selected == GaltaRa.Utilities.FlightSimulator.FSType.FlightSimulatorX_Steam || FS_Selected == GaltaRa.Utilities.FlightSimulator.FSType.FlightSimulatorX_Acceleration)
+                if(FS_Selected == GaltaRa.Utilities.FlightSimulator.FSType.FSXSE || FS_Selected == GaltaRa.Utilities.FlightSimulator.FSType.FSX)
                 {
                     a.DBEntry = airportDB[airport.Code, GaltaRa.Databases.General.Code.FSX];
                 }

@@ -339,7 +339,7 @@ namespace GaltaRa.AIManager.Controller
                         break;
 
                     case "atc_airline":
-                        filter.Add(new FltsimEntry(FltsimKey.AtcAirline, keyPart[1]));
+                        filter.Add(new FltsimEntry(FltsimKey.ATC_AIRLINE, keyPart[1]));
                         break;
                 }
             }
@@ -618,7 +618,7 @@ namespace GaltaRa.AIManager.Controller
                 }
                 if (fltsim != null)
                 {
-                    variation.Status = Status.NeedRepaint;
+                    variation.Status = Status.REPAINT_MISSING;
                 }
             }
             // Show Install Window

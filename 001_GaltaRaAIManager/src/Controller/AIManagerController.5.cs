@@ -201,7 +201,7 @@ namespace GaltaRa.AIManager.Controller
                         // A title with no matching fltsim, or with more than one, throws here. The
                         // variation is then logged and keeps its previous status.
                         var.Fltsim = Fltsims.Where(n => n != null && n.Title != null && n.Title.Equals(var.Title)).Single();
-                        var.Status = GaltaRa.Common.Flightplans.Configuration.Enum.Status.Installed;
+                        var.Status = GaltaRa.Common.Flightplans.Configuration.Enum.Status.INSTALLED;
                     }
                     catch (Exception)
                     {
@@ -474,7 +474,7 @@ namespace GaltaRa.AIManager.Controller
                 try
                 {
                     var.Fltsim = Fltsims.Where(n => n != null && n.Title != null && n.Title.Equals(var.Title)).Single();
-                    var.Status = GaltaRa.Common.Flightplans.Configuration.Enum.Status.Installed;
+                    var.Status = GaltaRa.Common.Flightplans.Configuration.Enum.Status.INSTALLED;
                 }
                 catch (Exception)
                 {

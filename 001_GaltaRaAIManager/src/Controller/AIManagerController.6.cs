@@ -67,14 +67,11 @@ namespace GaltaRa.AIManager.Controller
                 string defaultAirportCode = apt.ID;
                 if (apt.DBEntry != null)
                 {
-                    // MSFS2020 and MSFSx read the P3DV5 column, MSFS2024 reads the entry's ID, and
+                    // MSFS2020 reads the P3DV5 column, MSFS2024 reads the entry's ID, and
                     // every other simulator reads FSX.
                     switch (FS_Selected)
                     {
                         case Utilities.FlightSimulator.FSType.MSFS2020:
-                            defaultAirportCode = apt.DBEntry.P3DV5;
-                            break;
-                        case Utilities.FlightSimulator.FSType.MSFSx:
                             defaultAirportCode = apt.DBEntry.P3DV5;
                             break;
                         case Utilities.FlightSimulator.FSType.MSFS2024:
@@ -214,13 +211,13 @@ namespace GaltaRa.AIManager.Controller
                         cookie = GaltaRa.Common.Logins.Provider.CookieAVSIM;
                         break;
                     case "FC75":
-                        if (fs == Utilities.FlightSimulator.FSType.P3D_V4)
+                        if (fs == Utilities.FlightSimulator.FSType.P3Dv4)
                         {
                             aircraftDataSet.URL = ("https://flyingcarpet75.com/downloads/repaints/" + aircraftDataSet.Filename);
                         }
                         break;
                     case "KPK":
-                        if (fs == Utilities.FlightSimulator.FSType.P3D_V4)
+                        if (fs == Utilities.FlightSimulator.FSType.P3Dv4)
                         {
                             aircraftDataSet.URL = ("https://flyingcarpet75.com/downloads/repaints/" + aircraftDataSet.Filename);
                         }

@@ -203,7 +203,7 @@ namespace GaltaRa.AIManager.Controller
 
                             if (modelDBEntry.URLS[i].Contains("avsim.net"))
                             {
-                                if (Common.Logins.Provider.LoginStatusAVSIM() == LoginStatus.AccessDenied)
+                                if (Common.Logins.Provider.LoginStatusAVSIM() == LoginStatus.LOGIN_FAILED)
                                 {
                                     throw new ManualDownloadException();
                                 }

@@ -324,7 +324,7 @@ namespace GaltaRa.AIManager.Controller
                     // Every section matching "fltsim." is removed before the cfg is parsed at
                     // createSimObjectFromPath. The new SimObject therefore never sees those
                     // entries, so this must stay ahead of the parse.
-                    if(FSGameEngine == FSGameEngine.MSFS2020)
+                    if(FSGameEngine == FSGameEngine.MSFS)
                     {
                         var msfs_ini = new INI_MSFS(simObject_Cfg);
                         msfs_ini.Open();
@@ -453,7 +453,7 @@ namespace GaltaRa.AIManager.Controller
                         OCI_InstallSoundAI(modelDBEntry, simObject);
                     }
 
-                    if (FSGameEngine == FSGameEngine.FSX_P3D)
+                    if (FSGameEngine != FSGameEngine.MSFS)
                     {
                         // Only FSX/P3D checks the callsign, using the uppercased atc_model of the
                         // General section.
@@ -480,11 +480,12 @@ namespace GaltaRa.AIManager.Controller
                     // but still records the OCI entry below.
                     switch (FSGameEngine)
                     {
-                        case FSGameEngine.FSX_P3D:
+                        case FSGameEngine.FSX:
+                        case FSGameEngine.Prepar3D:
                             Model_ESP model_esp = new Model_ESP(modelDBEntry.Folder, modelDBEntry.File);
                             simObject.Models.Add(model_esp);
                             break;
-                        case FSGameEngine.MSFS2020:
+                        case FSGameEngine.MSFS:
                             Model_ESP model_esp_fsx = new Model_ESP(modelDBEntry.Folder, modelDBEntry.File);
                             simObject.Models.Add(model_esp_fsx);
                             break;
@@ -569,7 +570,7 @@ namespace GaltaRa.AIManager.Controller
 
             // This runs after both branches even when they failed, because their exceptions are
             // caught and only logged.
-            if(FS_Selected == FSType.MSFS)
+            if(FS_Selected == FSType.MSFS2020)
             {
                 OCI_MSFS_InstallVisualLibrary();
                 OCI_MSFS_InstallModelBehaviour();
@@ -595,7 +596,7 @@ namespace GaltaRa.AIManager.Controller
                     // versions are not replaced. Every other case copies the whole folder.
                     if (FSRebornLightsInstalled())
                     {
-                        if (FS_Selected == FSType.P3D_47 || FS_Selected == FSType.P3D_46 || FS_Selected == FSType.P3D_45)
+                        if (FS_Selected == FSType.P3D_47 || FS_Selected == FSType.P3D_46 || FS_Selected == FSType.P3Dv4_5)
                         {
                             // First throws when no add-on name contains this text. Single throws
                             // unless exactly one EFFECT component exists. Either exception aborts
@@ -638,7 +639,7 @@ namespace GaltaRa.AIManager.Controller
                         File.Copy(fi.FullName, Path.Combine(aigaim_addon_textureLocation, fi.Name), true);
                         // The .json sidecar is copied only for MSFS, under the texture name plus
                         // ".json".
-                        if(File.Exists(fi.FullName + ".json") && FSGameEngine == FSGameEngine.MSFS2020)
+                        if(File.Exists(fi.FullName + ".json") && FSGameEngine == FSGameEngine.MSFS)
                         {
                             File.Copy(fi.FullName + ".json", Path.Combine(aigaim_addon_textureLocation, fi.Name + ".json"), true);
                         }
@@ -657,11 +658,12 @@ namespace GaltaRa.AIManager.Controller
                 // reduces only when OCI_MSFS_Use2048Texture is set.
                 switch(FSGameEngine)
                 {
-                    case FSGameEngine.FSX_P3D:
+                    case FSGameEngine.FSX:
+                    case FSGameEngine.Prepar3D:
                         TextureConverter.ConvertDirectoryToBestCompression(aigaim_addon_textureLocation, true);
                         TextureConverter.ReduceDirectoryTo2048Pixels(aigaim_addon_textureLocation, true);
                         break;
-                    case FSGameEngine.MSFS2020:
+                    case FSGameEngine.MSFS:
                         TextureConverter.ConvertDirectoryToBestCompression(aigaim_addon_textureLocation, false);
                         
                         if (Settings.Default.OCI_MSFS_Use2048Texture == true)
@@ -674,7 +676,7 @@ namespace GaltaRa.AIManager.Controller
 
                 // Every .dds still lacking a sidecar gets a default one named after the full file
                 // name, for example "body.dds" gives "body.dds.json".
-                if (FSGameEngine == FSGameEngine.MSFS2020)
+                if (FSGameEngine == FSGameEngine.MSFS)
                 {
                     foreach (string fi in Directory.EnumerateFiles(aigaim_addon_textureLocation, "*.dds"))
                     {
@@ -755,7 +757,7 @@ namespace GaltaRa.AIManager.Controller
                     var fi = new FileInfo(Path.Combine(AIGAIM_FOLDER_TEMP_MODEL, texturePath));
                     File.Copy(fi.FullName, Path.Combine(local_texture_path, fi.Name), true);
 
-                    if (File.Exists(fi.FullName + ".json") && FSGameEngine == FSGameEngine.MSFS2020)
+                    if (File.Exists(fi.FullName + ".json") && FSGameEngine == FSGameEngine.MSFS)
                     {
                         File.Copy(fi.FullName + ".json", Path.Combine(local_texture_path, fi.Name + ".json"), true);
                     }
@@ -768,11 +770,12 @@ namespace GaltaRa.AIManager.Controller
 
             switch (FSGameEngine)
             {
-                case FSGameEngine.FSX_P3D:
+                case FSGameEngine.FSX:
+                case FSGameEngine.Prepar3D:
                     TextureConverter.ConvertDirectoryToBestCompression(local_texture_path, true);
                     TextureConverter.ReduceDirectoryTo2048Pixels(local_texture_path, true);
                     break;
-                case FSGameEngine.MSFS2020:
+                case FSGameEngine.MSFS:
                     TextureConverter.ConvertDirectoryToBestCompression(local_texture_path, false);
                     if (Settings.Default.OCI_MSFS_Use2048Texture == true)
                     {
@@ -781,7 +784,7 @@ namespace GaltaRa.AIManager.Controller
                     break;
             }
 
-            if (FSGameEngine == FSGameEngine.MSFS2020)
+            if (FSGameEngine == FSGameEngine.MSFS)
             {
                 foreach (string fi in Directory.EnumerateFiles(local_texture_path, "*.dds"))
                 {

@@ -81,7 +81,7 @@ namespace GaltaRa.AIManager.Controller
                         case FSGameEngine.FSX:
                             TextureConverter.ConvertToDDS_DXT1_MIPs(newTextureFile, true);
                             break;
-                        case FSGameEngine.P3D:
+                        case FSGameEngine.Prepar3D:
                             TextureConverter.ConvertToDDS_DXT1_MIPs(newTextureFile, false);
                             break;
                     }
@@ -279,7 +279,7 @@ namespace GaltaRa.AIManager.Controller
                     }
                 }
                 // On P3D the parking types must include RAMP, and it is added only if absent.
-                if (FSGameEngine == FSGameEngine.P3D && !fltsim.ParkingType.Contains("RAMP"))
+                if (FSGameEngine == FSGameEngine.Prepar3D && !fltsim.ParkingType.Contains("RAMP"))
                 {
                     fltsim.ParkingType.Add("RAMP");
                     change = true;

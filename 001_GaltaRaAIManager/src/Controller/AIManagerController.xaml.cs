@@ -391,7 +391,7 @@ namespace GaltaRa.AIManager.Controller
                     backgroundProgress_done = false;
                 }
             }
-            else if (FS_Selected == FSType.MSFS)
+            else if (FS_Selected == FSType.MSFS2020)
             {
                 bool backgroundProgress_done = false;
                 AIManagerLogger.log("Load data for " + FS_Selected.ToString() + ": " + Settings.Default.FlightSimulator_MSFS_PackagePath);

@@ -105,7 +105,7 @@ namespace GaltaRa.AIManager.Controller
                 // MSFS2020 needs one more "..\" to reach the shared folder.
                 if(modelDBEntry.Texture_Local_Directories.Count != 0) {
                     OCI_CopyLocalTextureFiles(modelDBEntry, finalDirectory);
-                    simObject.UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.LocalTexture, true);
+                    simObject.UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.HASTEXTURES, true);
                     foreach (Common.FlightSimulator.SimObjects.Fltsim configEntry in simObject.CFG.Entries.Where(x => x.Texture.Count() > 0)) {
                         string textureFileDir = Path.Combine(finalDirectory, "texture." + configEntry.Texture);
                         if (Directory.Exists(textureFileDir)) {
@@ -125,7 +125,7 @@ namespace GaltaRa.AIManager.Controller
                     // Without local textures, the shared folder is removed and each livery's
                     // texture.cfg is rewritten with only the simulator fallback. No entry is left
                     // pointing at the deleted folder.
-                    simObject.UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.LocalTexture, false);
+                    simObject.UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.HASTEXTURES, false);
                     if (Directory.Exists(Path.Combine(finalDirectory, "texture." + modelDBEntry.Short_Identifyer))) {
                         Directory.Delete(Path.Combine(finalDirectory, "texture." + modelDBEntry.Short_Identifyer), true);
                         foreach (Common.FlightSimulator.SimObjects.Fltsim configEntry in simObject.CFG.Entries.Where(x => x.Texture.Count() > 0)) {
@@ -187,9 +187,9 @@ namespace GaltaRa.AIManager.Controller
                             }
                         }
                     }                    
-                    simObject.UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.DynmaicLight, true);
+                    simObject.UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.WITHDYNLIGHTS, true);
                 } else {
-                    simObject.UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.DynmaicLight, false);
+                    simObject.UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.WITHDYNLIGHTS, false);
                     try {
                         Directory.Delete(Path.Combine(finalDirectory, "oci.dynamiclight", modelDBEntry.Identifyer), true);
                     } catch {}
@@ -254,7 +254,7 @@ namespace GaltaRa.AIManager.Controller
                             } catch { }
                         }
                     }
-                    simObject.UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.AlphaConversion, false);
+                    simObject.UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.ALPHA, false);
                     try {
                         Directory.Delete(Path.Combine(finalDirectory, "oci.alpha", modelDBEntry.Identifyer), true);
                     } catch { }
@@ -306,7 +306,7 @@ namespace GaltaRa.AIManager.Controller
                             ((Common.FlightSimulator.Flightplans.Variation_Installed)removeEntry.Variation).Fltsim = null;
                         }
                     }
-                    simObject.UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.LMFromAlpha, false);
+                    simObject.UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.LMFROMALPHA, false);
                     try {
                         Directory.Delete(Path.Combine(finalDirectory, "oci.lmfromalpha", modelDBEntry.Identifyer), true);
                     } catch { }
@@ -461,9 +461,9 @@ namespace GaltaRa.AIManager.Controller
                 }
                 // Version, folder name and developer are recorded only after all file steps
                 // succeed. A failed update keeps the old version recorded.
-                SimObjects.Where(x => x == simObject).Single().UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.Version, modelDBEntry.Version);
+                SimObjects.Where(x => x == simObject).Single().UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.INSTALLED, modelDBEntry.Version);
                 SimObjects.Where(x => x == simObject).Single().UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.SimObject_Foldername, modelDBEntry.Identifyer);
-                SimObjects.Where(x => x == simObject).Single().UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.DeveloperName, modelDBEntry.DeveloperName);
+                SimObjects.Where(x => x == simObject).Single().UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.DEVELOPER, modelDBEntry.DeveloperName);
                 OCI_UpdateCFG(simObject, modelDBEntry);
             } catch(Exception ex) {
                 AIManagerLogger.log("Unable to update Model: " + modelDBEntry.Identifyer);

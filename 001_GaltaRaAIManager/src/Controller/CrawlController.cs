@@ -83,14 +83,14 @@ namespace GaltaRa.AIManager.Controller
                     // matches below.
                     var test = cleanList.Find(x => x.Airline.ToLower() == oF.Airline.ToLower());
 
-                    if (DefunctAirlines.Where(n => n.Airline.ToLower().Replace(" ", "") == oF.Airline.ToLower().Replace(" ", "") && n.Status == AirlineStatus.defunct).Count() <= 0)
+                    if (DefunctAirlines.Where(n => n.Airline.ToLower().Replace(" ", "") == oF.Airline.ToLower().Replace(" ", "") && n.Status == AirlineStatus.Defunct).Count() <= 0)
                     {
                         // A renamed airline is added only if nothing under its new name is listed
                         // yet. If exactly one entry with the new name exists, that entry gets the
                         // rename record instead. Renamed entries skip the season comparison.
-                        if (DefunctAirlines.Where(n => n.Airline.ToLower().Replace(" ", "") == oF.Airline.ToLower().Replace(" ", "") && n.Status == AirlineStatus.renamed).Count() > 0)
+                        if (DefunctAirlines.Where(n => n.Airline.ToLower().Replace(" ", "") == oF.Airline.ToLower().Replace(" ", "") && n.Status == AirlineStatus.Replaced).Count() > 0)
                         {
-                            foreach (var AL in DefunctAirlines.Where(n => n.Airline.ToLower().Replace(" ", "") == oF.Airline.ToLower().Replace(" ", "") && n.Status == AirlineStatus.renamed))
+                            foreach (var AL in DefunctAirlines.Where(n => n.Airline.ToLower().Replace(" ", "") == oF.Airline.ToLower().Replace(" ", "") && n.Status == AirlineStatus.Replaced))
                             {
                                 var airline_new = AL.NewName.Replace(" ", "");
                                 if (cleanList.Where(n => n.Airline.ToLower().Replace(" ", "") == airline_new.ToLower()).Count() == 0)

@@ -25,13 +25,13 @@ namespace GaltaRa.AIManager.View
             pageFrame.Content = new PreviewPage(flightplan, controller);
 
             // One-click install is offered only for MSFS2020, MSFSDeluxe and P3dV4.
-            if(controller.FS_Selected != FSType.MSFS2020 && controller.FS_Selected != FSType.MSFSDeluxe && controller.FS_Selected != FSType.P3dV4)
+            if(controller.FS_Selected != FSType.MSFS2020 && controller.FS_Selected != FSType.MSFS2020 && controller.FS_Selected != FSType.P3Dv4)
             {
                 buttonInstallOCI.IsEnabled = false;
             }
 
             // On P3dV4 only one-click install is available.
-            if(controller.FS_Selected == FSType.P3dV4)
+            if(controller.FS_Selected == FSType.P3Dv4)
             {
                 buttonInstallManual.IsEnabled = false;
             }

@@ -8,7 +8,6 @@ namespace GaltaRa.Common.Flightplans.Configuration.Enum
         NotInstalled,
         Valid,
         INSTALLED,
-        NeedRepaint,
         REPAINT_MISSING,
         Edited,
         ONLINE_AVAILABLE,

@@ -116,7 +116,7 @@ namespace GaltaRa.AIManager.Classes.Crawler
             // matches.
             this.Online_AIMDatabaseVersion = aimdbFile.Key.Split('/').Last().Split('.').First().Replace("LANVORA_AIMDatabases_", "");
             // Only MSFS uses the MSFS splash set, and every other FSType gets the P3D set.
-            if (fSType == FSType.MSFS)
+            if (fSType == FSType.MSFS2020)
             {
                 // Keys under the "inactive" subfolder are left out.
                 foreach (var file in response.Where(n => n.Size > 0 && n.Key.StartsWith(Resources.SERVER_AIM_SPLACHSCREEN_MSFS_RELATIVEPATH) && !n.Key.StartsWith(Resources.SERVER_AIM_SPLACHSCREEN_MSFS_RELATIVEPATH + "inactive")))

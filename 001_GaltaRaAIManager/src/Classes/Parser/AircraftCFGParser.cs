@@ -29,12 +29,12 @@ namespace GaltaRa.AIManager.Classes.Parser
             {
                 ini = new INI_MSFS(this.file.FullName);
 
-                readCFG(FSGameEngine.MICROSOFT);
+                readCFG(FSGameEngine.MSFS);
             } else
             {
                 ini = new INI(this.file.FullName);
 
-                readCFG(FSGameEngine.LOCKHEED);
+                readCFG(FSGameEngine.Prepar3D);
             }
         }
 
@@ -42,11 +42,11 @@ namespace GaltaRa.AIManager.Classes.Parser
         {
             try
             {
-                if (fstype == FSGameEngine.LOCKHEED)
+                if (fstype == FSGameEngine.Prepar3D)
                 {
                     aircraftCFG = new AircraftCFG_ESP(ini, file.DirectoryName);
                 }
-                else if (fstype == FSGameEngine.MICROSOFT)
+                else if (fstype == FSGameEngine.MSFS)
                 {
                     aircraftCFG = new AircraftCFG_MSFS(ini, file.DirectoryName);
                 }

@@ -59,13 +59,13 @@ namespace GaltaRa.AIManager.Classes.OCI.Airports
                                 switch (child.Attributes["fs"].Value.ToLower())
                                 {
                                     case "p3dv4":
-                                        entry.BGL_FSType = FSType.P3DV4;
+                                        entry.BGL_FSType = FSType.P3Dv4;
                                         break;
                                     case "p3dv5":
-                                        entry.BGL_FSType = FSType.P3DV5;
+                                        entry.BGL_FSType = FSType.P3Dv5;
                                         break;
                                     case "p3dv6":
-                                        entry.BGL_FSType = FSType.P3DV6;
+                                        entry.BGL_FSType = FSType.P3Dv6;
                                         break;
                                 }
                                 foreach (XmlNode fileNode in child.ChildNodes)
