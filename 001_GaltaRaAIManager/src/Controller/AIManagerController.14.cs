@@ -1,49 +1,21 @@
-using GaltaRa.AIManager.Classes.AIAC;
-using GaltaRa.AIManager.Classes.AIAC.Livery;
-using GaltaRa.AIManager.Classes.AIAC.Model;
-using GaltaRa.AIManager.Classes.Cache;
 using GaltaRa.AIManager.Classes.Exceptions;
-using GaltaRa.AIManager.Classes.FTXCentral;
 using GaltaRa.AIManager.Classes.InstalledFlightplans;
-using GaltaRa.AIManager.Classes.OCI.Flightplans.Database;
-using GaltaRa.AIManager.Classes.OCI.Flightplans.Installation;
-using GaltaRa.AIManager.Classes.OCI.Livery;
-using GaltaRa.AIManager.Classes.OCI.Models;
-using GaltaRa.AIManager.Classes.OCI.Settings;
 using GaltaRa.AIManager.Classes.OCI.Sounds;
 using GaltaRa.AIManager.Classes.Util;
-using GaltaRa.AIManager.Controller.Util;
 using GaltaRa.AIManager.Properties;
-using GaltaRa.AIManager.Windows.Dialogs;
 using GaltaRa.Common;
-using GaltaRa.Common.FlightSimulator.Shared;
 using GaltaRa.Common.FlightSimulator.SimObjects;
 using GaltaRa.Common.FlightSimulator.Sounds.ATC;
-using GaltaRa.Common.FlightSimulator.Sounds.Shared;
 using GaltaRa.Common.Flightplans;
 using GaltaRa.Common.Flightplans.Database;
 using GaltaRa.Common.Flightplans.Generate;
 using GaltaRa.Common.Flightplans.Generate.FlightAware.File;
-using GaltaRa.Common.Flightplans.Installation.OCI.Sceneries;
 using GaltaRa.Common.Logins;
 using GaltaRa.Common.MSFS2020.Packages;
-using GaltaRa.Common.MSFS2020.Packages.CommunityPackages;
-using GaltaRa.Common.Prepar3D.AES;
 using GaltaRa.Common.Prepar3D.Addons;
-using GaltaRa.Common.Prepar3D.Paradigm;
-using GaltaRa.Common.SimBrief;
-using GaltaRa.Databases.Coordinates;
 using GaltaRa.Databases.Models;
-using GaltaRa.Databases.TCDB.Sceneries;
 using GaltaRa.ModelConverter;
-using GaltaRa.ModelConverter.Converter;
-using GaltaRa.ModelConverter.Converter.Cfg2Json;
-using GaltaRa.ModelConverter.Converter.Models2XML;
-using GaltaRa.ModelConverter.Converter.Textures;
-using GaltaRa.TrafficTools.BGLComp;
 using GaltaRa.Utilities;
-using GaltaRa.Utilities.Geographie;
-using GaltaRa.Utilities.TaskbarNotifier;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -172,11 +144,11 @@ namespace GaltaRa.AIManager.Controller
                         FlightplanDatabase fpdb = null;
                         if (curDB.ToLower().Equals("alrazo"))
                         {
-                            fpdb = new InstalledFlightplanDatabase(Common.Helper.Path.Combine(aigaim_addon_alrazo_directory, "FP_Database.xml"));
+                            fpdb = new InstalledFlightplanDatabase(Path.Combine(aigaim_addon_alrazo_directory, "FP_Database.xml"));
                         }
                         else
                         {
-                            fpdb = new FlightplanDatabase(Common.Helper.Path.Combine(aigaim_addon_alrazo_directory, curDB, "FP_Database.xml"));
+                            fpdb = new FlightplanDatabase(Path.Combine(aigaim_addon_alrazo_directory, curDB, "FP_Database.xml"));
                         }
 
                         installedFlightplan.FlightplanInformation = fpdb.getByFlightAwareEntry(fp);

@@ -10,10 +10,8 @@ using System.Windows.Threading;
 using System.Reflection;
 
 using GaltaRa.AIManager.Classes;
-using GaltaRa.AIManager.Classes.General;
 using GaltaRa.AIManager.Classes.Util;
 using GaltaRa.AIManager.Classes.OCI.Flightplans;
-using GaltaRa.AIManager.Classes.OCI.FlightSimulator;
 using GaltaRa.AIManager.Classes.OCI;
 using GaltaRa.AIManager.Classes.OCI.Airports;
 using GaltaRa.AIManager.Classes.OnlineFlightplans;
@@ -28,7 +26,6 @@ using GaltaRa.Common.FlightSimualator.SceneryBGL;
 using GaltaRa.Common.Aviation.Airports;
 using GaltaRa.Common.FlightSimulator.Airports;
 using GaltaRa.Common.Software;
-using GaltaRa.Common.Custom;
 
 using GaltaRa.Utilities.FlightSimulator;
 using GaltaRa.Utilities.Systems;

@@ -10,7 +10,6 @@ using System.Windows;
 using GaltaRa.Common.Flightplans.Database;
 using GaltaRa.AIManager.Classes.InstalledFlightplans;
 using GaltaRa.AIManager.Classes.OnlineFlightplans;
-using GaltaRa.Common.Aviation.Airlines;
 using GaltaRa.Common.Aviation.Airports;
 using GaltaRa.Common.FlightSimulator.Airports;
 using GaltaRa.Common.FlightSimulator.Flightplans;

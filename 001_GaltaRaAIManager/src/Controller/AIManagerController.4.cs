@@ -4,8 +4,6 @@ using GaltaRa.AIManager.Classes.OnlineFlightplans;
 using GaltaRa.AIManager.Classes.Util;
 using GaltaRa.AIManager.View;
 using GaltaRa.Common.Aviation.Airports;
-using GaltaRa.Common.Aviation.Companies;
-using GaltaRa.Common.Aviation.Craft;
 using GaltaRa.Common.Errors;
 using GaltaRa.Common.FlightSimulator.Airports;
 using GaltaRa.Common.FlightSimulator.Flightplans;

@@ -277,7 +277,7 @@ namespace GaltaRa.AIManager.Controller
         /// Recompile Flightplan - will overwrite fileinfo-path-file
         /// </summary>
         /// <param name="iPlan"></param>
-        private void recompileFlightplan(InstalledFlightplan iPlan)
+        internal void recompileFlightplan(InstalledFlightplan iPlan)
         {
             Classes.Util.AIManagerLogger.logStackTrace("Recompile: " + iPlan.File.FullName);
             try

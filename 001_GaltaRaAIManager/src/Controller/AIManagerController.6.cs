@@ -1,8 +1,6 @@
 using GaltaRa.AIManager.Classes.InstalledFlightplans;
 using GaltaRa.AIManager.Classes.Util;
 using GaltaRa.AIManager.View;
-using GaltaRa.AIManager.View.TabContol;
-using GaltaRa.AIManager.WebApp;
 using GaltaRa.Common.Aviation.Airports;
 using GaltaRa.Common.FlightSimulator.Airports;
 using GaltaRa.Common.Flightplans.Configuration;
@@ -13,7 +11,6 @@ using GaltaRa.Common.Logins;
 using GaltaRa.Common.Software;
 using GaltaRa.Databases.Hosts;
 using GaltaRa.ModelConverter;
-using GaltaRa.ModelConverter.MSFS.Class;
 using GaltaRa.Utilities.Systems;
 using HtmlAgilityPack;
 using System;

@@ -10,7 +10,6 @@ using GaltaRa.AIManager.Classes.Exceptions;
 using GaltaRa.AIManager.Classes.OCI.Flightplans.Installation;
 using GaltaRa.AIManager.Classes.Util;
 using GaltaRa.AIManager.Properties;
-using GaltaRa.Common.Aviation.Airlines;
 using GaltaRa.Common.Flightplans.Configuration;
 using GaltaRa.Common.FlightSimulator.Flightplans;
 using GaltaRa.Common.FlightSimulator.SimObjects;

@@ -1,48 +1,20 @@
-using GaltaRa.AIManager.Classes.Object.OCI_SRC_PACKAGE;
 using GaltaRa.AIManager.Classes.Util;
-using GaltaRa.AIManager.Controller.Helper;
-using GaltaRa.AIManager.Forms;
-using GaltaRa.AIManager.Forms.OC;
 using GaltaRa.AIManager.Properties;
-using GaltaRa.AIManager.View.Helper;
 using GaltaRa.AIManager.View.Pages;
-using GaltaRa.ASV2020.DataTypes;
-using GaltaRa.ASV2020.Structs;
-using GaltaRa.BackgroundTasks;
-using GaltaRa.BackgroundTasks.Models;
 using GaltaRa.Common;
-using GaltaRa.Common.FlightSimulator.Sounds.ATC.AITraffic;
-using GaltaRa.Common.FlightSimulator.Callsigns;
 using GaltaRa.Common.FlightSimulator.SimObjects;
 using GaltaRa.Common.FlightSimulator.SimObjects.ESP;
 using GaltaRa.Common.FlightSimulator.Sounds.ATC;
-using GaltaRa.Common.FlightSimulator.Sounds.ATC.WIP;
-using GaltaRa.Common.FlightSimulator.Structs.AIGTRFC;
-using GaltaRa.Common.FlightSimulator.Structs.TrafficTools;
 using GaltaRa.Common.MSFS2020;
-using GaltaRa.Common.MSFS2020.Modeldef;
-using GaltaRa.Common.MSFS2020.Simobject;
-using GaltaRa.Common.RWService.Database;
-using GaltaRa.Common.Structs.General;
-using GaltaRa.Common.UsageStatic.Enums;
-using GaltaRa.Common.Helper;
 using GaltaRa.Common.Prepar3D;
 using GaltaRa.Common.Prepar3D.Addons;
-using GaltaRa.Common.Prepar3D.Sceneries;
-using GaltaRa.Databases.AirframeConfig;
-using GaltaRa.Databases.Callsigns;
 using GaltaRa.Databases.Models;
-using GaltaRa.Databases.Packages;
-using GaltaRa.DefaultPackages;
 using GaltaRa.ModelConverter;
 using GaltaRa.TrafficTools;
 using GaltaRa.Textures.Converter;
 using GaltaRa.Textures.Files;
 using GaltaRa.Utilities;
-using GaltaRa.Utilities.Exceptions;
 using GaltaRa.Utilities.FlightSimulator;
-using GaltaRa.Utilities.Logging;
-using GaltaRa.ModelConverter.MDL;
 using GaltaRa.Utilities.Systems;
 using System;
 using System.CodeDom;
@@ -54,17 +26,13 @@ using System.Linq;
 using System.Runtime.InteropServices.ComTypes;
 using System.Text;
 using System.Windows;
-using static GaltaRa.Utilities.Systems.WriteFile;
 using System.Windows.Forms;
-using GaltaRa.ModelConverter.LOD0.Editor.src.Structs;
 using GaltaRa.Common.FlightSimulator.SimObjects.OCI;
-using GaltaRa.Utilities.Threading;
 using GaltaRa.Common.MSFS2020.Textures;
 using System.Xml;
 using System.Diagnostics.Eventing.Reader;
 using System.Xml.Serialization;
 using System.Diagnostics.PerformanceData;
-using GaltaRa.Common.FlightSimulator.SimObjects.MSFS2020;
 
 namespace GaltaRa.AIManager.Controller
 {
@@ -682,7 +650,7 @@ namespace GaltaRa.AIManager.Controller
                     {
                         if(File.Exists(fi + ".json") == false)
                         {
-                            List<string> textureFlags = new List<string> { TEXTUREFLAG.MIPMAP.ToString() };
+                            List<string> textureFlags = new List<string> { TEXTUREFLAG.FL_BITMAP_MIPMAP.ToString() };
 
                             TextureFile tf = new TextureFile(fi);
                             GaltaRa.Common.MSFS2020.Textures.TextureJson tj = new Common.MSFS2020.Textures.TextureJson();
@@ -691,7 +659,7 @@ namespace GaltaRa.AIManager.Controller
                             tj.HasTransp = true;
                             textureFlags.Add(TEXTUREFLAG.NOBC7HWCOMPRESSION.ToString());
 
-                            if (tf.Compression == TextureFileComprassion.BC3)
+                            if (tf.Compression == TextureFileComprassion.DXT5)
                             {
                                 tj.HasTransp = false;
                             }
@@ -790,14 +758,14 @@ namespace GaltaRa.AIManager.Controller
                 {
                     if (File.Exists(fi + ".json") == false)
                     {
-                        List<string> textureFlags = new List<string> { TEXTUREFLAG.MIPMAP.ToString() };
+                        List<string> textureFlags = new List<string> { TEXTUREFLAG.FL_BITMAP_MIPMAP.ToString() };
 
                         TextureFile tf = new TextureFile(fi);
                         GaltaRa.Common.MSFS2020.Textures.TextureJson tj = new Common.MSFS2020.Textures.TextureJson();
 
                         // Here BC1 and BC3 are treated as opaque and every other compression as
                         // transparent.
-                        if (tf.Compression == TextureFileComprassion.BC1 || tf.Compression == TextureFileComprassion.BC3)
+                        if (tf.Compression == TextureFileComprassion.DXT1 || tf.Compression == TextureFileComprassion.DXT5)
                         {
                             tj.HasTransp = false;
                         }

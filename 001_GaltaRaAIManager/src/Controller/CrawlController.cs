@@ -1,7 +1,4 @@
 using GaltaRa.AIManager.Classes.OCI.Airports;
-using GaltaRa.AIManager.Classes.OnlineFlightplans.LocalFolder;
-using GaltaRa.AIManager.Classes.OnlineFlightplans.LocalFolder.UpdateCheckerFunctionality;
-using GaltaRa.AIManager.Classes.OnlineFlightplans.OnlineFolder;
 using GaltaRa.AIManager.Classes.Util;
 using GaltaRa.Common.FlightSimulator.Sounds.ATC.EditVoicepack;
 using GaltaRa.Databases.AirlineStatus;

@@ -19,7 +19,7 @@ namespace GaltaRa.AIManager.View
             // Shows the file version of the running executable, which can differ from its assembly
             // version.
             lableAIMVersion.Text = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion;
-            lableDatabaseVersion.Text = Databases.Updater.DBUpdater.LocalVersion().Version;
+            lableDatabaseVersion.Text = Classes.Updater.AIMDatabaseUpdater.LocalVersion();
         }
 
         private void Hyperlink_Click(object sender, RequestNavigateEventArgs e)

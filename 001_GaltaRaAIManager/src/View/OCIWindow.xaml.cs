@@ -3,7 +3,6 @@ using GaltaRa.AIManager.Controller;
 using GaltaRa.AIManager.Properties;
 using GaltaRa.AIManager.View.OCI.Pages;
 using GaltaRa.Common.FlightSimulator.Flightplans;
-using GaltaRa.Common.FlightSimulator.Misc;
 using System;
 using System.Windows;
 

@@ -10,7 +10,7 @@ namespace GaltaRa.Textures.Files
     }
     public enum TextureFileComprassion
     {
-        NONE, DXT1, DXT3, DXT5, DX10, BC5S
+        NONE, DXT1, DXT3, DXT5, DX10, BC5S, ATI2, Uncompressed565
     }
 
     /// <summary>
@@ -180,6 +180,9 @@ namespace GaltaRa.Textures.Files
                         break;
                     case 0x53354342: //BC5S
                         Compression = TextureFileComprassion.BC5S;
+                        break;
+                    case 0x32495441: //ATI2
+                        Compression = TextureFileComprassion.ATI2;
                         break;
                 }
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using GaltaRa.Common.Flightplans.Database.Local;
+using GaltaRa.Common.Flightplans.Generate;
 
 namespace GaltaRa.Common.Flightplans.Database
 {
@@ -37,6 +38,36 @@ namespace GaltaRa.Common.Flightplans.Database
         }
 
         /// <summary>
+        /// The flightplan files and their tags (OCI identifier) the database records
+        /// </summary>
+        public List<FlightplanInformation> Flightplans { get; } = new List<FlightplanInformation>();
+
+        public FlightplanInformation getByFlightAwareEntry(FlightplanInformation information)
+        {
+            return Flightplans.FirstOrDefault(n => n.Filename.Equals(information.Filename));
+        }
+
+        public void add(FlightplanInformation information, List<FlightplanTag> tags)
+        {
+            Flightplans.RemoveAll(n => n.Filename.Equals(information.Filename));
+            Flightplans.Add(new FlightplanInformation { Filename = information.Filename, FSType = information.FSType, Tags = tags });
+        }
+
+        protected override void openXML()
+        {
+            base.openXML();
+            XmlDocument xmldoc = new XmlDocument();
+            xmldoc.Load(location);
+            foreach (XmlNode node in xmldoc.GetElementsByTagName("Flightplan"))
+            {
+                FlightplanInformation information = new FlightplanInformation { Filename = node.Attributes["file"].Value };
+                if (node.Attributes["oci"] != null)
+                    information.Tags.Add(new FlightplanOCI { IdentifierOCI = node.Attributes["oci"].Value });
+                Flightplans.Add(information);
+            }
+        }
+
+        /// <summary>
         /// Writes the database file in the format Open reads
         /// </summary>
         public void save()
@@ -67,8 +98,21 @@ namespace GaltaRa.Common.Flightplans.Database
                     write(writer, "GCMap", entry.GCMapURL);
                     writer.WriteEndElement();
                 }
+                foreach (FlightplanInformation information in Flightplans)
+                {
+                    writer.WriteStartElement("Flightplan");
+                    writer.WriteAttributeString("file", information.Filename);
+                    if (information.IdentifierOCI != "")
+                        writer.WriteAttributeString("oci", information.IdentifierOCI);
+                    writer.WriteEndElement();
+                }
+                writeEntries(writer);
                 writer.WriteEndElement();
             }
+        }
+
+        protected virtual void writeEntries(XmlWriter writer)
+        {
         }
 
         protected virtual IEnumerable<LANVORAFlightplanDatabaseLocalEntry> entries()

@@ -1,9 +1,7 @@
 using GaltaRa.Common.FlightSimulator.Flightplans;
-using GaltaRa.Databases.Airlines;
 using System.Runtime.CompilerServices;
 using GaltaRa.Common.Flightplans.Database;
 using GaltaRa.Databases;
-using GaltaRa.Common.FlightSimulator.Flightplans.Configuration;
 
 namespace GaltaRa.AIManager.Classes.Timetable
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using DatS = GaltaRa.AIManager.Classes.Database.DatabaseStrings;
 
 namespace GaltaRa.AIManager.View.Controlls
 {

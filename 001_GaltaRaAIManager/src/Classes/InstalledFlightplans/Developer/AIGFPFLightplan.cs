@@ -1,5 +1,4 @@
 using System.IO;
-using GaltaRa.Common.Aviation.Airlines;
 using GaltaRa.Common.Environment.DateTime;
 using GaltaRa.Common.FlightSimulator.Airports;
 using GaltaRa.Common.Aviation.Airports;

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using GaltaRa.Common.Aviation.Airlines;
 using GaltaRa.Common.Environment.DateTime;
 using System.Linq;
 using GaltaRa.Common.FlightSimulator.Flightplans;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using GaltaRa.Common.Aviation.Airlines;
 using GaltaRa.Common.Environment.DateTime;
 using GaltaRa.Common.FlightSimulator.Flightplans;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using GaltaRa.Common.Aviation.Airlines;
 using GaltaRa.Common.Environment.DateTime;
 using GaltaRa.Common.Flightplans.Configuration;
 using GaltaRa.Common.Flightplans.Database;

@@ -1,10 +1,7 @@
-using GaltaRa.AIManager.Classes.Filesystem;
-using GaltaRa.AIManager.Classes.Login;
 using GaltaRa.AIManager.Classes.OnlineFlightplans;
 using GaltaRa.AIManager.Controller;
 using GaltaRa.AIManager.Properties;
 using GaltaRa.AIManager.View.OCI.InitialSetup;
-using GaltaRa.AIManager.View.Windows;
 using GaltaRa.Common;
 using GaltaRa.Common.FlightSimulator.SimObjects;
 using GaltaRa.Common.Logins;

@@ -1,6 +1,5 @@
 using GaltaRa.AIManager.Classes.OCI.Flightplans;
 using GaltaRa.AIManager.Controller;
-using GaltaRa.AIManager.View.Windows;
 using System;
 using System.Collections.Generic;
 using System.Linq;

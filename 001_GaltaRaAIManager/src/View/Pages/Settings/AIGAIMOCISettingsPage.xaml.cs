@@ -1,6 +1,5 @@
 using GaltaRa.AIManager.Properties;
 using GaltaRa.AIManager.View.OCI.InitialSetup;
-using GaltaRa.Common.Flightplans.Convert;
 using GaltaRa.Common.FlightSimulator.SimObjects.OCI;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using GaltaRa.AIManager.Classes.Base;
 using GaltaRa.Common;
 using GaltaRa.Common.FlightSimulator.Flightplans;
 using System.ComponentModel;
