@@ -5,7 +5,6 @@ using System.Windows;
 using GaltaRa.AIManager.Classes.OCI;
 using GaltaRa.AIManager.Classes.OCI.Airports;
 using GaltaRa.AIManager.Classes.Util;
-using GaltaRa.Utilities.FlightSimulator;
 using GaltaRa.Common.Prepar3D;
 using GaltaRa.Common.Prepar3D.Addons;
 using GaltaRa.Utilities.Systems;

@@ -18,7 +18,6 @@ using GaltaRa.Common.FlightSimulator.Sounds.ATC.EditVoicepack;
 using GaltaRa.Common.FlightSimulator.Sounds.ATC.GVP;
 using GaltaRa.Common.FlightSimulator.SimObjects;
 using GaltaRa.Common.FlightSimulator.SimObjects.MSFS;
-using GaltaRa.Common.FlightSimulator.SimObjects.OCI;
 using GaltaRa.Common.Flightplans.Configuration;
 using GaltaRa.Common.Flightplans.Configuration.Enum;
 using GaltaRa.Common.MSFS2020.Packages;
@@ -27,7 +26,6 @@ using GaltaRa.Common.Prepar3D.Addons;
 using GaltaRa.Databases.Combined;
 using GaltaRa.Databases.Models;
 using GaltaRa.Databases.Transport;
-using GaltaRa.ModelConverter;
 using GaltaRa.Textures;
 using GaltaRa.Utilities.FlightSimulator;
 

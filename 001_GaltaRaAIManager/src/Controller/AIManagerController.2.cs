@@ -18,16 +18,13 @@ using GaltaRa.AIManager.Classes.OnlineFlightplans;
 using GaltaRa.AIManager.Properties;
 using GaltaRa.AIManager.View;
 
-using GaltaRa.Databases.Airports;
 using GaltaRa.Databases.AirlineStatus;
 
 using GaltaRa.Common.FlightSimulator.Sounds.ATC.EditVoicepack;
 using GaltaRa.Common.FlightSimualator.SceneryBGL;
-using GaltaRa.Common.Aviation.Airports;
 using GaltaRa.Common.FlightSimulator.Airports;
 using GaltaRa.Common.Software;
 
-using GaltaRa.Utilities.FlightSimulator;
 using GaltaRa.Utilities.Systems;
 
 using HtmlAgilityPack;

@@ -1,6 +1,5 @@
 using GaltaRa.AIManager.Classes.Util;
 using GaltaRa.AIManager.View;
-using GaltaRa.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -16,7 +15,6 @@ using GaltaRa.Common.FlightSimulator.Flightplans;
 using GaltaRa.Common.FlightSimulator.SimObjects;
 using GaltaRa.Common.FlightSimulator.SimObjects.Enum;
 using GaltaRa.Databases.AirlineStatus;
-using GaltaRa.Databases.Combined;
 
 namespace GaltaRa.AIManager.Controller
 {

@@ -4,15 +4,12 @@ using System.Linq;
 using System.IO;
 
 using GaltaRa.Common.FlightSimulator.Flightplans;
-using GaltaRa.Common.FlightSimulator.SimObjects;
 using GaltaRa.AIManager.Classes.Parser;
 using GaltaRa.Common.Flightplans.Database;
-using GaltaRa.Databases;
 using GaltaRa.AIManager.Classes.InstalledFlightplans;
 using GaltaRa.AIManager.Classes.InstalledFlightplans.Developer;
 using GaltaRa.Common.FlightSimulator.Airports;
 using GaltaRa.Common.Flightplans;
-using GaltaRa.Databases.Airports;
 using GaltaRa.AIManager.Classes.Util;
 using GaltaRa.Utilities.FlightSimulator;
 using GaltaRa.TrafficTools.Aviation.FlightSimulator;

@@ -7,7 +7,6 @@ using GaltaRa.Common.Flightplans.Configuration;
 using GaltaRa.Common.Flightplans.Configuration.Enum;
 using GaltaRa.Common.Flightplans.Database;
 using GaltaRa.Common.Flightplans.Database.Local;
-using GaltaRa.Common.Logins;
 using GaltaRa.Common.Software;
 using GaltaRa.Databases.Hosts;
 using GaltaRa.ModelConverter;

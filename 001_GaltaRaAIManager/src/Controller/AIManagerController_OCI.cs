@@ -4,7 +4,6 @@ using GaltaRa.AIManager.Classes.OCI.Flightplans.Installation;
 using GaltaRa.AIManager.Classes.OnlineFlightplans;
 using GaltaRa.AIManager.Classes.Util;
 using GaltaRa.AIManager.View;
-using GaltaRa.Common.Errors;
 using GaltaRa.Common.FlightSimulator.Flightplans;
 using GaltaRa.Common.FlightSimulator.Sounds.ATC.GVP;
 using GaltaRa.Common.Flightplans.Database;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using GaltaRa.AIManager.View.Pages.Install.Flightplan;
-using GaltaRa.Common.FlightSimulator.Flightplans;
 using GaltaRa.Utilities.FlightSimulator;
 
 namespace GaltaRa.AIManager.View

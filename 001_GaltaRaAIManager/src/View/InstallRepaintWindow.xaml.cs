@@ -1,5 +1,4 @@
 using GaltaRa.Common.FlightSimulator.SimObjects;
-using GaltaRa.Common.FlightSimulator.SimObjects.View.Controlls;
 using GaltaRa.AIManager.Controller;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using GaltaRa.AIManager.Controller;
-using GaltaRa.AIManager.Properties;
 using GaltaRa.AIManager.View.OCI.Pages;
 using System.Windows;
 

@@ -1,6 +1,5 @@
 using GaltaRa.AIManager.Classes.OCI.Flightplans.Installation;
 using GaltaRa.AIManager.Controller;
-using GaltaRa.AIManager.Properties;
 using GaltaRa.AIManager.View.OCI.Pages;
 using GaltaRa.Common.FlightSimulator.Flightplans;
 using System;

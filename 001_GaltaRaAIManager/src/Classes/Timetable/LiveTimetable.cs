@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using GaltaRa.AIManager.Classes.Util;
 using GaltaRa.AIManager.Controller;
-using GaltaRa.Common.Environment.DateTime;
 using GaltaRa.Common.FlightSimulator.Airports;
 using GaltaRa.Common.FlightSimulator.Flightplans;
 

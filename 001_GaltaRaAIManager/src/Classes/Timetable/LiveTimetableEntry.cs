@@ -1,7 +1,6 @@
 using GaltaRa.Common.FlightSimulator.Flightplans;
 using System.Runtime.CompilerServices;
 using GaltaRa.Common.Flightplans.Database;
-using GaltaRa.Databases;
 
 namespace GaltaRa.AIManager.Classes.Timetable
 {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
-using GaltaRa.Utilities.Systems;
 
 namespace GaltaRa.AIManager.Classes.Util
 {

@@ -1,6 +1,5 @@
 using GaltaRa.AIManager.Controller;
 using GaltaRa.Common.FlightSimulator.Flightplans;
-using GaltaRa.Utilities.Systems;
 using System.Windows;
 using System.Windows.Controls;
 

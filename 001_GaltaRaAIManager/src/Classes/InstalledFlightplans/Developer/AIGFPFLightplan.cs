@@ -1,6 +1,5 @@
 using System.IO;
 using GaltaRa.Common.Environment.DateTime;
-using GaltaRa.Common.FlightSimulator.Airports;
 using GaltaRa.Common.Aviation.Airports;
 using GaltaRa.Common.FlightSimulator.Flightplans;
 

@@ -1,4 +1,3 @@
-using GaltaRa.Common.Flightplans.Airports;
 using GaltaRa.Utilities.FlightSimulator;
 using System;
 using System.Collections.Generic;

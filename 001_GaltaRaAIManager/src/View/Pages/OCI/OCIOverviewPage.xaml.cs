@@ -1,11 +1,9 @@
 using GaltaRa.AIManager.Classes.OnlineFlightplans;
 using GaltaRa.AIManager.Controller;
-using GaltaRa.AIManager.Properties;
 using GaltaRa.AIManager.View.OCI.InitialSetup;
 using GaltaRa.Common;
 using GaltaRa.Common.FlightSimulator.SimObjects;
 using GaltaRa.Common.Logins;
-using GaltaRa.Utilities;
 using GaltaRa.Utilities.FlightSimulator;
 using Amazon.S3.Model;
 using System;

@@ -1,4 +1,3 @@
-using GaltaRa.AIManager.Properties;
 using GaltaRa.AIManager.View.OCI.InitialSetup;
 using GaltaRa.Common.FlightSimulator.SimObjects.OCI;
 using System.Windows;

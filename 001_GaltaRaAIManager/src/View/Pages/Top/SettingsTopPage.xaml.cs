@@ -1,4 +1,3 @@
-using GaltaRa.AIManager.Properties;
 using System.Windows;
 using System.Windows.Controls;
 
