@@ -5,7 +5,6 @@ using GaltaRa.Databases.Models;
 using GaltaRa.Utilities.FlightSimulator;
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 
