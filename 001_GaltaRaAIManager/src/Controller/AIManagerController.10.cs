@@ -599,13 +599,13 @@ namespace GaltaRa.AIManager.Controller
                                     aircraft.Title += " (TEMP)";
                                 aircraft.Fltsim = fltsim_instance;
                                 AIManagerLogger.logStackTrace(DateTime.Now.ToString() + " - Aircraft-Title: " + aircraft.Title);
+                                if (FSGameEngine == Utilities.FlightSimulator.FSGameEngine.Prepar3D)
+                                    OCI_VerifyAirlineCallsign(fltsim_instance.Callsign.ToUpper());
                                 return;
                             }
                         }
                     }
                 }
-                if (FSGameEngine == Utilities.FlightSimulator.FSGameEngine.Prepar3D)
-                    OCI_VerifyAirlineCallsign(fltsim_instance.Callsign.ToUpper());
             }
             catch (Exception ex)
             {

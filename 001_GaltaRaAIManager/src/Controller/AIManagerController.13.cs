@@ -355,7 +355,7 @@ namespace GaltaRa.AIManager.Controller
 						MessageBoxResult keepTempData = MessageBox.Show("Do you want to keep the temp-data?", "", MessageBoxButton.YesNo);
 						// Only an explicit No deletes the temp data.
 						if (keepTempData == MessageBoxResult.No)
-							Directory.Delete(@"PROGRAMDATA\GaltaRa\AIGAIM", true);
+							Directory.Delete(AIGAIM_FOLDER_PROGRAMDATA, true);
 					}
 					catch { }
 

@@ -470,12 +470,13 @@ namespace GaltaRa.AIManager.Controller
             }
         }
         /// <summary>
-        /// The list is cleared first, so every call rebuilds it from the given directories. Each
+        /// The lists are cleared first, so every call rebuilds them from the given directories. Each
         /// directory gets its own worker, and the method returns only when all of them are done.
         /// </summary>
         private void collectFltsimFrom(List<string> directories)
         {
             SimObjects.Clear();
+            SimObjects_threadsafe.Clear();
 
             var backgrounds = new List<BackgroundWorker>();
 

@@ -556,9 +556,6 @@ namespace GaltaRa.AIManager.Controller
                     {
                         fpmerged.Schedule.AddVariation(var);
                     }
-
-                    installed.deleteFile();
-                    InstalledFlightplans.Remove(installed);
                 }
                 else
                 {
@@ -590,9 +587,10 @@ namespace GaltaRa.AIManager.Controller
                 {
                     compileFlightplan(fpmerged, dir, new FileInfo(sfd.FileName).Name, fpmerged.FSType);
 
-                    foreach (InstalledFlightplan installed in plans2Merge)
+                    foreach (InstalledFlightplan installed in plans2Merge.Where(n => n.Flightplan.FSType == fpmerged.FSType))
                     {
                         installed.deleteFile();
+                        InstalledFlightplans.Remove(installed);
                     }
                 }
                 catch (Exception ex)
@@ -617,7 +615,7 @@ namespace GaltaRa.AIManager.Controller
 
             foreach (InstalledFlightplan installed in InstalledFlightplans)
             {
-                if (installed != null & !exceptions.Contains(installed.Airline))
+                if (installed != null && !exceptions.Contains(installed.Airline))
                 {
                     foreach (Registration registration in installed.Flightplan.Schedule.Aircraft)
                     {

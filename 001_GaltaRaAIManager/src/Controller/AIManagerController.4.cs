@@ -290,7 +290,7 @@ namespace GaltaRa.AIManager.Controller
                         }
                     }
                 }
-                else
+                else if (flt.AircraftDBEntry == null || ac.DBEntry == null || flt.AircraftDBEntry.Title == null)
                 {
                     foreach (FltsimEntry wanted in search)
                     {
@@ -365,7 +365,7 @@ namespace GaltaRa.AIManager.Controller
                             {
                                 ret.Add(sim);
                             }
-                            else if (name.EndsWith("*") && file.ToLower().StartsWith(name.Substring(0, name.Length - 2).ToLower()))
+                            else if (name.EndsWith("*") && file.ToLower().StartsWith(name.Substring(0, name.Length - 1).ToLower()))
                             {
                                 ret.Add(sim);
                             }

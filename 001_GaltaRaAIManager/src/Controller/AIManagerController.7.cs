@@ -300,7 +300,8 @@ namespace GaltaRa.AIManager.Controller
                             Directory.Delete(extractPathmodel, true);
                         }
 
-                        OCI_DownloadModel(modelDBEntry, skipManualDownload);
+                        if (!File.Exists(Archive))
+                            OCI_DownloadModel(modelDBEntry, skipManualDownload);
                     }
                 }
                 else

@@ -39,7 +39,7 @@ namespace GaltaRa.AIManager.Controller
             SimObjects.Clear();
             Airports.Clear();
             InstalledFlightplans.Clear();
-            if (FS_Selected == FSType.FSX || FS_Selected == FSType.P3Dv4 || FS_Selected == FSType.P3Dv5)
+            if (FS_Selected == FSType.FSX)
             {
                 AIManagerLogger.log("Load data for " + FS_Selected.ToString() + ": " + Settings.Default.FlightSimulator_Path);
 
@@ -147,7 +147,7 @@ namespace GaltaRa.AIManager.Controller
                     MessageBox.Show("No Traffic folders are set. Open the Settings and make adjustments, after that reload AIM");
                 }
             }
-            else if (FS_Selected == FSType.P3Dv6 || FS_Selected == FSType.P3Dv5_5 || FS_Selected == FSType.P3Dv4_5 || FS_Selected == FSType.P3Dv3 || FS_Selected == FSType.P3Dv2)
+            else if (FS_Selected == FSType.P3Dv6 || FS_Selected == FSType.P3Dv5_5 || FS_Selected == FSType.P3Dv5 || FS_Selected == FSType.P3Dv4_5 || FS_Selected == FSType.P3Dv4 || FS_Selected == FSType.P3Dv3 || FS_Selected == FSType.P3Dv2)
             {
                 // One flag is reused by every sequential worker in this branch, and each wait loop
                 // is followed by a reset.

@@ -333,7 +333,7 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans
 
         /// <summary>
         /// Must run before any parsing of ShortFilename, because it removes the version suffix.
-        /// "..._v3" gives 3, "..._b25" gives 0.25, and no suffix gives 1.
+        /// "..._v3" gives 3, "..._b25" gives 2.5 (as online plans read it), and no suffix gives 1.
         /// </summary>
         public void checkVersion()
         {
@@ -347,7 +347,7 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans
             }
             else if (beta.IsMatch(ShortFilename.ToLower()))
             {
-                Version = (int.Parse(ShortFilename.ToLower().Split('b').Last()) / 100.0);
+                Version = (int.Parse(ShortFilename.ToLower().Split('b').Last()) / 10.0);
                 ShortFilename = ShortFilename.Replace("b" + ShortFilename.ToLower().Split('b').Last(), "");
             }
             else
@@ -356,19 +356,30 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans
             }
         }
 
+        /// <summary>
+        /// Sets Season from a season word and a year token ("Summer_2023", first year of a range)
+        /// or from the first combined token ("su2023", "wi23-24"). Other names leave it unset.
+        /// </summary>
         protected void identifySeason(String[] split)
         {
+            String word = null;
+            int year = 0;
             foreach (String s in split)
             {
                 String ss = s.ToLower();
-                if (!yearRegex.IsMatch(s) && !twoYearLongRegex.IsMatch(s) && !twoYearShortRegex.IsMatch(s) && !ss.Equals("summer") && !ss.Equals("winter") && !ss.Equals("fall") && !ss.Equals("spring"))
+                if (yearRegex.IsMatch(s) || twoYearLongRegex.IsMatch(s) || twoYearShortRegex.IsMatch(s))
+                    year = Int32.Parse(s.Split('-')[0]);
+                else if (ss.Equals("summer") || ss.Equals("winter") || ss.Equals("fall") || ss.Equals("spring"))
+                    word = s;
+                else if (seasonCombined.IsMatch(ss) || seasonCombinedWinter.IsMatch(ss))
                 {
-                    if (seasonCombined.IsMatch(ss) || seasonCombinedWinter.IsMatch(ss))
-                    {
-                        break;
-                    }
+                    Match m = seasonCombined.IsMatch(ss) ? seasonCombined.Match(ss) : seasonCombinedWinter.Match(ss);
+                    Season = new Season(Int32.Parse(m.Groups[2].Value), m.Groups[1].Value);
+                    return;
                 }
             }
+            if (word != null && year != 0)
+                Season = new Season(year, word);
         }
 
         /// <summary>

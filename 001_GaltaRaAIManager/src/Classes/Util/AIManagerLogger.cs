@@ -43,7 +43,7 @@ namespace GaltaRa.AIManager.Classes.Util
             log("Running Version: " + Application.ProductVersion);
         }
 
-        public static void log(string message)
+        public static void log(string message, int attempt = 0)
         {
             try
             {
@@ -64,11 +64,12 @@ namespace GaltaRa.AIManager.Classes.Util
             }
             catch
             {
-                AIManagerLogger.log(message);
+                if (attempt < 3)
+                    AIManagerLogger.log(message, attempt + 1);
             }
         }
 
-        public static void logStackTrace(string trace)
+        public static void logStackTrace(string trace, int attempt = 0)
         {
 
             try
@@ -82,7 +83,8 @@ namespace GaltaRa.AIManager.Classes.Util
             }
             catch
             {
-                AIManagerLogger.logStackTrace(trace);
+                if (attempt < 3)
+                    AIManagerLogger.logStackTrace(trace, attempt + 1);
             }
         }
     }

@@ -20,10 +20,9 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
             checkRepresentativ();
             // Drops the first five characters. A shorter ShortFilename throws.
             string s = ShortFilename.Remove(0, 5);
-            // Runs whenever a version suffix was found, beta included. It removes the two
-            // characters before the last one, so s must have at least three.
+            // checkVersion has removed the suffix; the underscore before it remains.
             if (Version != 1)
-                s = s.Remove(s.Length - 3, 2);
+                s = s.TrimEnd('_');
             String[] parts = s.Split('_');
             Airline = parts[0];
 

@@ -18,8 +18,8 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
         {
             checkVersion();
             checkRepresentativ();
-            // Drops the first four characters. A shorter ShortFilename throws.
-            string s = ShortFilename.Remove(0, 4);
+            // Drops the prefix "LANVORA_". A shorter ShortFilename throws.
+            string s = ShortFilename.Remove(0, 8);
             // These tags are removed so they are not read as airline or season parts.
             s = s.Replace("_FSP", "").Replace("_TFS", "").Replace("_SBAI", "").Replace("_AIA", "");
             // The old format begins with a two-letter season and a digit, for example "Su07_DLH".
@@ -46,7 +46,7 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
             if (!parts[0].Contains("-"))
                 Season = new Season(Int32.Parse(parts[0].Remove(0, 2)), parts[0].Remove(2, 2));
             else
-                Season = new Season(Int32.Parse(parts[0].Remove(0, 2).Split('-')[0]), parts[0].Remove(2, 2));
+                Season = new Season(Int32.Parse(parts[0].Remove(0, 2).Split('-')[0]), parts[0].Substring(0, 2));
         }
 
         private void newFilename(String s)
@@ -66,7 +66,7 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
                     if(!parts[1].Contains("-"))
                         Season = new Season(Int32.Parse(parts[1].Remove(0, 2)), parts[1].Remove(2, 2));
                     else
-                        Season = new Season(Int32.Parse(parts[1].Remove(0, 2).Split('-')[0]), parts[1].Remove(2, 2));
+                        Season = new Season(Int32.Parse(parts[1].Remove(0, 2).Split('-')[0]), parts[1].Substring(0, 2));
                 }
                 else if (parts.Length == 3)
                 {

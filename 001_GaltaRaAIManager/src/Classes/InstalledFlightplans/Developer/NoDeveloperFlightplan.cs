@@ -17,9 +17,9 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
         {
             // Season tokens are removed before the split, so the short first token seen below is
             // never a year.
+            checkVersion();
             string s = ShortFilename;
             identifySeason(s.Split('_'));
-            checkVersion();
             s = removeSeasonFromString(s);
             string[] parts = s.Split('_');
             string newFilename = "";

@@ -1,0 +1,159 @@
+using GaltaRa.AIManager.Classes.InstalledFlightplans;
+using GaltaRa.AIManager.Classes.Parser;
+using GaltaRa.AIManager.Classes.Util;
+using GaltaRa.AIManager.Controller;
+using GaltaRa.Common.FlightSimulator.Flightplans;
+using GaltaRa.Common.FlightSimulator.SimObjects;
+using GaltaRa.Common.FlightSimulator.SimObjects.ESP;
+using GaltaRa.Common.Flightplans;
+using GaltaRa.Databases.Airports;
+using GaltaRa.Databases.Combined;
+using GaltaRa.Utilities.FlightSimulator;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Xunit;
+
+namespace GaltaRa.Tests.AIManager
+{
+    /// <summary>
+    /// The controller's search helpers on plans and aircraft the tests write; the controller is
+    /// created without its constructor and given only the fields each helper reads.
+    /// </summary>
+    public class ControllerRulesTests : IDisposable
+    {
+        readonly string dir = Directory.CreateTempSubdirectory("aimctrl").FullName;
+        readonly AIManagerController controller = (AIManagerController)RuntimeHelpers.GetUninitializedObject(typeof(AIManagerController));
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary>
+        /// A traffic file of the compiler stand-in, loaded and identified as the program does
+        /// </summary>
+        internal static InstalledFlightplan trafficFile(string dir, string name, string flightplans)
+        {
+            string path = Path.Combine(dir, name);
+            File.WriteAllText(path, "TRAFFIC-STANDIN\nAIFP=False\n[Aircraft]\nAC#1,450,\"Airbus A320-200 Lufthansa\"\n[Airports]\n" +
+                "EDDF,N50* 1.98',E8* 32.57',364\nEDDM,N48* 21.23',E11* 47.17',1487\n[Flightplans]\n" + flightplans);
+            File.WriteAllText(Path.Combine(dir, "Airports.csv"), "EDDF;EDDF;EDDF;EDDF;EDDF;EDDF;Frankfurt am Main;Europe/Berlin\n");
+            Flightplan_Installed plan = FlightplanLoader.LoadFromBGL(combinedDB(dir), new AirportDB(Path.Combine(dir, "Airports.csv")), path, FSType.P3Dv5);
+            return FilenameAnalyer.IdentifyDeveloper(new FileInfo(path), plan);
+        }
+
+        internal static CombinedDB combinedDB(string dir)
+        {
+            File.WriteAllText(Path.Combine(dir, "Models.json"), "[]");
+            File.WriteAllText(Path.Combine(dir, "Aircraft.json"), "[ { \"AviationDBEntry\": { \"Title\": { \"Code\": \"A320\", \"Name\": \"Airbus A320\" } } }," +
+                " { \"AviationDBEntry\": { \"Title\": { \"Code\": \"B738\", \"Name\": \"Boeing 737-800\" } } } ]");
+            return new CombinedDB(Path.Combine(dir, "Models.json"), Path.Combine(dir, "Aircraft.json"));
+        }
+
+        [Fact]
+        public void DoubleRegistrations_RepeatsListedExceptionsAndEmptySlotsSkipped()
+        {
+            controller.InstalledFlightplans = new ObservableCollection<InstalledFlightplan>
+            {
+                null,
+                trafficFile(dir, "Traffic_LANVORA_DLH_Summer_2023.bgl", "AC#1,D-AIZA,100%,24Hr,IFR,06:00,07:05,330,F,0100,EDDM,08:00,09:05,330,F,0101,EDDF\nAC#1,D-AIZB,100%,24Hr,IFR,06:00,07:05,330,F,0200,EDDM,08:00,09:05,330,F,0201,EDDF\n"),
+                trafficFile(dir, "Traffic_LANVORA_EWG_Summer_2023.bgl", "AC#1,D-AIZA,100%,24Hr,IFR,10:00,11:05,330,F,0300,EDDM,12:00,13:05,330,F,0301,EDDF\n"),
+                trafficFile(dir, "Traffic_CSEP.bgl", "AC#1,D-AIZB,100%,24Hr,IFR,10:00,11:05,330,F,0400,EDDM,12:00,13:05,330,F,0401,EDDF\n"),
+            };
+
+            List<Registration> doubles = controller.checkDoubleRegistration();
+
+            Assert.Equal(new[] { "D-AIZA" }, doubles.Select(n => n.Registration));
+            Assert.Same(controller.InstalledFlightplans[2].Flightplan.Schedule.Variations[0], doubles[0].Variation);
+        }
+
+        SimObject simObject(string name, string cfg, params Model[] models)
+        {
+            string folder = Path.Combine(dir, name);
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "aircraft.cfg"), cfg.Replace("\n", "\r\n"));
+            AircraftCFG_ESP aircraftCFG = new AircraftCFG_ESP(new GaltaRa.Utilities.Systems.INI(Path.Combine(folder, "aircraft.cfg")), folder);
+            aircraftCFG.readCFGFiles(combinedDB(dir));
+            return new SimObject_ESP(aircraftCFG, models.ToList(), null);
+        }
+
+        [Fact]
+        public void Substitutes_SameAircraftTypeOrUnknownTypeMatchingAFilter()
+        {
+            controller.SimObjects = new ObservableCollection<SimObject>
+            {
+                simObject("A320", "[fltsim.0]\ntitle=Airbus A320 Lufthansa\natc_airline=LUFTHANSA\n\n[fltsim.1]\ntitle=Airbus A320 Condor\natc_airline=CONDOR\n"),
+                simObject("B738", "[fltsim.0]\ntitle=Boeing 737-800 Lufthansa\natc_airline=LUFTHANSA\n"),
+                simObject("Other", "[fltsim.0]\ntitle=Unknown jet Lufthansa\natc_airline=LUFTHANSA\n"),
+            };
+            Variation_Setup a320 = new Variation_Setup { DBEntry = combinedDB(dir).getEntry("Airbus A320") };
+
+            List<Fltsim> found = controller.findSubsitutesByPatters(a320, "atc_airline=LUFT*");
+
+            Assert.Equal(new[] { "Airbus A320 Lufthansa", "Unknown jet Lufthansa" }, found.Select(n => n.Title));
+        }
+
+        [Fact]
+        public void SimObjectsByModel_ExactFileOrPrefixBeforeTheStar()
+        {
+            SimObject b738 = simObject("B738", "[fltsim.0]\ntitle=Boeing 737-800 Lufthansa\n", new Model_ESP("model.B737", "B737_800.mdl"));
+            SimObject b733 = simObject("B733", "[fltsim.0]\ntitle=Boeing 737-300 Lufthansa\n", new Model_ESP("model.b737", "b733.mdl"));
+            controller.SimObjects = new ObservableCollection<SimObject> { b738, b733 };
+            MethodInfo find = typeof(AIManagerController).GetMethod("findSimObjectBasedOnModel", BindingFlags.NonPublic | BindingFlags.Instance);
+            Func<string, string, object> call = (folder, name) => find.Invoke(controller, new object[] { folder, name });
+
+            Assert.Equal(new[] { b738 }, call("b737", "b737_800"));
+            Assert.Equal(new[] { b738 }, call("B737", "b737*"));
+            Assert.Equal(new[] { b738, b733 }, call("b737", "*"));
+            Assert.Empty((List<SimObject>)call("a320", "b737*"));
+        }
+
+        [Fact]
+        public void AircraftCFGParser_FltsimsOfP3DAndMSFSFiles()
+        {
+            string cfg = "[fltsim.0]\ntitle=Airbus A320 Lufthansa\natc_airline=LUFTHANSA\n\n[fltsim.1]\ntitle=Boeing 737-800 Condor\natc_airline=CONDOR\n\n[General]\natc_type=AIRBUS\n";
+            foreach (FSType fs in new[] { FSType.P3Dv5, FSType.MSFS2020 })
+            {
+                string folder = Path.Combine(dir, fs.ToString());
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, "aircraft.cfg"), cfg.Replace("\n", "\r\n"));
+
+                AircraftCFGParser parser = new AircraftCFGParser(new FileInfo(Path.Combine(folder, "aircraft.cfg")), combinedDB(dir), fs);
+
+                Assert.Equal(new[] { "Airbus A320 Lufthansa", "Boeing 737-800 Condor" }, parser.getAircraft().Select(n => n.Title));
+                Assert.Equal(new[] { "LUFTHANSA", "CONDOR" }, parser.getAircraft().Select(n => n.Callsign));
+                Assert.Equal(new[] { "A320", "B738" }, parser.getAircraft().Select(n => n.AircraftDBEntry.Title.Code));
+                Assert.Same(parser.getCFG().Entries, parser.getAircraft());
+            }
+            // A file that cannot be read gives no aircraft
+            Assert.Empty(new AircraftCFGParser(new FileInfo(Path.Combine(dir, "aircraft.cfg")), combinedDB(dir), FSType.P3Dv5).getAircraft());
+        }
+    }
+
+    [Collection("AIManagerCwd")]
+    public class AIManagerLoggerTests
+    {
+        [Fact]
+        public void Logger_WritesEntriesAndGivesUpWhenTheLogCannotBeWritten()
+        {
+            AIManagerCwd.Run(cwd =>
+            {
+                AIManagerLogger.log("first entry");
+                AIManagerLogger.logStackTrace("trace line");
+                string text = File.ReadAllText(Path.Combine(cwd, "Log_AIManager.txt"));
+                Assert.Contains("  :first entry", text);
+                Assert.EndsWith("trace line" + Environment.NewLine, text);
+
+                File.Delete(Path.Combine(cwd, "Log_AIManager.txt"));
+                Directory.CreateDirectory(Path.Combine(cwd, "Log_AIManager.txt"));
+                AIManagerLogger.log("lost entry");
+                AIManagerLogger.logStackTrace("lost trace");
+            });
+        }
+    }
+}
