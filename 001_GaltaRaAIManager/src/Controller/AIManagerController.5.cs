@@ -146,7 +146,7 @@ namespace GaltaRa.AIManager.Controller
                     {
                         try
                         {
-                            apt = Airports.Where(x => x.ID.Equals(apt_flightplan.ID)).Single();
+                            apt = Airports.Where(x => x.DBEntry != null && x.DBEntry.ICAO.Equals(apt_flightplan.ID)).Single();
                         }
                         catch
                         {
@@ -187,7 +187,7 @@ namespace GaltaRa.AIManager.Controller
                         }
 
                         Airports.Add(tmp_apt);
-                        apt_flightplan.Airlines.Add(installedPlan.Flightplan);
+                        tmp_apt.Airlines.Add(installedPlan.Flightplan);
                     }
                 }
 
@@ -434,7 +434,7 @@ namespace GaltaRa.AIManager.Controller
                 {
                     try
                     {
-                        apt = Airports.Where(x => x.ID.Equals(apt_flightplan.ID)).Single();
+                        apt = Airports.Where(x => x.DBEntry != null && x.DBEntry.ICAO.Equals(apt_flightplan.ID)).Single();
                     }
                     catch
                     {
@@ -462,7 +462,7 @@ namespace GaltaRa.AIManager.Controller
                     plan.Flightplan.ReplaceAirport(tmp_apt, apt_flightplan.ID);
 
                     Airports.Add(tmp_apt);
-                    apt_flightplan.Airlines.Add(plan.Flightplan);
+                    tmp_apt.Airlines.Add(plan.Flightplan);
                 }
             }
 
