@@ -52,7 +52,14 @@ namespace GaltaRa.AIManager.Controller
         internal SimConfig SimConfig;
         internal P3DConfig p3dconfig;
         internal IReadOnlyList<Package> MSFS_Packages;
-        internal List<AddOn> P3D_Addons = new List<AddOn>();
+
+        /// <summary>
+        /// The add-ons of the add-ons.cfg files read by loadP3DData, including one registered or removed since
+        /// </summary>
+        internal List<AddOn> P3D_Addons
+        {
+            get { return p3dconfig == null ? new List<AddOn>() : p3dconfig.AddOns; }
+        }
         #endregion
 
         #region Collections
@@ -216,7 +223,6 @@ namespace GaltaRa.AIManager.Controller
         {
             p3dconfig = new P3DConfig(FS_Selected, Settings.Default.FlightSimulator_Path);
             SimConfig = p3dconfig;
-            P3D_Addons = p3dconfig.AddOns;
         }
 
         /// <summary>

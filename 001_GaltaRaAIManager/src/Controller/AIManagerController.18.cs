@@ -152,7 +152,7 @@ namespace GaltaRa.AIManager.Controller
         #region OCI Airports
         /// <summary>
         /// Installs an airport data set: its AFD files from the folder of the airport set file into
-        /// the OCI airport scenery, its AIGTC airport XML into the AIGTC folder, and records it in the
+        /// the OCI airport scenery (textures into its texture folder), its AIGTC airport XML into the AIGTC folder, and records it in the
         /// installed-airport database.
         /// </summary>
         private void OCI_InstallAirport(AirportDataSet airportDataSet, Airport_FlightSimulator airport, bool skipManualDownload)
@@ -165,7 +165,7 @@ namespace GaltaRa.AIManager.Controller
                 string baseURL = setURL.Substring(0, Math.Max(setURL.LastIndexOf('/'), setURL.LastIndexOf('\\')) + 1);
                 foreach (string file in airportDataSet.AFD_NeededFiles)
                 {
-                    string target = Path.Combine(aigaim_addon_airports_sceneryLocation, file.Split('\\').Last());
+                    string target = Path.Combine(file.ToLower().EndsWith(".bgl") ? aigaim_addon_airports_sceneryLocation : aigaim_addon_airports_textureLocation, file.Split('\\').Last());
                     OCI_DownloadAirportFile(baseURL + file.Replace('\\', '/'), target, skipManualDownload);
                     if (target.ToLower().EndsWith(".bgl"))
                         airport.AddBGL(new AirportBGLInfo() { Code = airportDataSet.AirportSet.AirportID, Path = target, IsAddon = true });
