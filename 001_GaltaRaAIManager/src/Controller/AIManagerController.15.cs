@@ -440,6 +440,7 @@ namespace GaltaRa.AIManager.Controller
                                           file.FullName, database.First(), file_temp, isOCIDirectory);
 
                                     if (alternative_install) { inflp.PartialInDatabase = false; }
+                                    InstalledFlightplans_threadsafe.Add(inflp);
                                 }
                             }
                                 

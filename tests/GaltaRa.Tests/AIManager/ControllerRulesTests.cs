@@ -6,8 +6,10 @@ using GaltaRa.Common.FlightSimulator.Flightplans;
 using GaltaRa.Common.FlightSimulator.SimObjects;
 using GaltaRa.Common.FlightSimulator.SimObjects.ESP;
 using GaltaRa.Common.Flightplans;
+using GaltaRa.Common.Flightplans.Database;
 using GaltaRa.Databases.Airports;
 using GaltaRa.Databases.Combined;
+using GaltaRa.TrafficTools;
 using GaltaRa.Utilities.FlightSimulator;
 using System;
 using System.Collections.Generic;
@@ -70,6 +72,25 @@ namespace GaltaRa.Tests.AIManager
 
             Assert.Equal(new[] { "D-AIZA" }, doubles.Select(n => n.Registration));
             Assert.Same(controller.InstalledFlightplans[2].Flightplan.Schedule.Variations[0], doubles[0].Variation);
+        }
+
+        [Fact]
+        public void DatabaseOnlyLoad_OnePlanPerRecord_PartialUntilTheDatabaseListsIt()
+        {
+            trafficFile(dir, "Traffic_LANVORA_DLH_Summer_2023.bgl", "AC#1,D-AIZA,100%,24Hr,IFR,06:00,07:05,330,F,0100,EDDM,08:00,09:05,330,F,0101,EDDF\nAC#1,D-AIZB,100%,24Hr,IFR,06:00,07:05,330,F,0200,EDDM,08:00,09:05,330,F,0201,EDDF\n");
+            string path = Path.Combine(dir, "Traffic_LANVORA_DLH_Summer_2023.bgl");
+            List<long> offsets = TTools.GetRecordOffsets(path);
+            File.WriteAllText(Path.Combine(dir, "FP_Database.xml"), "<Database><Entry type=\"FILE\" file=\"Traffic_LANVORA_DLH_Summer_2023.bgl\" hash=\"00\" offsets=\"" + offsets[0] + "\" /></Database>");
+            InstalledFlightplanDatabase database = new InstalledFlightplanDatabase(Path.Combine(dir, "FP_Database.xml"));
+
+            InstalledFlightplan first = new InstalledFlightplanBuilder().buildFromFile(combinedDB(dir), path, database, offsets[0], false);
+            InstalledFlightplan second = new InstalledFlightplanBuilder().buildFromFile(combinedDB(dir), path, database, offsets[1], false);
+
+            Assert.Equal(new[] { "D-AIZA" }, first.Flightplan.Schedule.Variations.SelectMany(n => n.Registrations).Select(n => n.Registration));
+            Assert.False(first.PartialInDatabase);
+            Assert.Equal(new[] { "D-AIZB" }, second.Flightplan.Schedule.Variations.SelectMany(n => n.Registrations).Select(n => n.Registration));
+            Assert.True(second.PartialInDatabase);
+            Assert.False(database.PermitDBLoad(new FileInfo(path)));
         }
 
         SimObject simObject(string name, string cfg, params Model[] models)
