@@ -7,7 +7,7 @@ namespace GaltaRa.ModelConverter
     {
         /// <summary>
         /// Writes the model of sourceMDL to targetMDL. The real converter rewrites the model with
-        /// the conversion and operator files; this stand-in only checks they are given and copies.
+        /// the conversion and operator files; this stand-in ignores them and copies.
         /// </summary>
         public static void ConvertMDLToMDL(string sourceMDL, string conversionFile, string operatorFile, string targetMDL)
         {

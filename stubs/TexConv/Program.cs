@@ -12,7 +12,7 @@ namespace TexConv
 {
     /// <summary>
     /// Takes the options GaltaRa.Textures passes: -f DXT1|DXT3|DXT5 (default: keep the DDS format,
-    /// otherwise uncompressed), -m levels (0 or absent: full chain), -w/-h size, -vflip, -o output
+    /// otherwise uncompressed), -m 1 (a single level; absent: full chain), -w/-h size, -vflip, -o output
     /// folder, -y overwrite, -sepalpha (accepted). Writes &lt;name&gt;.dds per input file; exit code 1
     /// when a file fails.
     /// </summary>
@@ -68,7 +68,6 @@ namespace TexConv
                     BcEncoder encoder = new BcEncoder(toFormat(format, sourceFormat));
                     encoder.OutputOptions.Quality = CompressionQuality.Balanced;
                     encoder.OutputOptions.GenerateMipMaps = mips != 1;
-                    if (mips > 1) { encoder.OutputOptions.MaxMipMapLevel = mips; }
                     byte[] rgba = new byte[pixels.Length * 4];
                     for (int p = 0; p < pixels.Length; p++)
                     {
@@ -95,9 +94,9 @@ namespace TexConv
             switch (format)
             {
                 case null: return sourceFormat;
-                case "DXT1": case "BC1_UNORM": return CompressionFormat.Bc1WithAlpha;
-                case "DXT3": case "BC2_UNORM": return CompressionFormat.Bc2;
-                case "DXT5": case "BC3_UNORM": return CompressionFormat.Bc3;
+                case "DXT1": return CompressionFormat.Bc1WithAlpha;
+                case "DXT3": return CompressionFormat.Bc2;
+                case "DXT5": return CompressionFormat.Bc3;
                 default: throw new NotSupportedException("format " + format);
             }
         }

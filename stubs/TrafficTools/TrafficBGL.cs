@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using GaltaRa.TrafficTools.Aviation.FlightSimulator;
 
 namespace GaltaRa.TrafficTools
 {
@@ -21,7 +20,7 @@ namespace GaltaRa.TrafficTools
             File.WriteAllLines(path, lines);
         }
 
-        internal static TTools Read(string path, FlightSimVersion version)
+        internal static TTools Read(string path)
         {
             string[] lines = File.ReadAllLines(path);
             if (lines.Length == 0 || lines[0] != Header)
@@ -29,7 +28,7 @@ namespace GaltaRa.TrafficTools
             int ac = System.Array.IndexOf(lines, "[Aircraft]");
             int apt = System.Array.IndexOf(lines, "[Airports]");
             int fp = System.Array.IndexOf(lines, "[Flightplans]");
-            TTools tt = new TTools(version);
+            TTools tt = new TTools();
             tt.ReadLines(lines.Skip(ac + 1).Take(apt - ac - 1), lines.Skip(apt + 1).Take(fp - apt - 1), lines.Skip(fp + 1));
             return tt;
         }

@@ -374,9 +374,7 @@ namespace GaltaRa.AIManager.Controller
 
         private void OCI_UpdateModel_Model_MDLtoglTF(ModelDBEntry modelDBEntry, SimObject simObject, string modelDir)
         {
-            foreach (string file in Directory.EnumerateFiles(modelDir, "*.mdl").ToList())
-                File.Delete(file);
-            OCI_UpdateModel_CopyModel(modelDBEntry, modelDir);
+            OCI_UpdateModel_Model_MDLtoMDL(modelDBEntry, simObject, modelDir);
         }
 
         private void OCI_UpdateModel_Model_glTFtoglTF(ModelDBEntry modelDBEntry, SimObject simObject, string modelDir)

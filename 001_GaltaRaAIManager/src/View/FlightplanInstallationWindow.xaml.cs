@@ -22,13 +22,13 @@ namespace GaltaRa.AIManager.View
             // The preview page shows first. Manual install swaps InstallPage into the same frame.
             pageFrame.Content = new PreviewPage(flightplan, controller);
 
-            // One-click install is offered only for MSFS2020, MSFSDeluxe and P3dV4.
-            if(controller.FS_Selected != FSType.MSFS2020 && controller.FS_Selected != FSType.MSFS2020 && controller.FS_Selected != FSType.P3Dv4)
+            // One-click install is offered only for MSFS2020 and P3Dv4.
+            if(controller.FS_Selected != FSType.MSFS2020 && controller.FS_Selected != FSType.P3Dv4)
             {
                 buttonInstallOCI.IsEnabled = false;
             }
 
-            // On P3dV4 only one-click install is available.
+            // On P3Dv4 only one-click install is available.
             if(controller.FS_Selected == FSType.P3Dv4)
             {
                 buttonInstallManual.IsEnabled = false;

@@ -14,10 +14,5 @@ namespace GaltaRa.Common.Errors
         public int Code { get; private set; }
 
         public string Message { get; private set; }
-
-        public override string ToString()
-        {
-            return Code + " - " + Message;
-        }
     }
 }

@@ -31,14 +31,11 @@ namespace GaltaRa.Common.FlightSimulator.Airports
         }
 
         /// <summary>
-        /// Records a BGL file holding this airport. An airport created without a name takes the
-        /// BGL's name.
+        /// Records a BGL file holding this airport.
         /// </summary>
         public void AddBGL(AirportBGLInfo bgl)
         {
             AirportBGLs.Add(bgl);
-            if (string.IsNullOrEmpty(Name))
-                Name = bgl.Name;
         }
     }
 }

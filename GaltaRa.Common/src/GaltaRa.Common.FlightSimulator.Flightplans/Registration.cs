@@ -27,10 +27,5 @@ namespace GaltaRa.Common.FlightSimulator.Flightplans
         {
             get { return Legs; }
         }
-
-        public override string ToString()
-        {
-            return Registration;
-        }
     }
 }

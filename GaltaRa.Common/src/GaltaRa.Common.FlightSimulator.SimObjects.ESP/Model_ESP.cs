@@ -7,9 +7,6 @@ namespace GaltaRa.Common.FlightSimulator.SimObjects.ESP
     /// </summary>
     public class Model_ESP : Model
     {
-        // The model model.cfg names as normal
-        private readonly string modelID;
-
         /// <summary>
         /// True when the model.cfg's model is an FS9 (MDL8) file
         /// </summary>
@@ -21,7 +18,6 @@ namespace GaltaRa.Common.FlightSimulator.SimObjects.ESP
 
         public Model_ESP(string folder, List<string> mdls, string modelID) : base(folder, mdls)
         {
-            this.modelID = modelID;
         }
     }
 }

@@ -17,7 +17,7 @@ namespace GaltaRa.Common.FlightSimulator.SimObjects.OCI
     /// </summary>
     public class OCISimObjectInformation
     {
-        public const string FILENAME = "oci.xml";
+        private const string FILENAME = "oci.xml";
 
         public string Directory { get; set; }
         public OCIVersionInformation ACCFG { get; private set; } = new OCIVersionInformation();

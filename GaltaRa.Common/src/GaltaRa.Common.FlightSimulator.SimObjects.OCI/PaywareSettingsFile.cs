@@ -14,7 +14,7 @@ namespace GaltaRa.Common.FlightSimulator.SimObjects.OCI
     /// </summary>
     public class PaywareSettingsFile
     {
-        public const string FILENAME = "PaywareSettings.xml";
+        private const string FILENAME = "PaywareSettings.xml";
 
         public List<PaywareArchive> PaywareArchives { get; private set; } = new List<PaywareArchive>();
 

@@ -17,8 +17,8 @@ namespace GaltaRa.Common.FlightSimulator.SimObjects
     /// </summary>
     public abstract class AircraftCFG
     {
-        public const string FLTSIM_SECTION_PREFIX = "fltsim.";
-        public const string RADIO_SECTION = "Radios";
+        private const string FLTSIM_SECTION_PREFIX = "fltsim.";
+        private const string RADIO_SECTION = "Radios";
 
         public INI AircraftCFGFile { get; private set; }
         public string Folder { get; set; }
@@ -72,14 +72,9 @@ namespace GaltaRa.Common.FlightSimulator.SimObjects
             readCFGFiles(aircraftDB);
         }
 
-        private string findSection(string section)
-        {
-            return AircraftCFGFile.SectionNames.FirstOrDefault(n => n.Equals(section, StringComparison.OrdinalIgnoreCase));
-        }
-
         public bool HasRadioSection
         {
-            get { return findSection(RADIO_SECTION) != null; }
+            get { return AircraftCFGFile.HasSection(RADIO_SECTION); }
         }
 
         /// <summary>
@@ -216,23 +211,23 @@ namespace GaltaRa.Common.FlightSimulator.SimObjects
             {
                 value = (bool)value ? "1" : "0";
             }
-            AircraftCFGFile[findSection(section) ?? section, key] = value == null ? "" : Convert.ToString(value, CultureInfo.InvariantCulture);
+            AircraftCFGFile[section, key] = value == null ? "" : Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
         public string GetValue(string section, string key)
         {
-            object value = AircraftCFGFile[findSection(section) ?? section, key];
+            object value = AircraftCFGFile[section, key];
             return value == null ? null : value.ToString();
         }
 
         public void RemoveKey(string section, string key)
         {
-            AircraftCFGFile.DeleteKey(findSection(section) ?? section, key);
+            AircraftCFGFile.DeleteKey(section, key);
         }
 
         public void RemoveSection(string section)
         {
-            AircraftCFGFile.DeleteSection(findSection(section) ?? section);
+            AircraftCFGFile.DeleteSection(section);
         }
 
         /// <summary>

@@ -32,10 +32,6 @@ namespace GaltaRa.Common.FlightSimulator.SimObjects
         public List<FltsimError> Errors { get; private set; } = new List<FltsimError>();
         public bool Faulty { get { return Errors.Count > 0; } }
 
-        protected Fltsim()
-        {
-        }
-
         /// <summary>
         /// Reads the section of an aircraft.cfg
         /// </summary>
@@ -198,7 +194,7 @@ namespace GaltaRa.Common.FlightSimulator.SimObjects
 
             if (Title.Trim() == "")
             {
-                Errors.Add(new FltsimError("title", "No title"));
+                Errors.Add(new FltsimError("title"));
             }
             if (CFG == null)
             {
@@ -208,7 +204,7 @@ namespace GaltaRa.Common.FlightSimulator.SimObjects
             string textureFolder = Path.Combine(CFG.Folder, Texture.Trim() == "" ? "texture" : "texture." + Texture.Trim());
             if (!Directory.Exists(textureFolder))
             {
-                Errors.Add(new FltsimError("texture", "Texture folder missing: " + textureFolder));
+                Errors.Add(new FltsimError("texture"));
             }
             else if (model != null && model.MandatoryTextureNames != null)
             {
@@ -217,7 +213,7 @@ namespace GaltaRa.Common.FlightSimulator.SimObjects
                 {
                     if (!files.Any(n => n == mandatory.ToLower() || n.Split('.').First() == mandatory.ToLower()))
                     {
-                        Errors.Add(new FltsimError("texture", "Texture missing: " + mandatory));
+                        Errors.Add(new FltsimError("texture"));
                     }
                 }
             }
@@ -225,12 +221,12 @@ namespace GaltaRa.Common.FlightSimulator.SimObjects
             string modelFolder = Path.Combine(CFG.Folder, Model.Trim() == "" ? "model" : "model." + Model.Trim());
             if (!Directory.Exists(modelFolder))
             {
-                Errors.Add(new FltsimError("model", "Model folder missing: " + modelFolder));
+                Errors.Add(new FltsimError("model"));
             }
 
             if (!msfs && !File.Exists(Path.Combine(CFG.Folder, Sim.Trim() + ".air")))
             {
-                Errors.Add(new FltsimError("sim", "Air file missing: " + Sim.Trim() + ".air"));
+                Errors.Add(new FltsimError("sim"));
             }
         }
 

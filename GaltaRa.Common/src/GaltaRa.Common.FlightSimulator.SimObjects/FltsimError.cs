@@ -6,17 +6,10 @@ namespace GaltaRa.Common.FlightSimulator.SimObjects
     public class FltsimError
     {
         public string KeyName { get; set; }
-        public string Message { get; set; }
 
-        public FltsimError(string keyName, string message)
+        public FltsimError(string keyName)
         {
             this.KeyName = keyName;
-            this.Message = message;
-        }
-
-        public override string ToString()
-        {
-            return KeyName + ": " + Message;
         }
     }
 }

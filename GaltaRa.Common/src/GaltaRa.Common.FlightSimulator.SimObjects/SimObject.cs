@@ -38,14 +38,7 @@ namespace GaltaRa.Common.FlightSimulator.SimObjects
         {
             get
             {
-                string category = null;
-                try
-                {
-                    category = CFG.GetValue("General", "category");
-                }
-                catch
-                {
-                }
+                string category = CFG.GetValue("General", "category");
                 if (category != null && category.Trim().Equals("GroundVehicle", StringComparison.OrdinalIgnoreCase))
                 {
                     return Category.GroundTraffic;

@@ -51,10 +51,5 @@ namespace GaltaRa.Common.FlightSimulator.Times
         {
             get { return Hour.ToString().PadLeft(2, '0') + ":" + Minute.ToString().PadLeft(2, '0'); }
         }
-
-        public override string ToString()
-        {
-            return Day + "/" + TwentyfourHourFormat;
-        }
     }
 }

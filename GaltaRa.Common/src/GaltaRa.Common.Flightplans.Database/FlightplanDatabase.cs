@@ -50,7 +50,7 @@ namespace GaltaRa.Common.Flightplans.Database
         public void add(FlightplanInformation information, List<FlightplanTag> tags)
         {
             Flightplans.RemoveAll(n => n.Filename.Equals(information.Filename));
-            Flightplans.Add(new FlightplanInformation { Filename = information.Filename, FSType = information.FSType, Tags = tags });
+            Flightplans.Add(new FlightplanInformation { Filename = information.Filename, Tags = tags });
         }
 
         protected override void openXML()

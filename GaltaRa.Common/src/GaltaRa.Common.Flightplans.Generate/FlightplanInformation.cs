@@ -11,7 +11,6 @@ namespace GaltaRa.Common.Flightplans.Generate
     public class FlightplanInformation
     {
         public string Filename { get; set; }
-        public FSType FSType { get; set; }
         public List<FlightplanTag> Tags { get; set; } = new List<FlightplanTag>();
 
         /// <summary>
@@ -28,7 +27,7 @@ namespace GaltaRa.Common.Flightplans.Generate
         /// </summary>
         public static FlightplanInformation parseFile(string filename, FSType fsType, bool isOCI)
         {
-            FlightplanInformation information = new FlightplanInformation { Filename = filename, FSType = fsType };
+            FlightplanInformation information = new FlightplanInformation { Filename = filename };
             if (isOCI)
             {
                 information.Tags.Add(new FlightplanOCI { IdentifierOCI = Path.GetFileNameWithoutExtension(filename).Split('_').Last() });

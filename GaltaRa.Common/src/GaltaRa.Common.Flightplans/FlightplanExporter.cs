@@ -6,7 +6,6 @@ using GaltaRa.Common.FlightSimulator.Flightplans;
 using GaltaRa.Common.FlightSimulator.Times;
 using GaltaRa.Common.Flightplans.ALRAZO;
 using GaltaRa.TrafficTools;
-using GaltaRa.TrafficTools.Aviation.FlightSimulator;
 
 namespace GaltaRa.Common.Flightplans
 {
@@ -21,7 +20,7 @@ namespace GaltaRa.Common.Flightplans
         /// </summary>
         public static TTools ExportToAIGTTools(Flightplan flightplan)
         {
-            TTools tt = new TTools(FlightSimVersion.FS_12);
+            TTools tt = new TTools();
             string name = string.IsNullOrEmpty(flightplan.Name) ? "Flightplan" : flightplan.Name;
             foreach (char c in Path.GetInvalidFileNameChars())
                 name = name.Replace(c, '_');

@@ -68,7 +68,7 @@ namespace GaltaRa.Common.Flightplans
                 ZIPFilename = Path.GetFileName(zipFile),
                 Name = configuration != null && configuration.Airline != "" ? configuration.Airline : tt.Name
             };
-            fill(flightplan, tt, combinedDB, airportDB, () => new Variation_Setup(), flightplan.Errors);
+            fill(flightplan, tt, combinedDB, airportDB, () => new Variation_Setup());
 
             if (configuration != null)
             {
@@ -96,7 +96,7 @@ namespace GaltaRa.Common.Flightplans
                 SourceType = FlighplanSourceType.BGL,
                 Name = tt.Name
             };
-            fill(flightplan, tt, combinedDB, airportDB, () => new Variation_Installed(), flightplan.Errors);
+            fill(flightplan, tt, combinedDB, airportDB, () => new Variation_Installed());
             return flightplan;
         }
 
@@ -152,7 +152,7 @@ namespace GaltaRa.Common.Flightplans
         /// Builds the schedule from the traffic: one variation per aircraft, the registrations
         /// with their legs (the first leg leaves from the last leg's destination) and the airports.
         /// </summary>
-        private static void fill(Flightplan flightplan, TTools tt, CombinedDB combinedDB, AirportDB airportDB, Func<Variation> newVariation, List<FlightplanError> errors)
+        private static void fill(Flightplan_Setup flightplan, TTools tt, CombinedDB combinedDB, AirportDB airportDB, Func<Variation> newVariation)
         {
             Dictionary<string, Airport> airports = new Dictionary<string, Airport>();
             foreach (TToolsAirport apt in tt.Airports)
@@ -175,7 +175,7 @@ namespace GaltaRa.Common.Flightplans
                 Variation variation = flightplan.Schedule.Variations.FirstOrDefault(n => n.AC_Number == fp.AircraftNumber);
                 if (variation == null)
                 {
-                    errors.Add(new FlightplanError(ERROR_AIRCRAFT_MISSING, fp.Registration + ": aircraft AC#" + fp.AircraftNumber + " is not in the aircraft file"));
+                    flightplan.Errors.Add(new FlightplanError(ERROR_AIRCRAFT_MISSING, fp.Registration + ": aircraft AC#" + fp.AircraftNumber + " is not in the aircraft file"));
                     continue;
                 }
                 RegistrationEntry registration = new RegistrationEntry { Registration = fp.Registration, Rotation = fp.RepeatHours / 24, ActivityLevel = fp.Activity, Variation = variation };
@@ -186,7 +186,7 @@ namespace GaltaRa.Common.Flightplans
                     foreach (string id in new[] { departure, leg.Destination })
                     {
                         if (!airports.ContainsKey(id))
-                            errors.Add(new FlightplanError(ERROR_AIRPORT_MISSING, fp.Registration + ": airport " + id + " is not in the airports file"));
+                            flightplan.Errors.Add(new FlightplanError(ERROR_AIRPORT_MISSING, fp.Registration + ": airport " + id + " is not in the airports file"));
                     }
                     registration.Legs.Add(new Leg
                     {

@@ -14,12 +14,7 @@ namespace GaltaRa.Common.Logger
 
         const int maxAttempts = 5;
 
-        public static void log(string message)
-        {
-            log(message, 1);
-        }
-
-        static void log(string message, int attempt)
+        public static void log(string message, int attempt = 1)
         {
             try
             {
@@ -39,12 +34,7 @@ namespace GaltaRa.Common.Logger
             }
         }
 
-        public static void logStackTrace(string trace)
-        {
-            logStackTrace(trace, 1);
-        }
-
-        static void logStackTrace(string trace, int attempt)
+        public static void logStackTrace(string trace, int attempt = 1)
         {
             try
             {

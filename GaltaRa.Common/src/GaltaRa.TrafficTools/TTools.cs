@@ -24,13 +24,6 @@ namespace GaltaRa.TrafficTools
         /// </summary>
         public static bool CompileForAIFP;
 
-        public TTools(FlightSimVersion version)
-        {
-            Version = version;
-        }
-
-        public FlightSimVersion Version { get; private set; }
-
         /// <summary>
         /// Name of the traffic: the files are Aircraft_Name.txt ... and Traffic_Name.bgl
         /// </summary>
@@ -68,7 +61,7 @@ namespace GaltaRa.TrafficTools
 
         public static TTools ReadFiles(string aircraftFile, string airportsFile, string flightplansFile, FlightSimVersion version)
         {
-            TTools tt = new TTools(version);
+            TTools tt = new TTools();
             tt.Name = Path.GetFileNameWithoutExtension(flightplansFile).Substring("Flightplans_".Length);
             tt.ReadLines(File.ReadAllLines(aircraftFile), File.ReadAllLines(airportsFile), File.ReadAllLines(flightplansFile));
             return tt;
@@ -79,9 +72,8 @@ namespace GaltaRa.TrafficTools
         /// </summary>
         public static TTools LoadFromBGL(string path, FlightSimVersion version)
         {
-            TTools tt = TrafficBGL.Read(path, version);
+            TTools tt = TrafficBGL.Read(path);
             tt.Name = Path.GetFileNameWithoutExtension(path).Replace("Traffic_", "");
-            tt.Filepath = Path.GetDirectoryName(path);
             return tt;
         }
 

@@ -11,11 +11,6 @@ namespace GaltaRa.Utilities.FlightSimulator
         /// </summary>
         public static FSType Parse(string name)
         {
-            if (Enum.TryParse(name, true, out FSType exact) && Enum.IsDefined(typeof(FSType), exact))
-            {
-                return exact;
-            }
-
             string wanted = normalize(name);
             foreach (FSType type in Enum.GetValues(typeof(FSType)).Cast<FSType>())
             {

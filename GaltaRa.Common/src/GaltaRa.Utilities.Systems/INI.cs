@@ -13,7 +13,7 @@ namespace GaltaRa.Utilities.Systems
     /// </summary>
     public class INI
     {
-        protected class Entry
+        private class Entry
         {
             public string Key;
             public string Value;
@@ -21,7 +21,7 @@ namespace GaltaRa.Utilities.Systems
             public string Line;
         }
 
-        protected class Section
+        private class Section
         {
             public string Name;
             public List<Entry> Entries = new List<Entry>();
@@ -30,16 +30,16 @@ namespace GaltaRa.Utilities.Systems
         public string file;
 
         /// <summary>Lines before the first section header.</summary>
-        protected Section preamble = new Section();
-        protected List<Section> sections = new List<Section>();
-        protected Encoding encoding = new UTF8Encoding(false);
+        private Section preamble = new Section();
+        private List<Section> sections = new List<Section>();
+        private Encoding encoding = new UTF8Encoding(false);
 
         public INI(string path)
         {
             file = path;
         }
 
-        public virtual void Open()
+        public void Open()
         {
             preamble = new Section();
             sections = new List<Section>();
@@ -69,7 +69,7 @@ namespace GaltaRa.Utilities.Systems
             }
         }
 
-        public virtual void Save()
+        public void Save()
         {
             StringBuilder sb = new StringBuilder();
             foreach (Section section in new[] { preamble }.Concat(sections))
@@ -171,12 +171,12 @@ namespace GaltaRa.Utilities.Systems
             }
         }
 
-        protected Section findSection(string section)
+        private Section findSection(string section)
         {
             return sections.FirstOrDefault(n => n.Name.Equals(section, StringComparison.OrdinalIgnoreCase));
         }
 
-        protected Entry findEntry(Section section, string key)
+        private Entry findEntry(Section section, string key)
         {
             return section == null ? null : section.Entries.FirstOrDefault(n => n.Key != null && n.Key.Equals(key, StringComparison.OrdinalIgnoreCase));
         }

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using GaltaRa.Common.Aviation.Airports;
-using GaltaRa.Common.FlightSimualator.SceneryBGL;
-using GaltaRa.Common.FlightSimulator.Airports;
 using GaltaRa.Databases.Airports;
 using GaltaRa.Databases.General;
 using Xunit;
@@ -56,19 +54,6 @@ namespace GaltaRa.Tests.Databases
 
             Airport bengaluru = new Airport("VOBG") { DBEntry = db["VOBG", Code.FSX] };
             Assert.Equal("VOBL", bengaluru.ICAO);
-        }
-
-        [Fact]
-        public void AddBGL_CountsTheFile_AndNamesOnlyAnUnnamedAirport()
-        {
-            Airport_FlightSimulator placeholder = new Airport_FlightSimulator("EDDF", "");
-            placeholder.AddBGL(new AirportBGLInfo() { Code = "EDDF", Name = "Frankfurt am Main", IsAddon = true });
-            Airport_FlightSimulator named = new Airport_FlightSimulator("EDDM", "Munich");
-            named.AddBGL(new AirportBGLInfo() { Code = "EDDM", Name = "Franz Josef Strauss" });
-
-            Assert.Equal("Frankfurt am Main", placeholder.Name);
-            Assert.True(placeholder.AirportBGLs.Single().IsAddon);
-            Assert.Equal("Munich", named.Name);
         }
     }
 }

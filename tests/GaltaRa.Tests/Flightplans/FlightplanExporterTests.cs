@@ -14,7 +14,7 @@ namespace GaltaRa.Tests.Flightplans
         private static string legs(Flightplan plan)
         {
             return string.Join("|", plan.Schedule.Aircraft.OrderBy(n => n.Registration).Select(r => r.Registration + " " + r.Rotation + " " + r.ActivityLevel + ":" +
-                string.Join(";", r.Legs.Select(l => l.DepartureAirport.ID + ">" + l.ArrivalAirport.ID + " " + l.STD + "-" + l.STA + " FL" + l.Altitude + " " + l.Flightnumber + " " + l.FlightRule))));
+                string.Join(";", r.Legs.Select(l => l.DepartureAirport.ID + ">" + l.ArrivalAirport.ID + " " + l.STD.TotalMinutes + "-" + l.STA.TotalMinutes + " FL" + l.Altitude + " " + l.Flightnumber + " " + l.FlightRule))));
         }
 
         /// <summary>

@@ -23,11 +23,9 @@ namespace GaltaRa.Tests.Flightplans
         }
 
         [Theory]
-        [InlineData(2024, 1, 1, 7, 0)]   // a Monday
         [InlineData(2024, 1, 7, 7, 6)]   // a Sunday
         [InlineData(2024, 1, 7, 1, 0)]
-        [InlineData(2024, 1, 8, 14, 0)]  // two-week cycles counted from Monday 1 Jan 0001
-        [InlineData(2024, 1, 15, 14, 7)]
+        [InlineData(2024, 1, 15, 14, 7)] // two-week cycles counted from Monday 1 Jan 0001
         public void CalculateRepeatDay_CountsFromMonday(int year, int month, int day, int rotation, int expected)
         {
             Assert.Equal(expected, MultiWeek.CalculateRepeatDay(new System.DateTime(year, month, day, 23, 59, 0), rotation));

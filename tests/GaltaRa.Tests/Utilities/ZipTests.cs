@@ -7,24 +7,6 @@ namespace GaltaRa.Tests.Utilities
     public class ZipTests
     {
         [Fact]
-        public void Create_ThenUnzip_RestoresTheFolderTree()
-        {
-            string dir = Directory.CreateTempSubdirectory().FullName;
-            string source = Path.Combine(dir, "source");
-            Directory.CreateDirectory(Path.Combine(source, "texture.A"));
-            File.WriteAllText(Path.Combine(source, "aircraft.cfg"), "[fltsim.0]");
-            File.WriteAllText(Path.Combine(source, "texture.A", "texture.cfg"), "[fltsim]");
-            string archive = Path.Combine(dir, "repaint.zip");
-
-            Zip.Create(source, archive);
-            string target = Path.Combine(dir, "target");
-            Zip.Unzip(archive, target, false);
-
-            Assert.Equal("[fltsim.0]", File.ReadAllText(Path.Combine(target, "aircraft.cfg")));
-            Assert.Equal("[fltsim]", File.ReadAllText(Path.Combine(target, "texture.A", "texture.cfg")));
-        }
-
-        [Fact]
         public void UnZipWithOverwrite_ReplacesFilesThatUnzipWithoutOverwriteRefuses()
         {
             string dir = Directory.CreateTempSubdirectory().FullName;

@@ -12,9 +12,8 @@ namespace GaltaRa.AIManager.Classes.Util
         public static string HashFromFile(string file)
         {
             using (FileStream stream = File.OpenRead(file))
-            using (SHA256 sha = SHA256.Create())
             {
-                return BitConverter.ToString(sha.ComputeHash(stream)).Replace("-", "").ToLower();
+                return Convert.ToHexString(SHA256.HashData(stream)).ToLower();
             }
         }
     }

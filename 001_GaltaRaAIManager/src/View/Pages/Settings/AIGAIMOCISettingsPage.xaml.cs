@@ -30,8 +30,7 @@ namespace GaltaRa.AIManager.View.Pages.Settings
                 }
             }
             //only show if used with MSFS2020 or MSFS2024
-            if (this.controller.FS_Selected != Utilities.FlightSimulator.FSType.MSFS2020 && this.controller.FS_Selected != Utilities.FlightSimulator.FSType.MSFS2020 &&
-                this.controller.FS_Selected != Utilities.FlightSimulator.FSType.MSFS2024 && this.controller.FS_Selected != Utilities.FlightSimulator.FSType.MSFS2024)
+            if (this.controller.FS_Selected != Utilities.FlightSimulator.FSType.MSFS2020 && this.controller.FS_Selected != Utilities.FlightSimulator.FSType.MSFS2024)
             {
                 // For other simulators the whole page is disabled. Addon presence is then not
                 // checked, so the setup and remove buttons keep their XAML defaults.
