@@ -1,6 +1,7 @@
 using GaltaRa.AIManager.Classes.Util;
 using GaltaRa.AIManager.Controller;
 using GaltaRa.AIManager.View;
+using System;
 using System.Windows;
 
 namespace GaltaRa.AIManager
@@ -16,6 +17,8 @@ namespace GaltaRa.AIManager
 		protected override void OnStartup(StartupEventArgs e)
 		{
 			base.OnStartup(e);
+			// AIM reads and writes its files (log, Resources, updates) relative to its own folder.
+			Environment.CurrentDirectory = AppContext.BaseDirectory;
 			AIManagerLogger.initialize();
 
 			AIManagerWindow window = new AIManagerWindow();

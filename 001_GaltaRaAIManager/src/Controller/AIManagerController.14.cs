@@ -511,7 +511,7 @@ namespace GaltaRa.AIManager.Controller
                         AIManagerLogger.logStackTrace(DateTime.Now.ToString() + " - Start Download via brwoser");
                         System.Windows.MessageBox.Show("AIM is not able to download the file automatically.\n\nYour default browser will now open, so you can download the file manually. AIM will ask you to select the file in the following steps.");
 
-                        Process.Start(aiSoundFile.URL.Replace("http://", "https://"));
+                        Process.Start(new ProcessStartInfo(aiSoundFile.URL.Replace("http://", "https://")) { UseShellExecute = true });
                         System.Windows.MessageBox.Show("Please select your copy of the following file:\n\n" + aiSoundFile.Filename);
 
                         System.Windows.Forms.OpenFileDialog manualFileDialog = new System.Windows.Forms.OpenFileDialog();
@@ -546,7 +546,7 @@ namespace GaltaRa.AIManager.Controller
                             AIManagerLogger.logStackTrace(DateTime.Now.ToString() + " - Start Download via brwoser");
                             System.Windows.MessageBox.Show("AIM is not able to download the file automatically.\n\nYour default browser will now open, so you can download the file manually. AIM will ask you to select the file in the following steps.");
 
-                            Process.Start(aiSoundFile.URL.Replace("http://", "https://"));
+                            Process.Start(new ProcessStartInfo(aiSoundFile.URL.Replace("http://", "https://")) { UseShellExecute = true });
                             System.Windows.MessageBox.Show("Please select your copy of the following file:\n\n" + aiSoundFile.Filename);
 
                             System.Windows.Forms.OpenFileDialog openFileDialog = new System.Windows.Forms.OpenFileDialog();

@@ -382,70 +382,78 @@ namespace GaltaRa.AIManager.Controller
 
                         backgroundWorker.DoWork += delegate (object s, DoWorkEventArgs args)
                         {
-                            // This is a deferred query, so every Count() or First() below searches
-                            // LocalFlightplanDatabases again.
-                            var database = LocalFlightplanDatabases.Where(x => x.Directory.Equals(dir));
-                            if (!Properties.Settings.Default.InstalledFlightplans_DatabaseOnly)
+                            try
                             {
-                                lock (LocalFlightplanDatabases)
+                                // This is a deferred query, so every Count() or First() below searches
+                                // LocalFlightplanDatabases again.
+                                var database = LocalFlightplanDatabases.Where(x => x.Directory.Equals(dir));
+                                if (!Properties.Settings.Default.InstalledFlightplans_DatabaseOnly)
                                 {
-                                    // The lock covers the whole parse, so parsing from scratch
-                                    // runs one file at a time even though each file has its own
-                                    // worker. Files with "old" anywhere in the name are skipped,
-                                    // and parsing happens only when no database is registered for
-                                    // this directory.
-                                    if (database.Count() == 0 && !file.Name.ToLower().Contains("old"))
+                                    lock (LocalFlightplanDatabases)
                                     {
-                                        AIManagerLogger.logStackTrace("Parsing from scratch:" + file.FullName);                                       
-                                        InstalledFlightplan inflp = new InstalledFlightplanBuilder()
-                                          .buildFromFile(combinedDB, AIMW, file.FullName, CHUIDPath, isOCIDirectory);
+                                        // The lock covers the whole parse, so parsing from scratch
+                                        // runs one file at a time even though each file has its own
+                                        // worker. Files with "old" anywhere in the name are skipped,
+                                        // and parsing happens only when no database is registered for
+                                        // this directory.
+                                        if (database.Count() == 0 && !file.Name.ToLower().Contains("old"))
+                                        {
+                                            AIManagerLogger.logStackTrace("Parsing from scratch:" + file.FullName);                                       
+                                            InstalledFlightplan inflp = new InstalledFlightplanBuilder()
+                                              .buildFromFile(combinedDB, AIMW, file.FullName, CHUIDPath, isOCIDirectory);
+                                            InstalledFlightplans_threadsafe.Add(inflp);
+                                        }
+                                    }
+                                }
+                                else
+                                {// Just use the DB but try to be fast
+                                    database.First().addCustomModification(file.Name + ": " + "ed44c349037c9272f7a8deec8b9323addc2b49cb1fa3a18739b85b7eb06eeb4b");
+                                    var fileOffsets = collectFileOffsetsFrom(file);
+                                    // One flight plan is built for each offset found in the file.
+                                    foreach (var file_temp in fileOffsets)
+                                    {
+                                        bool alternative_install = false;
+                                        // When the database rejects the file, every FILE entry is
+                                        // tried against this offset. If any entry matches, the flight
+                                        // plan built below is marked as not partial in the database.
+                                        if (!database.First().PermitDBLoad(file))
+                                        {
+                                            AIManagerLogger.logStackTrace("Error in database");
+                                            AIManagerLogger.logStackTrace("Check: " + file.Name + " with Hash: " + HashBuilders.HashFromFile(file.FullName));
+                                            AIManagerLogger.logStackTrace("Try to fix using again the current DB Entry: " + file.FullName);
+                                            AIManagerLogger.logStackTrace("DB Entry Filename: " + database.First().getFile(file).Filename);
+                                            AIManagerLogger.logStackTrace("DB Entry Filehash: " + database.First().getFile(file).File_Hash);
+                                            AIManagerLogger.logStackTrace("DB Entry Version: " + database.First().getFile(file).Database_Version);
+                                            foreach (var entry in database.First().FlightplanDatabaseEntries)
+                                            {
+                                                if (entry.Type == DBEntryType.FILE)
+                                                {
+                                                    if (database.First().getSendAbleTrafficEntry(file_temp, entry))
+                                                    {
+                                                        AIManagerLogger.logStackTrace("Found DB Entry: " + entry.Filename);
+                                                        alternative_install = true;
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        AIManagerLogger.logStackTrace("No DBEntry found for file (parse from scratch): " + file.FullName);
+                                        AIManagerLogger.logStackTrace("DB Entry Filehash: " + database.First().getFile(file).File_Hash);
+                                        InstalledFlightplan inflp = new InstalledFlightplanBuilder().buildFromFile(combinedDB,
+                                              file.FullName, database.First(), file_temp, isOCIDirectory);
+
+                                        if (alternative_install) { inflp.PartialInDatabase = false; }
                                         InstalledFlightplans_threadsafe.Add(inflp);
                                     }
                                 }
                             }
-                            else
-                            {// Just use the DB but try to be fast
-                                database.First().addCustomModification(file.Name + ": " + "ed44c349037c9272f7a8deec8b9323addc2b49cb1fa3a18739b85b7eb06eeb4b");
-                                var fileOffsets = collectFileOffsetsFrom(file);
-                                // One flight plan is built for each offset found in the file.
-                                foreach (var file_temp in fileOffsets)
-                                {
-                                    bool alternative_install = false;
-                                    // When the database rejects the file, every FILE entry is
-                                    // tried against this offset. If any entry matches, the flight
-                                    // plan built below is marked as not partial in the database.
-                                    if (!database.First().PermitDBLoad(file))
-                                    {
-                                        AIManagerLogger.logStackTrace("Error in database");
-                                        AIManagerLogger.logStackTrace("Check: " + file.Name + " with Hash: " + HashBuilders.HashFromFile(file.FullName));
-                                        AIManagerLogger.logStackTrace("Try to fix using again the current DB Entry: " + file.FullName);
-                                        AIManagerLogger.logStackTrace("DB Entry Filename: " + database.First().getFile(file).Filename);
-                                        AIManagerLogger.logStackTrace("DB Entry Filehash: " + database.First().getFile(file).File_Hash);
-                                        AIManagerLogger.logStackTrace("DB Entry Version: " + database.First().getFile(file).Database_Version);
-                                        foreach (var entry in database.First().FlightplanDatabaseEntries)
-                                        {
-                                            if (entry.Type == DBEntryType.FILE)
-                                            {
-                                                if (database.First().getSendAbleTrafficEntry(file_temp, entry))
-                                                {
-                                                    AIManagerLogger.logStackTrace("Found DB Entry: " + entry.Filename);
-                                                    alternative_install = true;
-                                                }
-                                            }
-                                        }
-                                    }
-                                    AIManagerLogger.logStackTrace("No DBEntry found for file (parse from scratch): " + file.FullName);
-                                    AIManagerLogger.logStackTrace("DB Entry Filehash: " + database.First().getFile(file).File_Hash);
-                                    InstalledFlightplan inflp = new InstalledFlightplanBuilder().buildFromFile(combinedDB,
-                                          file.FullName, database.First(), file_temp, isOCIDirectory);
-
-                                    if (alternative_install) { inflp.PartialInDatabase = false; }
-                                    InstalledFlightplans_threadsafe.Add(inflp);
-                                }
+                            catch (Exception e)
+                            {
+                                AIManagerLogger.log("ERROR! During flightplan generation of: " + file.Name);
+                                AIManagerLogger.logStackTrace(e.Message);
+                                AIManagerLogger.logStackTrace(e.StackTrace);
                             }
-                                
                             // The wait loop below ends only when every worker it counted has
-                            // reached this line.
+                            // reached this line, whether its file was read or not.
                             done++;
                         };
 

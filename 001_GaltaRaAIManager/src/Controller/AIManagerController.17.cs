@@ -3,11 +3,14 @@ using GaltaRa.AIManager.Classes.Util;
 using GaltaRa.Common.Flightplans.Database;
 using GaltaRa.Common.Flightplans.Database.Local;
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Imaging;
 using System.Linq;
+using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Threading;
 
 namespace GaltaRa.AIManager.Controller
 {
@@ -16,8 +19,8 @@ namespace GaltaRa.AIManager.Controller
         #region Loading
         #region Load flight plans                                
         /// <summary>
-        /// Starts one BackgroundWorker per BGL file and returns without waiting for them, so
-        /// InstalledFlightplans_threadsafe fills in as the workers finish.
+        /// Starts one BackgroundWorker per BGL file and returns when all of them are done, with
+        /// their plans in InstalledFlightplans_threadsafe. Runs on the UI thread, which owns loadingWindow.
         /// </summary>
         private void loadFlightplans_async(FlightplanDatabase[] DBs)
         {
@@ -26,6 +29,7 @@ namespace GaltaRa.AIManager.Controller
             this.InstalledFlightplans_threadsafe = new System.Collections.Concurrent.ConcurrentBag<GaltaRa.AIManager.Classes.InstalledFlightplans.InstalledFlightplan>();
             loadingWindow.initProgressBar(0, DBs.Count(), 0);
             loadingWindow.setMessage("Loading flightplans ...");
+            var workers = new List<BackgroundWorker>();
             foreach (var database in DBs)
             {
                 string dir = database.Directory;
@@ -98,7 +102,13 @@ namespace GaltaRa.AIManager.Controller
                         }
                     };
                     worker_FP_.RunWorkerAsync();
+                    workers.Add(worker_FP_);
                 }
+            }
+            while (workers.Where(n => n.IsBusy).Count() > 0)
+            {
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(() => { }));
+                Thread.Sleep(50);
             }
         }
         #endregion

@@ -162,7 +162,7 @@ namespace GaltaRa.AIManager.Controller
 
                     using (StreamWriter streamWriter = new StreamWriter("Update.bat"))
                     {
-                        streamWriter.WriteLine("taskkill /f /im \"GaltaRa - AI Manager.exe\"");
+                        streamWriter.WriteLine("taskkill /f /im \"" + Path.GetFileName(Environment.ProcessPath) + "\"");
                         streamWriter.WriteLine("TIMEOUT /t 10");
                         streamWriter.WriteLine("del *.dll /F /Q");
                         streamWriter.WriteLine("del *.dll.config /F /Q");
@@ -179,7 +179,7 @@ namespace GaltaRa.AIManager.Controller
                         }
                         streamWriter.WriteLine("rd \"" + newPath + "\" /s /q");
 
-                        streamWriter.WriteLine("Start \"\" \"" + Assembly.GetExecutingAssembly().Location + "\"");
+                        streamWriter.WriteLine("Start \"\" \"" + Environment.ProcessPath + "\"");
                     }
 
                     AIManagerLogger.logStackTrace(DateTime.Now.ToString() + " - start script");

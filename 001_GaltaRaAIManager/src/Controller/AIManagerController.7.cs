@@ -182,7 +182,7 @@ namespace GaltaRa.AIManager.Controller
                             AIManagerLogger.logStackTrace(DateTime.Now.ToString() + " - Start Download via brwoser");
                             System.Windows.MessageBox.Show("AIM is not able to download the file automatically.\n\nYour default browser will now open, so you can download the file manually. AIM will ask you to select the file in the following steps.");
 
-                            Process.Start(modelDBEntry.URLS[i].Replace("http://", "https://"));
+                            Process.Start(new ProcessStartInfo(modelDBEntry.URLS[i].Replace("http://", "https://")) { UseShellExecute = true });
 
                             System.Windows.MessageBox.Show("Please select your copy of the following file:\n\n" + modelDBEntry.Archives[i]);
 
@@ -229,7 +229,7 @@ namespace GaltaRa.AIManager.Controller
                                 AIManagerLogger.logStackTrace(DateTime.Now.ToString() + " - Start Download via brwoser");
                                 System.Windows.MessageBox.Show("AIM is not able to download the file automatically.\n\nYour default browser will now open, so you can download the file manually. AIM will ask you to select the file in the following steps.");
 
-                                Process.Start(modelDBEntry.URLS[i].Replace("http://", "https://"));
+                                Process.Start(new ProcessStartInfo(modelDBEntry.URLS[i].Replace("http://", "https://")) { UseShellExecute = true });
 
                                 System.Windows.MessageBox.Show("Please select your copy of the following file:\n\n" + modelDBEntry.Archives[i]);
 

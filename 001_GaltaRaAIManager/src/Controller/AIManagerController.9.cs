@@ -312,7 +312,7 @@ namespace GaltaRa.AIManager.Controller
 
                     AIManagerLogger.logStackTrace(DateTime.Now + " - Start Download via brwoser");
                     MessageBox.Show("AIM is not able to download the file automatically.\n\nYour default browser will now open, so you can download the file manually. AIM will ask you to select the file in the following steps.");
-                    Process.Start(set.URL.Replace("http://", "https://"));
+                    Process.Start(new ProcessStartInfo(set.URL.Replace("http://", "https://")) { UseShellExecute = true });
                     MessageBox.Show("Please select your copy of the following file:\n\n" + set.Filename);
                     OpenFileDialog ofd = new OpenFileDialog
                     {
@@ -413,7 +413,7 @@ namespace GaltaRa.AIManager.Controller
 
                         AIManagerLogger.logStackTrace(DateTime.Now + " - Start Download via brwoser");
                         MessageBox.Show("AIM is not able to download the file automatically.\n\nYour default browser will now open, so you can download the file manually. AIM will ask you to select the file in the following steps.");
-                        Process.Start(set.URL.Replace("http://", "https://"));
+                        Process.Start(new ProcessStartInfo(set.URL.Replace("http://", "https://")) { UseShellExecute = true });
                         MessageBox.Show("Please select your copy of the following file:\n\n" + set.Filename);
                         OpenFileDialog ofd = new OpenFileDialog
                         {

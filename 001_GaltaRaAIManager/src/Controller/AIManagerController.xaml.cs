@@ -10,6 +10,7 @@ using GaltaRa.AIManager.Classes;
 using GaltaRa.AIManager.Classes.Util;
 using GaltaRa.AIManager.Exceptions;
 using GaltaRa.AIManager.Properties;
+using GaltaRa.AIManager.View;
 using GaltaRa.Common.FlightSimulator.SimObjects;
 using GaltaRa.Common.MSFS2020.Config;
 using GaltaRa.Common.MSFS2020.Packages;
@@ -39,7 +40,7 @@ namespace GaltaRa.AIManager.Controller
             SimObjects.Clear();
             Airports.Clear();
             InstalledFlightplans.Clear();
-            if (FS_Selected == FSType.FSX)
+            if (FSGameEngine == FSGameEngine.FSX)
             {
                 AIManagerLogger.log("Load data for " + FS_Selected.ToString() + ": " + Settings.Default.FlightSimulator_Path);
 
@@ -57,6 +58,8 @@ namespace GaltaRa.AIManager.Controller
                 BackgroundWorker backgroundWorker = new BackgroundWorker();
                 backgroundWorker.DoWork += delegate
                 {
+                    // The airport step reads the scenery folders of scenery.cfg, kept as P3D keeps it.
+                    loadP3DData();
                     updateLocalAirportCache();
                     backgroundProgress_done = true;
                 };
@@ -147,7 +150,7 @@ namespace GaltaRa.AIManager.Controller
                     MessageBox.Show("No Traffic folders are set. Open the Settings and make adjustments, after that reload AIM");
                 }
             }
-            else if (FS_Selected == FSType.P3Dv6 || FS_Selected == FSType.P3Dv5_5 || FS_Selected == FSType.P3Dv5 || FS_Selected == FSType.P3Dv4_5 || FS_Selected == FSType.P3Dv4 || FS_Selected == FSType.P3Dv3 || FS_Selected == FSType.P3Dv2)
+            else if (FS_Selected == FSType.P3Dv6 || FS_Selected == FSType.P3Dv5_5 || FS_Selected == FSType.P3Dv5 || FS_Selected == FSType.P3Dv4_5 || FS_Selected == FSType.P3Dv4 || FS_Selected == FSType.P3Dv3 || FS_Selected == FSType.P3Dv2 || FS_Selected == FSType.P3Dv1)
             {
                 // One flag is reused by every sequential worker in this branch, and each wait loop
                 // is followed by a reset.
@@ -593,6 +596,20 @@ namespace GaltaRa.AIManager.Controller
 
                     backgroundProgress_done = false;
                 }
+            }
+
+            // The traffic folders with a flightplan database were registered while collecting;
+            // their plans are loaded here, after the plans collected above were taken over.
+            if (!Settings.Default.InstalledFlightplans_DatabaseOnly)
+            {
+                loadingWindow = new LoadingWindow();
+                loadingWindow.Show();
+                loadFlightplans_async(LocalFlightplanDatabases.ToArray());
+                foreach (Classes.InstalledFlightplans.InstalledFlightplan installedFlightplan in InstalledFlightplans_threadsafe)
+                {
+                    InstalledFlightplans.Add(installedFlightplan);
+                }
+                loadingWindow.Close();
             }
 
             StartUpScreen.startupProgressTextBlock.Text = "Merge Data";

@@ -26,7 +26,7 @@ namespace GaltaRa.AIManager.View
         {
             // Opens the link in the system's default handler. Setting Handled stops WPF from
             // trying to navigate itself.
-            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
     }

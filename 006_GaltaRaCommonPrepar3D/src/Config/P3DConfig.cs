@@ -79,10 +79,12 @@ namespace GaltaRa.Common.Prepar3D.Config
             string addon6 = Path.Combine(Environment.GetEnvironmentVariable("PROGRAMDATA"), "Lockheed Martin\\Prepar3D v6\\add-ons.cfg");
             string sceneryCFGPath6 = Path.Combine(Environment.GetEnvironmentVariable("PROGRAMDATA"), "Lockheed Martin\\Prepar3D v6\\scenery.cfg");
             string simObjectCFGPath6 = Path.Combine(Environment.GetEnvironmentVariable("PROGRAMDATA"), "Lockheed Martin\\Prepar3D v6\\simobjects.cfg");
+            string sceneryCFGPathFSX = Path.Combine(Environment.GetEnvironmentVariable("PROGRAMDATA"), "Microsoft\\FSX\\scenery.cfg");
+            string sceneryCFGPathFSXSE = Path.Combine(Environment.GetEnvironmentVariable("PROGRAMDATA"), "Microsoft\\FSX-SE\\scenery.cfg");
 
             INI sceneryFile = null;
             INI simObjectsFile = null;
-            // An FSType other than these six leaves sceneryFile null. Open below then throws, and
+            // An FSType other than these eight leaves sceneryFile null. Open below then throws, and
             // the constructor logs it.
             switch (fstype)
             {
@@ -110,6 +112,12 @@ namespace GaltaRa.Common.Prepar3D.Config
                 case FSType.P3Dv1:
                     sceneryFile = new INI(sceneryCFGPath1);
                     simObjectsFile = new INI(simObjectCFGPath1);
+                    break;
+                case FSType.FSX:
+                    sceneryFile = new INI(sceneryCFGPathFSX);
+                    break;
+                case FSType.FSXSE:
+                    sceneryFile = new INI(sceneryCFGPathFSXSE);
                     break;
             }
             
@@ -141,6 +149,8 @@ namespace GaltaRa.Common.Prepar3D.Config
                 rec = FlightSimulator.SceneryBGL.SceneryDirectory.GetPath(rec);
                 sceneryDirectories.Add(rec);
             }
+            // FSX and FSX:SE keep neither a simobjects.cfg nor an add-ons.cfg.
+            if (simObjectsFile == null) { return; }
 
             simObjectsFile.Open();
             sections = simObjectsFile.GetSectionsMatching("Entry.\\d+");

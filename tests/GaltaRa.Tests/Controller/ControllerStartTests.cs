@@ -125,6 +125,29 @@ namespace GaltaRa.Tests.Controller
         }
 
         [Fact]
+        public void LoadP3DData_OnFSX_ReadsTheSceneryCfgTheAirportStepNeeds()
+        {
+            string programData = Path.Combine(root, "programdata");
+            write(Path.Combine(programData, "Microsoft\\FSX\\scenery.cfg"), "[Area.001]\r\nTitle=World\r\nLocal=Scenery\\World\r\nActive=TRUE\r\n");
+            Settings.Default.FlightSimulator_Path = Path.Combine(root, "FSX");
+            AIManagerController controller = controllerFor(FSType.FSX);
+
+            string saved = Environment.GetEnvironmentVariable("PROGRAMDATA");
+            Environment.SetEnvironmentVariable("PROGRAMDATA", programData);
+            try
+            {
+                call(controller, "loadP3DData");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PROGRAMDATA", saved);
+            }
+
+            Assert.Equal(new[] { Path.Combine(root, "FSX") + "\\Scenery\\World" }, controller.SimConfig.SceneryDirectories);
+            Assert.Empty(controller.SimConfig.SimObjectDirectories);
+        }
+
+        [Fact]
         public void LoadMSFSData_ReadsThePackages_AndFindsTheOCIPackageByTitleOnceItIsThere()
         {
             writePackage(Path.Combine(root, "Community", "other"), "Other", "SimObjects/Airplanes/a/aircraft.cfg");
