@@ -38,7 +38,9 @@ namespace GaltaRa.Common.Flightplans
             }
             foreach (Variation variation in flightplan.Schedule.Variations)
             {
-                tt.Aircraft.Add(new TToolsAircraft { Number = variation.AC_Number, CruiseSpeed = variation.CruiseSpeed, Title = variation.Title });
+                // An edited variation flies the substitute chosen for it on the install page
+                string title = variation.Status == Configuration.Enum.Status.Edited && variation.Fltsim != null ? variation.Fltsim.Title : variation.Title;
+                tt.Aircraft.Add(new TToolsAircraft { Number = variation.AC_Number, CruiseSpeed = variation.CruiseSpeed, Title = title });
                 foreach (Registration registration in variation.Registrations)
                 {
                     TToolsFlightplan fp = new TToolsFlightplan

@@ -1,10 +1,13 @@
 using System.IO;
 using System.Linq;
 using GaltaRa.Common.FlightSimulator.Flightplans;
+using GaltaRa.Common.FlightSimulator.SimObjects.ESP;
 using GaltaRa.Common.Flightplans;
+using GaltaRa.Common.Flightplans.Configuration.Enum;
 using GaltaRa.TrafficTools;
 using GaltaRa.TrafficTools.Aviation.FlightSimulator;
 using GaltaRa.Utilities.FlightSimulator;
+using GaltaRa.Utilities.Systems;
 using Xunit;
 
 namespace GaltaRa.Tests.Flightplans
@@ -56,6 +59,28 @@ namespace GaltaRa.Tests.Flightplans
                 Assert.Same(installed, installed.Schedule.Variations[0].Schedule is Schedule_Installed s ? s.Airline : null);
                 Assert.False(installed.IsBoat);
                 Assert.Equal(2, TTools.GetRecordOffsets(files.Path_("Traffic_DLH.bgl")).Count);
+            }
+        }
+
+        /// <summary>
+        /// The install page's substitute (AircraftSubstituteControl links the chosen fltsim and marks
+        /// the variation edited) is the aircraft compileFlightplan compiles.
+        /// </summary>
+        [Fact]
+        public void ExportToAIGTTools_EditedVariation_CompilesTheSubstitute()
+        {
+            using (FlightplanTestFiles files = new FlightplanTestFiles())
+            {
+                Flightplan_Setup setup = FlightplanLoader.LoadFromZIPV2(files.CombinedDB(), files.AirportDB(), files.Path_("temp"), FSType.FSX, files.DLHZip());
+                File.WriteAllText(files.Path_("aircraft.cfg"), "[fltsim.0]\r\ntitle=Airbus A320 Condor\r\n");
+                AircraftCFG_ESP cfg = new AircraftCFG_ESP(new INI(files.Path_("aircraft.cfg")), files.Dir);
+                cfg.readCFGFiles(files.CombinedDB());
+                setup.Schedule.Variations[0].Fltsim = cfg.Entries[0];
+                setup.Schedule.Variations[0].Status = Status.Edited;
+
+                TTools tt = FlightplanExporter.ExportToAIGTTools(setup);
+
+                Assert.Equal(new[] { "Airbus A320 Condor", "AIA Boeing 747-400 Lufthansa" }, tt.Aircraft.Select(n => n.Title));
             }
         }
 
