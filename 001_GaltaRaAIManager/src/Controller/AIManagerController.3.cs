@@ -165,7 +165,7 @@ namespace GaltaRa.AIManager.Controller
                             try
                             {
                                 //Assign Fltsims
-                                installed.AssignFltsims(Fltsims);
+                                installed.AssignFltsims(Fltsims, MissingFltsim);
                             }
                             catch (Exception ex)
                             {

@@ -78,6 +78,16 @@ namespace GaltaRa.AIManager.View
 			new MissingRadioSectionWindow(controller).ShowDialog();
 		}
 
+		private void menuItemExportFlightplansAsTXT_Click(object sender, RoutedEventArgs e)
+		{
+			controller.ExportFlightplansAsTXT();
+		}
+
+		private void menuItemExportMissingTXT_Click(object sender, RoutedEventArgs e)
+		{
+			controller.ExportMissingTXT();
+		}
+
 		private void menuItemAbout_Click(object sender, RoutedEventArgs e)
 		{
 			new AboutWindow().ShowDialog();

@@ -26,6 +26,7 @@ namespace GaltaRa.Tests.AIManager
     /// The controller's search helpers on plans and aircraft the tests write; the controller is
     /// created without its constructor and given only the fields each helper reads.
     /// </summary>
+    [Collection("AIManagerCwd")]
     public class ControllerRulesTests : IDisposable
     {
         readonly string dir = Directory.CreateTempSubdirectory("aimctrl").FullName;
@@ -117,6 +118,26 @@ namespace GaltaRa.Tests.AIManager
             List<Fltsim> found = controller.findSubsitutesByPatters(a320, "atc_airline=LUFT*");
 
             Assert.Equal(new[] { "Airbus A320 Lufthansa", "Unknown jet Lufthansa" }, found.Select(n => n.Title));
+        }
+
+        /// <summary>
+        /// The merge of the load links each installed plan to the fltsims; an aircraft no fltsim has
+        /// is listed, and the Tools menu's ExportMissingTXT writes its title.
+        /// </summary>
+        [Fact]
+        public void MissingFltsims_AnAircraftNotInstalled_IsExportedByTitle()
+        {
+            InstalledFlightplan dlh = trafficFile(dir, "Traffic_LANVORA_DLH_Summer_2023.bgl", "AC#1,D-AIZA,100%,24Hr,IFR,06:00,07:05,330,F,0100,EDDM,08:00,09:05,330,F,0101,EDDF\n");
+            controller.SimObjects = new ObservableCollection<SimObject> { simObject("B738", "[fltsim.0]\ntitle=Boeing 737-800 Lufthansa\n") };
+            controller.MissingFltsim = new List<Variation_Installed>();
+
+            dlh.AssignFltsims(controller.Fltsims, controller.MissingFltsim);
+
+            AIManagerCwd.Run(cwd =>
+            {
+                controller.ExportMissingTXT();
+                Assert.Equal(new[] { "Airbus A320-200 Lufthansa" }, File.ReadAllLines(Path.Combine(cwd, "MissingFltsim.txt")));
+            });
         }
 
         [Fact]

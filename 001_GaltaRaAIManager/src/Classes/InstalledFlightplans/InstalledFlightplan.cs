@@ -59,10 +59,10 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans
         /// <summary>
         /// Links each variation to the aircraft whose title matches without regard to case, and
         /// links back the other way. When titles repeat, the first match wins. A variation with no
-        /// match throws inside First, which is caught, so that variation stays unlinked.
-        /// FltsimsAssigned ends up true even if the whole loop fails.
+        /// match throws inside First, which is caught, so that variation stays unlinked and is added
+        /// to missing. FltsimsAssigned ends up true even if the whole loop fails.
         /// </summary>
-        public void AssignFltsims(List<Fltsim> allAircraft)
+        public void AssignFltsims(List<Fltsim> allAircraft, List<Variation_Installed> missing)
         {
             try
             {
@@ -77,7 +77,7 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans
                         variation.Fltsim = fltsim;
                         fltsim.Variation = variation;
                     }
-                    catch { }
+                    catch { missing.Add(variation); }
                 }
                 FltsimsAssigned = true;
             }
