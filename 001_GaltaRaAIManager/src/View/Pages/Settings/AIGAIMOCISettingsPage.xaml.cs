@@ -43,10 +43,10 @@ namespace GaltaRa.AIManager.View.Pages.Settings
                 this.buttonRemoveAIGAIMAddon.IsEnabled = true;
                 this.labelPath.Text = this.controller.AIGAIM_AddonPath;
             }
-            // Hidden, unlike Collapsed, keeps the space of hidden options in the layout. MSFS
-            // drops the ATC (GVP) file option, which it never writes, and every other simulator
-            // drops the four MSFS-only options.
-            if (this.controller.FSGameEngine == Utilities.FlightSimulator.FSGameEngine.MSFS)
+            // Hidden, unlike Collapsed, keeps the space of hidden options in the layout. MSFS2024
+            // drops the ATC file option, and every other simulator drops the four MSFS2024-only
+            // options.
+            if (this.controller.FS_Selected == Utilities.FlightSimulator.FSType.MSFS2024)
             {
                 this.checkBoxATCFile.Visibility = Visibility.Hidden;
             }
