@@ -40,6 +40,7 @@ namespace GaltaRa.AIManager.Controller
             SimObjects.Clear();
             Airports.Clear();
             InstalledFlightplans.Clear();
+            MissingFltsim.Clear();
             if (FSGameEngine == FSGameEngine.FSX)
             {
                 AIManagerLogger.log("Load data for " + FS_Selected.ToString() + ": " + Settings.Default.FlightSimulator_Path);
