@@ -83,13 +83,15 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
                         }
                     }
                 }
+                // Moves to the end of the fmt chunk, past any bytes not read above.
+                br.BaseStream.Position = 20 + Header.Subchunk1Size;
 
                 //Consider all the different blocks
-                while (br.BaseStream.Position < bytes.Length)
+                while (br.BaseStream.Position + 8 <= bytes.Length)
                 {
-                    // Chunk tags are read as four ASCII characters; an unknown tag falls to
-                    // default and its body is not skipped, so the next tag is read from inside
-                    // that body.
+                    // Chunk tags are read as four ASCII characters; a skipped or unknown tag's
+                    // body is stepped over by its size, and a tail shorter than a chunk header
+                    // (a pad byte) ends the walk.
                     string subchunk = new string(br.ReadChars(4));
                     switch (subchunk)
                     {
@@ -197,6 +199,7 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
                             break;
                         case "wavl": //Skip
                         case "slnt": //Skip
+                            br.BaseStream.Position = br.ReadUInt32() + br.BaseStream.Position;
                             break;
                         case "cue ":
                             CueChunk = new CueChunk();
@@ -224,6 +227,7 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
                             }
                             break;
                         case "plst": //Skip
+                            br.BaseStream.Position = br.ReadUInt32() + br.BaseStream.Position;
                             break;
                         case "list":
                             AssociatedDataListChunk = new AssociatedDataListChunk();
@@ -273,8 +277,10 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
                             break;
                         case "smpl": //Skip
                         case "inst": //Skip
+                            br.BaseStream.Position = br.ReadUInt32() + br.BaseStream.Position;
                             break;
                         default:
+                            br.BaseStream.Position = br.ReadUInt32() + br.BaseStream.Position;
                             break;
                     }
                 }
@@ -348,7 +354,7 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
                     bw.Write(Header.Format);
 
                     bw.Write(Header.Subchunk1ID);
-                    bw.Write(Header.Subchunk1Size);
+                    bw.Write(16);
 
                     bw.Write(Header.AudioFormat);
                     bw.Write(Header.NumChannels);
@@ -401,8 +407,9 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
                     bw.Write(Header.AudioFormat);
                     bw.Write(Header.NumChannels);
                     bw.Write(Header.SampleRate);
-                    bw.Write(Header.ByteRate);
-                    bw.Write(Header.BlockAlign);
+                    // The header describes the encoder's blocks: 500 samples in 256 bytes.
+                    bw.Write(Header.SampleRate * 256 / 500);
+                    bw.Write((Int16)256);
                     bw.Write(Header.BitsPerSample);
 
                     if (FactChunk != null)
@@ -411,7 +418,7 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
                         // count, plus 4 bytes for each coefficient pair; it is written only when a
                         // "fact" chunk exists.
                         bw.Write((Int16)((Header.ADPCMCoefs.Length * 4) + 4));   // Extra Format length
-                        bw.Write(Header.SamplesPerBlock);    // Samples per block
+                        bw.Write((Int16)500);    // Samples per block
                         bw.Write((Int16)Header.ADPCMCoefs.Length);
 
                         // Write Coefs

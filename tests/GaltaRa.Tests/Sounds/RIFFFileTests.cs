@@ -31,6 +31,30 @@ namespace GaltaRa.Tests.Sounds
         }
 
         [Fact]
+        public void Pcm_LongFmtAndInfoListBeforeData_IsReadAndSaved()
+        {
+            var file = new RIFFFile();
+            file.Read(Riff(("fmt ", PcmFmt.Concat(new byte[2]).ToArray()),
+                ("LIST", Encoding.ASCII.GetBytes("INFOINAM\u0006\0\0\0abcde\0")),
+                ("data", Samples(5, 6, 7))));
+            Assert.Equal(new short[] { 5, 6, 7 }, file.data);
+
+            var again = new RIFFFile();
+            again.Read(file.Save());
+            Assert.Equal(file.data, again.data);
+        }
+
+        [Fact]
+        public void Adpcm_OtherBlockSize_SavesWhatReadsBack()
+        {
+            var file = new RIFFFile();
+            file.Read(Adpcm(1012, new byte[512], 512, 1012));
+            var again = new RIFFFile();
+            again.Read(file.Save());
+            Assert.Equal(new short[1012], again.data);
+        }
+
+        [Fact]
         public void Adpcm_LoudInputEncodesSoItDecodesClose()
         {
             var file = new RIFFFile();

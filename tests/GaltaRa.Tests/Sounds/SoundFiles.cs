@@ -36,12 +36,12 @@ namespace GaltaRa.Tests.Sounds
 
         public static byte[] Pcm(params short[] samples) => Riff(("fmt ", PcmFmt), ("data", Samples(samples)));
 
-        // Mono MS ADPCM, 500 samples in 256-byte blocks, with the 7 standard coefficient pairs.
-        public static byte[] Adpcm(int sampleCount, byte[] blocks) => Riff(
+        // Mono MS ADPCM, 500 samples in 256-byte blocks unless given, with the 7 standard coefficient pairs.
+        public static byte[] Adpcm(int sampleCount, byte[] blocks, short blockAlign = 256, short samplesPerBlock = 500) => Riff(
             ("fmt ", Bytes(w =>
             {
-                w.Write((short)2); w.Write((short)1); w.Write(11025); w.Write(5632); w.Write((short)256); w.Write((short)4);
-                w.Write((short)32); w.Write((short)500); w.Write((short)7);
+                w.Write((short)2); w.Write((short)1); w.Write(11025); w.Write(5632); w.Write(blockAlign); w.Write((short)4);
+                w.Write((short)32); w.Write(samplesPerBlock); w.Write((short)7);
                 foreach (short c in new short[] { 256, 0, 512, -256, 0, 0, 192, 64, 240, 0, 460, -208, 392, -232 })
                     w.Write(c);
             })),
