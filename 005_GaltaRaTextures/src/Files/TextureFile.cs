@@ -191,6 +191,11 @@ namespace GaltaRa.Textures.Files
                 int itest11 = BitConverter.ToInt32(fileData, 92);
                 int itest12 = BitConverter.ToInt32(fileData, 96);
                 int itest13 = BitConverter.ToInt32(fileData, 100);
+                // 16 bits per pixel with the masks F800, 07E0, 001F: uncompressed R5G6B5.
+                if (itest10 == 16 && itest11 == 0xF800 && itest12 == 0x07E0 && itest13 == 0x001F)
+                {
+                    Compression = TextureFileComprassion.Uncompressed565;
+                }
                 int itest14 = BitConverter.ToInt32(fileData, 104);
                 int itest15 = BitConverter.ToInt32(fileData, 108);
                 int itest17 = BitConverter.ToInt32(fileData, 112);

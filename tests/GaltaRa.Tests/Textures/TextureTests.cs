@@ -79,6 +79,18 @@ namespace GaltaRa.Tests.Textures
         }
 
         [Fact]
+        public void ReadsR5G6B5DDSAsUncompressed565()
+        {
+            var file = writeDDS("a.dds", 64, 64, "\0\0\0\0", 1);
+            var data = File.ReadAllBytes(file);
+            foreach (var (offset, value) in new[] { (80, 0x40), (88, 16), (92, 0xF800), (96, 0x07E0), (100, 0x001F) })
+                BitConverter.GetBytes(value).CopyTo(data, offset);
+            File.WriteAllBytes(file, data);
+
+            Assert.Equal(TextureFileComprassion.Uncompressed565, new TextureFile(file).Compression);
+        }
+
+        [Fact]
         public void RanksDXT1WithMipsAboveDXT5AndAboveNoMips()
         {
             // same path length for all three
