@@ -1,4 +1,4 @@
-// Stand-in for texconv.exe (the DirectXTex texture converter): encodes BMP/DDS/PNG/TGA textures to DDS with BCnEncoder.Net.
+// Stand-in for texconv.exe (the DirectXTex texture converter): encodes BMP/DDS/PNG/TGA/TIFF textures to DDS with BCnEncoder.Net.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -6,6 +6,7 @@ using BCnEncoder.Decoder;
 using BCnEncoder.Encoder;
 using BCnEncoder.Shared;
 using BCnEncoder.Shared.ImageFiles;
+using BitMiracle.LibTiff.Classic;
 using StbImageSharp;
 
 namespace TexConv
@@ -103,7 +104,8 @@ namespace TexConv
 
         /// <summary>
         /// DDS through BCnEncoder, the flight-simulator bitmap whose pixel data are DXT blocks
-        /// (FourCC in biCompression), any other image through StbImageSharp.
+        /// (FourCC in biCompression), a 32-bit RGBA TIFF through LibTiff.NET, any other image through
+        /// StbImageSharp.
         /// </summary>
         static ColorRgba32[] load(byte[] data, out int w, out int h, out CompressionFormat format)
         {
@@ -124,6 +126,27 @@ namespace TexConv
                 byte[] blocks = new byte[data.Length - offset];
                 Array.Copy(data, offset, blocks, 0, blocks.Length);
                 return new BcDecoder().DecodeRaw(blocks, w, h, format);
+            }
+            if (data.Length > 4 && ((data[0] == 'I' && data[1] == 'I') || (data[0] == 'M' && data[1] == 'M')))
+            {
+                // scanlines as stored: ReadRGBAImage would premultiply the unassociated alpha
+                using (Tiff tiff = Tiff.ClientOpen("tiff", "r", new MemoryStream(data), new TiffStream()))
+                {
+                    w = tiff.GetField(TiffTag.IMAGEWIDTH)[0].ToInt();
+                    h = tiff.GetField(TiffTag.IMAGELENGTH)[0].ToInt();
+                    format = CompressionFormat.Rgba;
+                    ColorRgba32[] rgba = new ColorRgba32[w * h];
+                    byte[] line = new byte[tiff.ScanlineSize()];
+                    for (int y = 0; y < h; y++)
+                    {
+                        tiff.ReadScanline(line, y);
+                        for (int x = 0; x < w; x++)
+                        {
+                            rgba[y * w + x] = new ColorRgba32(line[x * 4], line[x * 4 + 1], line[x * 4 + 2], line[x * 4 + 3]);
+                        }
+                    }
+                    return rgba;
+                }
             }
             ImageResult image = ImageResult.FromMemory(data, ColorComponents.RedGreenBlueAlpha);
             w = image.Width;

@@ -2,6 +2,7 @@ using GaltaRa.Textures.Converter;
 using GaltaRa.Textures.Files;
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Xunit;
 
@@ -128,6 +129,42 @@ namespace GaltaRa.Tests.Textures
 
             Assert.False(File.Exists(Path.Combine(dir, "broken.dds")));
             Assert.True(File.Exists(file));
+        }
+
+        [Fact]
+        public void ConvertsTIFFToDXT5KeepingColourAndAlpha()
+        {
+            // 4x4 RGBA with unassociated alpha: two rows half-transparent yellow, two rows opaque blue;
+            // one IFD of 10 entries (tag, type, count, value), bits per sample at 134, pixels at 142
+            var data = new byte[142 + 64];
+            void put(int offset, int value) => BitConverter.GetBytes(value).CopyTo(data, offset);
+            Encoding.ASCII.GetBytes("II*\0").CopyTo(data, 0);
+            put(4, 8);
+            put(8, 10);
+            var entries = new[] { (256, 4, 1, 4), (257, 4, 1, 4), (258, 3, 4, 134), (259, 3, 1, 1), (262, 3, 1, 2),
+                (273, 4, 1, 142), (277, 3, 1, 4), (278, 4, 1, 4), (279, 4, 1, 64), (338, 3, 1, 2) };
+            for (int i = 0; i < entries.Length; i++)
+            {
+                var (tag, type, count, value) = entries[i];
+                put(10 + i * 12, tag | type << 16);
+                put(14 + i * 12, count);
+                put(18 + i * 12, value);
+            }
+            for (int i = 0; i < 4; i++) data[134 + i * 2] = 8;
+            for (int p = 0; p < 16; p++)
+                (p < 8 ? new byte[] { 255, 255, 0, 128 } : new byte[] { 0, 0, 255, 255 }).CopyTo(data, 142 + p * 4);
+            var file = Path.Combine(dir, "temp.tiff");
+            File.WriteAllBytes(file, data);
+
+            TextureConverter.ConvertImageToDDS_DXT5_NoMIPs(file);
+
+            Assert.Equal(TextureFileComprassion.DXT5, new TextureFile(Path.Combine(dir, "temp.dds")).Compression);
+            using (var image = Pfim.Dds.Create(new MemoryStream(File.ReadAllBytes(Path.Combine(dir, "temp.dds"))), new Pfim.PfimConfig()))
+            {
+                // B, G, R, A
+                Assert.Equal(new byte[] { 0, 255, 255, 128 }, image.Data.Take(4));
+                Assert.Equal(new byte[] { 255, 0, 0, 255 }, image.Data.Skip(60).Take(4));
+            }
         }
 
         [Fact]
