@@ -1,3 +1,4 @@
+using System.IO;
 using System.IO.Compression;
 
 namespace GaltaRa.Utilities.Systems
@@ -9,11 +10,26 @@ namespace GaltaRa.Utilities.Systems
     {
         /// <summary>
         /// Unpacks the archive into the target directory, which is created when missing. Without
-        /// overwrite an existing file throws, so the callers treat the archive as broken.
+        /// overwrite the files already there are kept (two models of one pack share a folder); a
+        /// broken archive throws, so the callers download it again.
         /// </summary>
         public static void Unzip(string archive, string targetDirectory, bool overwrite)
         {
-            ZipFile.ExtractToDirectory(archive, targetDirectory, overwrite);
+            if (overwrite)
+            {
+                ZipFile.ExtractToDirectory(archive, targetDirectory, true);
+                return;
+            }
+            using (ZipArchive zip = ZipFile.OpenRead(archive))
+            {
+                foreach (ZipArchiveEntry entry in zip.Entries)
+                {
+                    string file = Path.Combine(targetDirectory, entry.FullName);
+                    Directory.CreateDirectory(Path.GetDirectoryName(file));
+                    if (entry.Name != "" && !File.Exists(file))
+                        entry.ExtractToFile(file);
+                }
+            }
         }
 
         public static void UnZipWithOverwrite(string archive, string targetDirectory)
