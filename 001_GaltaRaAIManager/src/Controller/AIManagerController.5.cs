@@ -21,7 +21,7 @@ namespace GaltaRa.AIManager.Controller
         /// <summary>
         /// Compiles a plan into a BGL at location: assigns local airports, randomizes activity,
         /// exports TXT to a temp folder, and compiles it. Then it reloads the BGL, links airports
-        /// and fltsims, replaces the older plan, and records ALRAZO configurations in the
+        /// and fltsims, replaces the older plan, and records plans with a configuration in the
         /// FPDatabase.
         /// </summary>
         internal void compileFlightplan(Flightplan flightplan_input, string location, string filenameNewBGL, GaltaRa.Utilities.FlightSimulator.FSType fsType)
@@ -216,44 +216,10 @@ namespace GaltaRa.AIManager.Controller
                     currentlyInstalledOnlineFlightplan = null;
                 }
 
-                // Only setup plans whose configuration is of type ALRAZO get a database entry and a
-                // logo.
-                if (flightplan_input is Flightplan_Setup && ((Flightplan_Setup)flightplan_input).FlightplanConfiguration != null && ((Flightplan_Setup)flightplan_input).FlightplanConfiguration.ConfigType == 
-                    GaltaRa.Common.Flightplans.Configuration.Enum.FlightplanConfigurationFileType.ALRAZO)
+                // Only setup plans with a configuration get a database entry and a logo.
+                InstalledFlightplanDatabaseEntry newdbEntry = addFlightplanDatabaseEntry(flightplan_input, location, filenameNewBGL);
+                if (newdbEntry != null)
                 {
-                    InstalledFlightplanDatabaseEntry newdbEntry = new InstalledFlightplanDatabaseEntry(((Flightplan_Setup)flightplan_input).FlightplanConfiguration);
-                    newdbEntry.Filename = filenameNewBGL;
-                    newdbEntry.SourceURL = ((Flightplan_Setup)flightplan_input).ZIPSourceURL;
-
-                    // A missing FPDatabase file is created and saved empty. An existing file not
-                    // yet in LocalFlightplanDatabases is added in memory only.
-                    if (!File.Exists(Path.Combine(location, Properties.Resources.AIGAIM_FPDATABASE_NAME)))
-                    {
-                        Classes.Util.AIManagerLogger.logStackTrace("\tCreated new FPDatabase.xml in: " + location);
-                        InstalledFlightplanDatabase database = new InstalledFlightplanDatabase(Path.Combine(location, Properties.Resources.AIGAIM_FPDATABASE_NAME));
-                        LocalFlightplanDatabases.Add(database);
-                        database.save();
-                    }
-                    else if (LocalFlightplanDatabases.Where(n => n.Directory == location).Count() == 0)
-                    {
-                        //Kurzzeitig hinzufuegen
-                        var dbTemp = new InstalledFlightplanDatabase(Path.Combine(location, Properties.Resources.AIGAIM_FPDATABASE_NAME));
-                        LocalFlightplanDatabases.Add(dbTemp);
-                    }
-
-                    // Single throws if no database or several databases match this directory. The
-                    // exception ends in the catch below.
-                    if (!LocalFlightplanDatabases.Where(n => n.Directory == location).Single().UnabletoLoad)
-                    {
-                        LocalFlightplanDatabases.Where(n => n.Directory == location).Single().Airlines.Add(newdbEntry);
-                        Classes.Util.AIManagerLogger.logStackTrace("\tAdded DB-Entry");
-                    }
-                    else
-                    {
-                        Classes.Util.AIManagerLogger.logStackTrace("\tFPDatabase marked as unable to load!: " + location);
-                    }
-
-
                     // The plan gets the entry even when the database could not be loaded and the
                     // entry was not added.
                     installedPlan.DBEntry = newdbEntry;
@@ -268,6 +234,50 @@ namespace GaltaRa.AIManager.Controller
                 Classes.Util.AIManagerLogger.logStackTrace(ex.Message);
                 Classes.Util.AIManagerLogger.logStackTrace(ex.StackTrace);
             }
+        }
+
+        /// <summary>
+        /// Adds the entry of a plan compiled to filenameNewBGL to the FPDatabase at location and
+        /// saves it. Only setup plans with a configuration (ALRAZO or OCI) get one; else null.
+        /// </summary>
+        internal InstalledFlightplanDatabaseEntry addFlightplanDatabaseEntry(Flightplan flightplan_input, string location, string filenameNewBGL)
+        {
+            if (!(flightplan_input is Flightplan_Setup) || ((Flightplan_Setup)flightplan_input).FlightplanConfiguration == null)
+                return null;
+
+            InstalledFlightplanDatabaseEntry newdbEntry = new InstalledFlightplanDatabaseEntry(((Flightplan_Setup)flightplan_input).FlightplanConfiguration);
+            newdbEntry.Filename = filenameNewBGL;
+            newdbEntry.SourceURL = ((Flightplan_Setup)flightplan_input).ZIPSourceURL;
+
+            // A missing FPDatabase file is created. An existing file not yet in
+            // LocalFlightplanDatabases is loaded. It is saved with the new entry.
+            if (!File.Exists(Path.Combine(location, Properties.Resources.AIGAIM_FPDATABASE_NAME)))
+            {
+                Classes.Util.AIManagerLogger.logStackTrace("\tCreated new FPDatabase.xml in: " + location);
+                InstalledFlightplanDatabase database = new InstalledFlightplanDatabase(Path.Combine(location, Properties.Resources.AIGAIM_FPDATABASE_NAME));
+                LocalFlightplanDatabases.Add(database);
+                database.save();
+            }
+            else if (LocalFlightplanDatabases.Where(n => n.Directory == location).Count() == 0)
+            {
+                //Kurzzeitig hinzufuegen
+                var dbTemp = new InstalledFlightplanDatabase(Path.Combine(location, Properties.Resources.AIGAIM_FPDATABASE_NAME));
+                LocalFlightplanDatabases.Add(dbTemp);
+            }
+
+            // Single throws if no database or several databases match this directory. The
+            // exception ends in the catch of compileFlightplan.
+            if (!LocalFlightplanDatabases.Where(n => n.Directory == location).Single().UnabletoLoad)
+            {
+                LocalFlightplanDatabases.Where(n => n.Directory == location).Single().Airlines.Add(newdbEntry);
+                LocalFlightplanDatabases.Where(n => n.Directory == location).Single().save();
+                Classes.Util.AIManagerLogger.logStackTrace("\tAdded DB-Entry");
+            }
+            else
+            {
+                Classes.Util.AIManagerLogger.logStackTrace("\tFPDatabase marked as unable to load!: " + location);
+            }
+            return newdbEntry;
         }
 
         /// <summary>

@@ -388,6 +388,8 @@ namespace GaltaRa.AIManager.Controller
                 // none or several, Single throws and the whole report is skipped silently.
                 InstalledFlightplanDatabaseEntry entry = LocalFlightplanDatabases.Where(n => n.Directory == aigaim_addon_trafficfiles_sceneryLocation).Single().Airlines.Where(n => n.Filename == filename + ".bgl").Single();
                 InstalledFlightplans.Where(n => n.DBEntry != null && n.DBEntry == entry).Single().IsOCI = true;
+                // The plan holds the entry compileFlightplan made; the report and cleanup use it.
+                dbEntry = entry;
                 bool hasErrors = false;
                 string errorMessage = "";
                 foreach (Variation_Installed variation in InstalledFlightplans.Where(n => n.DBEntry != null && n.DBEntry == dbEntry).Single().Flightplan.Schedule.Variations)

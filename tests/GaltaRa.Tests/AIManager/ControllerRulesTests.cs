@@ -6,6 +6,8 @@ using GaltaRa.Common.FlightSimulator.Flightplans;
 using GaltaRa.Common.FlightSimulator.SimObjects;
 using GaltaRa.Common.FlightSimulator.SimObjects.ESP;
 using GaltaRa.Common.Flightplans;
+using GaltaRa.Common.Flightplans.Configuration;
+using GaltaRa.Common.Flightplans.Configuration.Enum;
 using GaltaRa.Common.Flightplans.Database;
 using GaltaRa.Databases.Airports;
 using GaltaRa.Databases.Combined;
@@ -91,6 +93,19 @@ namespace GaltaRa.Tests.AIManager
             Assert.Equal(new[] { "D-AIZB" }, second.Flightplan.Schedule.Variations.SelectMany(n => n.Registrations).Select(n => n.Registration));
             Assert.True(second.PartialInDatabase);
             Assert.False(database.PermitDBLoad(new FileInfo(path)));
+        }
+
+        [Fact]
+        public void OCIPlanCompiledAsBGL_GetsItsEntryInTheSavedFPDatabase()
+        {
+            controller.LocalFlightplanDatabases = new List<InstalledFlightplanDatabase>();
+            Flightplan_Setup plan = new Flightplan_Setup(new FlightplanConfiguration { ConfigType = FlightplanConfigurationFileType.OCI }) { ZIPSourceURL = "http://127.0.0.1/DLH.zip" };
+
+            InstalledFlightplanDatabaseEntry entry = controller.addFlightplanDatabaseEntry(plan, dir, "Traffic_DLH.bgl");
+
+            // Found as OCI_InstallProcess looks it up after the install, and read again at the next start
+            Assert.Same(entry, controller.LocalFlightplanDatabases.Where(n => n.Directory == dir).Single().Airlines.Where(n => n.Filename == "Traffic_DLH.bgl").Single());
+            Assert.Equal("http://127.0.0.1/DLH.zip", new InstalledFlightplanDatabase(Path.Combine(dir, "FP_Database.xml")).Airlines.Single().SourceURL);
         }
 
         SimObject simObject(string name, string cfg, params Model[] models)
