@@ -551,9 +551,10 @@ namespace GaltaRa.AIManager.Controller
                 }
             }
 
-            if (OCI_MSFS_VisLibUpdateRequired())
+            // The MSFS libraries count only for MSFS.
+            if (FS_Selected == FSType.MSFS2020 && OCI_MSFS_VisLibUpdateRequired())
                 return false;
-            if (OCI_MSFS_ModelBehaviourUpdateRequired())
+            if (FS_Selected == FSType.MSFS2020 && OCI_MSFS_ModelBehaviourUpdateRequired())
                 return false;
 
             return true;

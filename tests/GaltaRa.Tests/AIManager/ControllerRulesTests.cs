@@ -5,6 +5,7 @@ using GaltaRa.AIManager.Controller;
 using GaltaRa.Common.FlightSimulator.Flightplans;
 using GaltaRa.Common.FlightSimulator.SimObjects;
 using GaltaRa.Common.FlightSimulator.SimObjects.ESP;
+using GaltaRa.Common.FlightSimulator.SimObjects.OCI;
 using GaltaRa.Common.Flightplans;
 using GaltaRa.Common.Flightplans.Configuration;
 using GaltaRa.Common.Flightplans.Configuration.Enum;
@@ -106,6 +107,22 @@ namespace GaltaRa.Tests.AIManager
             // Found as OCI_InstallProcess looks it up after the install, and read again at the next start
             Assert.Same(entry, controller.LocalFlightplanDatabases.Where(n => n.Directory == dir).Single().Airlines.Where(n => n.Filename == "Traffic_DLH.bgl").Single());
             Assert.Equal("http://127.0.0.1/DLH.zip", new InstalledFlightplanDatabase(Path.Combine(dir, "FP_Database.xml")).Airlines.Single().SourceURL);
+        }
+
+        [Fact]
+        public void OCIContentUpToDate_OnP3DWithCurrentModels()
+        {
+            controller.combinedDB = new CombinedDB();
+            SimObject b738 = simObject("B738", "[fltsim.0]\ntitle=Boeing 737-800 Lufthansa\n");
+            b738.OCIInformation = new OCISimObjectInformation();
+            b738.OCIInformation.Entries.Add(new OCISimObjectEntry("TFS_B738_WL") { Version = controller.combinedDB.getModelByIdentifyer("TFS_B738_WL").Version });
+            controller.SimObjects = new ObservableCollection<SimObject> { b738 };
+            controller.FS_Selected = FSType.P3Dv5;
+            // The MSFS library versions as the online lookup leaves them; P3D has no MSFS packages.
+            controller.onlineVisLibVersion_MSFS = controller.onlineModelBehaviorVersion_MSFS = "1.0.0";
+            controller.localVisLibVersion_MSFS = controller.localModelBehaviorVersion_MSFS = "0.0.0";
+
+            Assert.True(controller.OCI_AllSimObjectContentUpToDate());
         }
 
         SimObject simObject(string name, string cfg, params Model[] models)
