@@ -52,13 +52,13 @@ namespace GaltaRa.AIManager.Controller
 
                 foreach (OnlineFlightplan fp in selectedFps)
                 {
-                    // Cancel is checked only before a package starts, so a package already
-                    // installing always runs to completion.
-                    if (OCIBulk_Cancel) { break; }
                     // Pause only waits between packages. Each 50 ms the dispatcher is pumped so
                     // the bulk window's buttons stay responsive and OCIBulk_Stop can be cleared
                     // again. Without the pump, the UI thread would block here for good.
-                    while (OCIBulk_Stop) { Thread.Sleep(50); Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate { })); }
+                    while (OCIBulk_Stop && !OCIBulk_Cancel) { Thread.Sleep(50); Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate { })); }
+                    // Cancel is checked only before a package starts, so a package already
+                    // installing always runs to completion. Stop also ends a pause.
+                    if (OCIBulk_Cancel) { break; }
 
                     try
                     {
