@@ -337,7 +337,8 @@ namespace GaltaRa.AIManager.Controller
 
 				try
 				{
-					Directory.Delete(aigaim_addon.Path, true);
+					if (FS_Selected != FSType.MSFS2020)
+						Directory.Delete(aigaim_addon.Path, true);
 					
 					try
 					{
