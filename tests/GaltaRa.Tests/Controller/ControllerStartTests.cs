@@ -48,6 +48,21 @@ namespace GaltaRa.Tests.Controller
             typeof(AIManagerController).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(controller, null);
         }
 
+        // The library joins its config paths with "\": on Linux these are file names in PROGRAMDATA.
+        static void loadP3DData(AIManagerController controller, string programData)
+        {
+            string saved = Environment.GetEnvironmentVariable("PROGRAMDATA");
+            Environment.SetEnvironmentVariable("PROGRAMDATA", programData);
+            try
+            {
+                call(controller, "loadP3DData");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PROGRAMDATA", saved);
+            }
+        }
+
         static void write(string file, string content)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(file));
@@ -91,7 +106,6 @@ namespace GaltaRa.Tests.Controller
         [Fact]
         public void LoadP3DData_ReadsTheAddonsCfg_AndFindsTheOCIAddonUntilItIsRemoved()
         {
-            // The library joins its config paths with "\": on Linux these are file names in PROGRAMDATA.
             string programData = Path.Combine(root, "programdata");
             string fs = Path.Combine(root, "P3D");
             string oci = Path.Combine(root, "OCI", "OCI-Configuration");
@@ -104,17 +118,7 @@ namespace GaltaRa.Tests.Controller
                 + "</AddOn.Name><AddOn.Component><Category>SimObjects</Category><Path>" + aircraft + "</Path></AddOn.Component></SimBase.Document>");
             Settings.Default.FlightSimulator_Path = fs;
             AIManagerController controller = controllerFor(FSType.P3Dv6);
-
-            string saved = Environment.GetEnvironmentVariable("PROGRAMDATA");
-            Environment.SetEnvironmentVariable("PROGRAMDATA", programData);
-            try
-            {
-                call(controller, "loadP3DData");
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("PROGRAMDATA", saved);
-            }
+            loadP3DData(controller, programData);
 
             Assert.Equal(new[] { fs + "\\SimObjects\\Airplanes", aircraft }, controller.SimConfig.SimObjectDirectories);
             Assert.True(controller.AIGAIMAddonPresent());
@@ -131,17 +135,7 @@ namespace GaltaRa.Tests.Controller
             write(Path.Combine(programData, "Microsoft\\FSX\\scenery.cfg"), "[Area.001]\r\nTitle=World\r\nLocal=Scenery\\World\r\nActive=TRUE\r\n");
             Settings.Default.FlightSimulator_Path = Path.Combine(root, "FSX");
             AIManagerController controller = controllerFor(FSType.FSX);
-
-            string saved = Environment.GetEnvironmentVariable("PROGRAMDATA");
-            Environment.SetEnvironmentVariable("PROGRAMDATA", programData);
-            try
-            {
-                call(controller, "loadP3DData");
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("PROGRAMDATA", saved);
-            }
+            loadP3DData(controller, programData);
 
             Assert.Equal(new[] { Path.Combine(root, "FSX") + "\\Scenery\\World" }, controller.SimConfig.SceneryDirectories);
             Assert.Empty(controller.SimConfig.SimObjectDirectories);
