@@ -454,7 +454,7 @@ namespace GaltaRa.AIManager.Controller
                             }
                             // The wait loop below ends only when every worker it counted has
                             // reached this line, whether its file was read or not.
-                            done++;
+                            Interlocked.Increment(ref done);
                         };
 
                         count++;
