@@ -43,6 +43,10 @@ namespace GaltaRa.Tests.AIManager
             Assert.Equal(2023, plan.Season.Year);
             Assert.Equal(2, plan.Version);
             Assert.Equal(0.5, online("LANVORA_DLH_Summer_2023b5.zip").Version);
+            // An upper-case suffix is read and removed like a lower-case one
+            plan = online("LANVORA_DLH_Summer_2023V2.zip");
+            Assert.Equal(2023, plan.Season.Year);
+            Assert.Equal(2, plan.Version);
         }
 
         [Fact]

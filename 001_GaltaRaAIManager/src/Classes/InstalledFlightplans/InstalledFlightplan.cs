@@ -343,12 +343,12 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans
             if (version.IsMatch(ShortFilename.ToLower()))
             {
                 Version = int.Parse(ShortFilename.ToLower().Split('v').Last());
-                ShortFilename = ShortFilename.Replace("v" + Version, "");
+                ShortFilename = ShortFilename.Replace("v" + Version, "", StringComparison.OrdinalIgnoreCase);
             }
             else if (beta.IsMatch(ShortFilename.ToLower()))
             {
                 Version = (int.Parse(ShortFilename.ToLower().Split('b').Last()) / 10.0);
-                ShortFilename = ShortFilename.Replace("b" + ShortFilename.ToLower().Split('b').Last(), "");
+                ShortFilename = ShortFilename.Replace("b" + ShortFilename.ToLower().Split('b').Last(), "", StringComparison.OrdinalIgnoreCase);
             }
             else
             {

@@ -144,7 +144,7 @@ namespace GaltaRa.AIManager.Classes.OnlineFlightplans
             {
                 this.Version = Int32.Parse(filename.ToLower().Split('v').Last());
 
-                filename = filename.Replace("v" + filename.ToLower().Split('v').Last(), "");
+                filename = filename.Replace("v" + filename.ToLower().Split('v').Last(), "", StringComparison.OrdinalIgnoreCase);
             }
             else if (regexB.IsMatch(filename.ToLower()))
             {
@@ -152,7 +152,7 @@ namespace GaltaRa.AIManager.Classes.OnlineFlightplans
 
                 this.Version = subversion / 10;
 
-                filename = filename.Replace("b" + filename.ToLower().Split('b').Last(), "");
+                filename = filename.Replace("b" + filename.ToLower().Split('b').Last(), "", StringComparison.OrdinalIgnoreCase);
             }
             else
             {

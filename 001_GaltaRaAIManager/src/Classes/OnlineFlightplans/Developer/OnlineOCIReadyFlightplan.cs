@@ -43,13 +43,13 @@ namespace GaltaRa.AIManager.Classes.OnlineFlightplans.Developer
             if (version.IsMatch(modifiedFilename.ToLower()))
             {
                 Version = int.Parse(modifiedFilename.ToLower().Split('v').Last());
-                modifiedFilename = modifiedFilename.Replace("v" + modifiedFilename.ToLower().Split('v').Last(), "");
+                modifiedFilename = modifiedFilename.Replace("v" + modifiedFilename.ToLower().Split('v').Last(), "", StringComparison.OrdinalIgnoreCase);
             }
             else if (beta.IsMatch(modifiedFilename.ToLower()))
             {
                 // A beta suffix becomes a fraction of ten, so "b5" gives 0.5.
                 Version = (int.Parse(modifiedFilename.ToLower().Split('b').Last()) / 10.0);
-                modifiedFilename = modifiedFilename.Replace("b" + modifiedFilename.ToLower().Split('b').Last(), "");
+                modifiedFilename = modifiedFilename.Replace("b" + modifiedFilename.ToLower().Split('b').Last(), "", StringComparison.OrdinalIgnoreCase);
             }
             else
             {
