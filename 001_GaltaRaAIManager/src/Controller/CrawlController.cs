@@ -121,7 +121,7 @@ namespace GaltaRa.AIManager.Controller
                             cleanList.Remove(test);
                             cleanList.Add(oF);
                         }
-                        else if (test.Season.Year == oF.Season.Year && test.Season.TimeOfYear == oF.Season.TimeOfYear && !test.SpecialModelString.Equals(oF.SpecialModelString)) //check if its the same time within the same year and same version but it's a new special model
+                        else if (test.Season.Year == oF.Season.Year && test.Season.TimeOfYear == oF.Season.TimeOfYear && test.Version == oF.Version && !test.SpecialModelString.Equals(oF.SpecialModelString)) //check if its the same time within the same year and same version but it's a new special model
                         {
                             cleanList.Remove(test);
                             cleanList.Add(oF);
