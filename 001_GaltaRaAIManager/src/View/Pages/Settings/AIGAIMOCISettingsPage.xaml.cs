@@ -130,7 +130,8 @@ namespace GaltaRa.AIManager.View.Pages.Settings
         {
             // Archives are written before the check. Selecting any payware clears the
             // freeware-only flag, which is never set back to true here and persists only on a
-            // later Settings.Default.Save().
+            // later Settings.Default.Save(). With no payware file there is nothing to save.
+            if (this.controller.PaywareSettingsFile == null) { return; }
             this.controller.PaywareSettingsFile.Save();
             bool at_least_one_used = false;
 

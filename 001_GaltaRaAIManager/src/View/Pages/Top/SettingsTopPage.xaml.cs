@@ -15,11 +15,11 @@ namespace GaltaRa.AIManager.View.Pages.Top
 
         /// <summary>
         /// When only freeware is allowed, this turns off every payware archive and writes the
-        /// payware file. It always returns true.
+        /// payware file, if there is one. It always returns true.
         /// </summary>
         private bool validateSettings()
         {
-            if (Properties.Settings.Default.OCI_ONLYFREEWARE)
+            if (Properties.Settings.Default.OCI_ONLYFREEWARE && this.ctr.PaywareSettingsFile != null)
             {
                 foreach (Common.FlightSimulator.SimObjects.OCI.PaywareArchive archiveInfo in this.ctr.PaywareSettingsFile.PaywareArchives) { archiveInfo.Use = false; }
                 this.ctr.PaywareSettingsFile.Save();
