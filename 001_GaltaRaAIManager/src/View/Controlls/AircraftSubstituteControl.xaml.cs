@@ -41,8 +41,8 @@ namespace GaltaRa.AIManager.View.Controlls
                 else
                 {
                     // When the seeks find nothing, fall back to models whose atc_airline contains
-                    // the configured ATC airline.
-                    this.updateComboBox(this.controller.findSubsitutesByPatters(this.aircraft, "atc_airline=*" + this.flightplanConfiguration.ATC_Airline + "*"));
+                    // the configured ATC airline (any atc_airline with no configuration).
+                    this.updateComboBox(this.controller.findSubsitutesByPatters(this.aircraft, "atc_airline=*" + this.flightplanConfiguration?.ATC_Airline + "*"));
                 }
             }
             else
