@@ -87,6 +87,13 @@ namespace GaltaRa.AIManager.View
                 }
                 catch { }
             }
+            else
+            {
+                this.pageFrame.Content = new Unsupported();
+                this.buttonBack.IsEnabled = false;
+                this.buttonConfiguration.IsEnabled = false;
+                this.buttonInstall.IsEnabled = false;
+            }
 
         }
 
