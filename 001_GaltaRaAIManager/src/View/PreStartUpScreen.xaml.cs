@@ -88,6 +88,8 @@ namespace GaltaRa.AIManager.View
 		private void button_Click(object sender, RoutedEventArgs e)
 		{
 			InstalledFSVersion selected = comboBoxFSVersions.SelectedItem as InstalledFSVersion;
+			// Nothing chosen yet: the window stays open until a version is picked.
+			if (selected == null) { return; }
 			// Stored as the FSType enum name, for example FSType.FSXSE becomes "FSXSE".
 			Settings.Default.FlightSimulator_Version = selected.FSType.ToString();
 			Settings.Default.FlightSimulator_Path = selected.Location.ToString();
