@@ -367,9 +367,9 @@ namespace GaltaRa.AIManager.Controller
                         cfgEntry.Description = modelDBEntry.Identifyer;
                     }
                     // MSFS2020 models without an FSX build get a model.<Texture> folder per
-                    // livery, holding a model.cfg that points at the shared model folder. glTF
-                    // keeps the xml file name; MDL drops the extension. For example, MDLFile
-                    // "x\a.mdl" with Modelfolder "b" gives "normal=../model.b/a".
+                    // livery, holding a model.cfg that points at the model folder of this update.
+                    // glTF keeps the xml file name; MDL drops the extension. For example, MDLFile
+                    // "x\a.mdl" with Folder "b" gives "normal=../model.b/a".
                     if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS2020 && combinedDB.getModelByIdentifyer(cfgEntry.Description).Short_Identifyer == modelDBEntry.Short_Identifyer && modelDBEntry.FSType.Contains(Utilities.FlightSimulator.FSType.FSX) == false) {
                         string oldDir = Path.Combine(finalDirectory, "model." + cfgEntry.Texture);
                         if (!Directory.Exists(oldDir)) {
@@ -381,17 +381,17 @@ namespace GaltaRa.AIManager.Controller
                         if (modelDBEntry.MDLFile.ToLower().EndsWith(".xml")) {
                             using (StreamWriter sw = new StreamWriter(Path.Combine(oldDir, "model.cfg"))) {
                                 sw.WriteLine("[models]");                     
-                                if (simObject.OCIInformation.Entries.Where(x => x.Modelfolder != "").Single().Modelfolder != "") {
-                                    sw.WriteLine("normal=../model." + simObject.OCIInformation.Entries.Where(x => x.Modelfolder != "").Single().Modelfolder + "/" + modelDBEntry.MDLFile.Split('\\').Last());
+                                if (modelDBEntry.Folder != null && modelDBEntry.Folder != "") {
+                                    sw.WriteLine("normal=../model." + modelDBEntry.Folder + "/" + modelDBEntry.MDLFile.Split('\\').Last());
                                 } else {
-                                    sw.WriteLine("normal=../model" + simObject.OCIInformation.Entries.Where(x => x.Modelfolder != "").Single().Modelfolder + "/" + modelDBEntry.MDLFile.Split('\\').Last());
+                                    sw.WriteLine("normal=../model/" + modelDBEntry.MDLFile.Split('\\').Last());
                                 }
                             }
                         } else {
                             using (StreamWriter sw = new StreamWriter(Path.Combine(oldDir, "model.cfg"))) {
                                 sw.WriteLine("[models]");
-                                if (simObject.OCIInformation.Entries.Where(x => x.Modelfolder != "").Single().Modelfolder != "") {
-                                    sw.WriteLine("normal=../model." + simObject.OCIInformation.Entries.Where(x => x.Modelfolder != "").Single().Modelfolder + "/" + modelDBEntry.MDLFile.Split('\\').Last().Replace(".MDL", "").Replace(".mdl", ""));
+                                if (modelDBEntry.Folder != null && modelDBEntry.Folder != "") {
+                                    sw.WriteLine("normal=../model." + modelDBEntry.Folder + "/" + modelDBEntry.MDLFile.Split('\\').Last().Replace(".MDL", "").Replace(".mdl", ""));
                                 } else {
                                     sw.WriteLine("normal=../model/" + modelDBEntry.MDLFile.Split('\\').Last().Replace(".MDL", "").Replace(".mdl", ""));
                                 }
@@ -451,9 +451,10 @@ namespace GaltaRa.AIManager.Controller
                 } else {
                     OCI_InstallSoundAI(modelDBEntry, simObject);
                 }
-                // Version, folder name and developer are recorded only after all file steps
-                // succeed. A failed update keeps the old version recorded.
+                // Version, model folder, folder name and developer are recorded only after all
+                // file steps succeed. A failed update keeps the old version recorded.
                 SimObjects.Where(x => x == simObject).Single().UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.INSTALLED, modelDBEntry.Version);
+                SimObjects.Where(x => x == simObject).Single().UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.FOLDER, modelDBEntry.Folder);
                 SimObjects.Where(x => x == simObject).Single().UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.SimObject_Foldername, modelDBEntry.Identifyer);
                 SimObjects.Where(x => x == simObject).Single().UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.DEVELOPER, modelDBEntry.DeveloperName);
                 OCI_UpdateCFG(simObject, modelDBEntry);
