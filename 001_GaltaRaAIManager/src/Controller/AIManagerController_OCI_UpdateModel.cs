@@ -140,7 +140,8 @@ namespace GaltaRa.AIManager.Controller
                         bool skipConversion = true;
                         string conversionDir = Path.Combine(finalDirectory, "oci.dynamiclight", modelDBEntry.Identifyer);
                         // Deleting and recreating the folder leaves it empty before the new
-                        // lightmaps are copied in.
+                        // lightmaps are copied in, so each lightmap has no stored copy and counts
+                        // as new: the liveries have not been converted with it yet.
                         if (Directory.Exists(conversionDir)) {
                             Directory.Delete(conversionDir, true);
                         }
@@ -162,6 +163,8 @@ namespace GaltaRa.AIManager.Controller
                                         }
                                     }
                                 }
+                            } else {
+                                skipConversion = false;
                             }
                             File.Copy(tempPath, Path.Combine(conversionDir, fi.Name), true);
                         }                        
