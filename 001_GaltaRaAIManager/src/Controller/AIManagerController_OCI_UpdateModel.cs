@@ -118,9 +118,9 @@ namespace GaltaRa.AIManager.Controller
                     // texture.cfg is rewritten with only the simulator fallback. No entry is left
                     // pointing at the deleted folder.
                     simObject.UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.HASTEXTURES, false);
-                    if (Directory.Exists(Path.Combine(finalDirectory, "texture." + modelDBEntry.Short_Identifyer))) {
-                        Directory.Delete(Path.Combine(finalDirectory, "texture." + modelDBEntry.Short_Identifyer), true);
-                        foreach (Common.FlightSimulator.SimObjects.Fltsim configEntry in simObject.CFG.Entries.Where(x => x.Texture.Count() > 0)) {
+                    if (Directory.Exists(Path.Combine(finalDirectory, "oci.texture_" + modelDBEntry.Short_Identifyer))) {
+                        Directory.Delete(Path.Combine(finalDirectory, "oci.texture_" + modelDBEntry.Short_Identifyer), true);
+                        foreach (Common.FlightSimulator.SimObjects.Fltsim configEntry in simObject.CFG.Entries.Where(x => x.Texture.Count() > 0 && Directory.Exists(Path.Combine(finalDirectory, "texture." + x.Texture)))) {
                             using (StreamWriter fs = new StreamWriter(Path.Combine(finalDirectory, "texture." + configEntry.Texture) + "\\texture.cfg", false, Encoding.Default)) {
                                 fs.WriteLine("[fltsim]");
                                 if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS2020) {
@@ -404,7 +404,7 @@ namespace GaltaRa.AIManager.Controller
                     // For MSFS2020 glTF models, plain .dds files are renamed to .PNG.DDS,
                     // replacing any file of that name, and flipped vertically. The whole path is
                     // upper-cased, which Windows paths tolerate.
-                    if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS2020 && modelDBEntry.MDLFile.ToLower().EndsWith(".xml")) {
+                    if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS2020 && modelDBEntry.MDLFile.ToLower().EndsWith(".xml") && Directory.Exists(Path.Combine(finalDirectory, "texture." + cfgEntry.Texture))) {
                         string texturePath = Path.Combine(finalDirectory, "texture." + cfgEntry.Texture);
                         foreach (string textureFileDDS in Directory.EnumerateFiles(texturePath, "*.dds")) {
                             if (!textureFileDDS.ToLower().EndsWith(".png.dds")) {
