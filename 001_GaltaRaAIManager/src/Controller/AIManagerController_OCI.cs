@@ -159,6 +159,10 @@ namespace GaltaRa.AIManager.Controller
                     skipManualDownload = false;
                 }
 
+                // A repair starts from no online plan, so OCI_InstallProcess takes no plan left
+                // over from an earlier install as the repaired plan's previous install.
+                currentlyInstalledOnlineFlightplan = null;
+
                 foreach (Flightplan_Setup fp in selectedFps)
                 {
                     try
