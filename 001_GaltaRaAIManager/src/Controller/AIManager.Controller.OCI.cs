@@ -252,9 +252,9 @@ namespace GaltaRa.AIManager.Controller
                     AIManagerLogger.logStackTrace(ec.StackTrace);
                 }
             }
-            // The prompt and the bulk repair run only when more than 10 plans are queued.
+            // The prompt and the bulk repair run when at least one plan is queued.
             // Declining returns without repairing.
-            if (faultyFlightplans.Count > 10)
+            if (faultyFlightplans.Count > 0)
             {
                 MessageBoxResult result = MessageBox.Show("AIM needs to reinstall " + faultyFlightplans.Count + " flightplans. Do you want to continue now?", "Reinstall", MessageBoxButton.YesNo);
                 if (result != MessageBoxResult.Yes)
