@@ -601,6 +601,36 @@ namespace GaltaRa.AIManager.Controller
                 Common.MSFS2020.Packages.PackageContent packageContent = new Common.MSFS2020.Packages.PackageContent();
                 packageContent.Save(BASE_DIRECTORY);
 
+                // Create Link
+                if (!selectedPath.ToLower().StartsWith(Path.Combine(Properties.Settings.Default.FlightSimulator_MSFS_PackagePath, "Community").ToLower()))
+                {
+                    String LINK_DIRECTORY = Path.Combine(Properties.Settings.Default.FlightSimulator_MSFS_PackagePath, "Community", "lanvora-aitraffic-oci-beta");
+                    // Both paths go into a cmd.exe command line inside double quotes. A quote in a
+                    // path would end the argument early, and cmd expands %name% sequences, so such
+                    // paths get no link and only a log entry.
+                    if (LINK_DIRECTORY.IndexOfAny(new char[] { '"', '%' }) >= 0 || BASE_DIRECTORY.IndexOfAny(new char[] { '"', '%' }) >= 0)
+                    {
+                        AIManagerLogger.logStackTrace("Unable to create the link to the OCI package: the path contains unsupported characters");
+                    }
+                    else
+                    {
+                        using (Process p = new Process
+                        {
+                            StartInfo = new ProcessStartInfo("cmd.exe", " /C mklink /J \"" + LINK_DIRECTORY + "\" \"" + (BASE_DIRECTORY) + "\"")
+                            {
+                                CreateNoWindow = true,
+                                UseShellExecute = false
+                            }
+                        })
+                        {
+                            p.Start();
+                            // Waiting ensures the junction exists before the packages are read
+                            // and the package is looked up by its title.
+                            p.WaitForExit();
+                        }
+                    }
+                }
+
                 loadMSFSData();
 
 
@@ -630,37 +660,6 @@ namespace GaltaRa.AIManager.Controller
                     sw.WriteLine("- The copyright of each installed file remains by the original author. Your are not allowed to modify and/or upload it without the written premission of the author.");
                     sw.WriteLine("- You are not allowed to distribute the files without the written premission of the author.");
                 }
-
-                // Create Link
-                if (!selectedPath.ToLower().StartsWith(Path.Combine(Properties.Settings.Default.FlightSimulator_MSFS_PackagePath, "Community").ToLower()))
-                {
-                    String LINK_DIRECTORY = Path.Combine(Properties.Settings.Default.FlightSimulator_MSFS_PackagePath, "Community", "lanvora-aitraffic-oci-beta");
-                    // Both paths go into a cmd.exe command line inside double quotes. A quote in a
-                    // path would end the argument early, and cmd expands %name% sequences, so such
-                    // paths get no link and only a log entry.
-                    if (LINK_DIRECTORY.IndexOfAny(new char[] { '"', '%' }) >= 0 || BASE_DIRECTORY.IndexOfAny(new char[] { '"', '%' }) >= 0)
-                    {
-                        AIManagerLogger.logStackTrace("Unable to create the link to the OCI package: the path contains unsupported characters");
-                    }
-                    else
-                    {
-                        using (Process p = new Process
-                        {
-                            StartInfo = new ProcessStartInfo("cmd.exe", " /C mklink /J \"" + LINK_DIRECTORY + "\" \"" + (BASE_DIRECTORY) + "\"")
-                            {
-                                CreateNoWindow = true,
-                                UseShellExecute = false
-                            }
-                        })
-                        {
-                            p.Start();
-                            // Waiting ensures the command has finished before the quick-action
-                            // buttons are shown.
-                            p.WaitForExit();
-                        }
-                    }
-                }
-
 
                 DisplayOCIQuickActionButtons();
                 #endregion
