@@ -461,7 +461,7 @@ namespace GaltaRa.AIManager.Controller
             }
             result = MessageBox.Show("Restart AI Manager now!", "Restart", MessageBoxButton.OK);
             if (result == MessageBoxResult.OK)
-                System.Windows.Forms.Application.Exit();
+                Application.Current.Shutdown();
         }
 
         internal void OCI_SetUpPaywareInformation()
