@@ -45,7 +45,7 @@ namespace GaltaRa.AIManager.Controller
                     Bitmap dynm = new Bitmap(dynmicLightiamgefiel);
                     // The texture is resized to the overlay's width and height and decoded again,
                     // so both images are read at the same size below.
-                    if (dynm.Height != dDSImage.BitmapImage.Height)
+                    if (dynm.Height != dDSImage.BitmapImage.Height || dynm.Width != dDSImage.BitmapImage.Width)
                     {
                         GaltaRa.AIManager.Classes.Util.AIManagerLogger.logStackTrace(DateTime.Now.ToString() + " - Resize Lightmap to DL");
                         TextureConverter.ReziseDDS(textureFileFullpath, dynm.Width, dynm.Height);
@@ -117,7 +117,7 @@ namespace GaltaRa.AIManager.Controller
                 if (File.Exists(textureFileP3D))
                 {
                     DDSImage texturFileP3D = new DDSImage(textureFileP3D, alphaValue);
-                    if (alphaAddon.Height != texturFileP3D.BitmapImage.Height)
+                    if (alphaAddon.Height != texturFileP3D.BitmapImage.Height || alphaAddon.Width != texturFileP3D.BitmapImage.Width)
                     {
                         GaltaRa.Textures.Converter.TextureConverter.ReziseDDS(textureFileP3D, alphaAddon.Width, alphaAddon.Height);
                         texturFileP3D = new DDSImage(textureFileP3D, alphaValue);
@@ -176,7 +176,7 @@ namespace GaltaRa.AIManager.Controller
                 {
                     DDSImage ddsImage = new DDSImage(textureFileFullpath, -1);
 
-                    if (lm_bmp.Height != ddsImage.BitmapImage.Height)
+                    if (lm_bmp.Height != ddsImage.BitmapImage.Height || lm_bmp.Width != ddsImage.BitmapImage.Width)
                     {
                         GaltaRa.Textures.Converter.TextureConverter.ReziseDDS(textureFileFullpath, lm_bmp.Width, lm_bmp.Height);
                         ddsImage = new DDSImage(textureFileFullpath, -1);
