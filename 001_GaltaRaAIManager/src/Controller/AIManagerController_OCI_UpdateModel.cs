@@ -118,9 +118,9 @@ namespace GaltaRa.AIManager.Controller
                     // texture.cfg is rewritten with only the simulator fallback. No entry is left
                     // pointing at the deleted folder.
                     simObject.UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.HASTEXTURES, false);
-                    if (Directory.Exists(Path.Combine(finalDirectory, "texture." + modelDBEntry.Short_Identifyer))) {
-                        Directory.Delete(Path.Combine(finalDirectory, "texture." + modelDBEntry.Short_Identifyer), true);
-                        foreach (Common.FlightSimulator.SimObjects.Fltsim configEntry in simObject.CFG.Entries.Where(x => x.Texture.Count() > 0)) {
+                    if (Directory.Exists(Path.Combine(finalDirectory, "oci.texture_" + modelDBEntry.Short_Identifyer))) {
+                        Directory.Delete(Path.Combine(finalDirectory, "oci.texture_" + modelDBEntry.Short_Identifyer), true);
+                        foreach (Common.FlightSimulator.SimObjects.Fltsim configEntry in simObject.CFG.Entries.Where(x => x.Texture.Count() > 0 && Directory.Exists(Path.Combine(finalDirectory, "texture." + x.Texture)))) {
                             using (StreamWriter fs = new StreamWriter(Path.Combine(finalDirectory, "texture." + configEntry.Texture) + "\\texture.cfg", false, Encoding.Default)) {
                                 fs.WriteLine("[fltsim]");
                                 if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS2020) {
@@ -140,7 +140,8 @@ namespace GaltaRa.AIManager.Controller
                         bool skipConversion = true;
                         string conversionDir = Path.Combine(finalDirectory, "oci.dynamiclight", modelDBEntry.Identifyer);
                         // Deleting and recreating the folder leaves it empty before the new
-                        // lightmaps are copied in.
+                        // lightmaps are copied in, so each lightmap has no stored copy and counts
+                        // as new: the liveries have not been converted with it yet.
                         if (Directory.Exists(conversionDir)) {
                             Directory.Delete(conversionDir, true);
                         }
@@ -162,6 +163,8 @@ namespace GaltaRa.AIManager.Controller
                                         }
                                     }
                                 }
+                            } else {
+                                skipConversion = false;
                             }
                             File.Copy(tempPath, Path.Combine(conversionDir, fi.Name), true);
                         }                        
@@ -367,9 +370,9 @@ namespace GaltaRa.AIManager.Controller
                         cfgEntry.Description = modelDBEntry.Identifyer;
                     }
                     // MSFS2020 models without an FSX build get a model.<Texture> folder per
-                    // livery, holding a model.cfg that points at the shared model folder. glTF
-                    // keeps the xml file name; MDL drops the extension. For example, MDLFile
-                    // "x\a.mdl" with Modelfolder "b" gives "normal=../model.b/a".
+                    // livery, holding a model.cfg that points at the model folder of this update.
+                    // glTF keeps the xml file name; MDL drops the extension. For example, MDLFile
+                    // "x\a.mdl" with Folder "b" gives "normal=../model.b/a".
                     if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS2020 && combinedDB.getModelByIdentifyer(cfgEntry.Description).Short_Identifyer == modelDBEntry.Short_Identifyer && modelDBEntry.FSType.Contains(Utilities.FlightSimulator.FSType.FSX) == false) {
                         string oldDir = Path.Combine(finalDirectory, "model." + cfgEntry.Texture);
                         if (!Directory.Exists(oldDir)) {
@@ -381,17 +384,17 @@ namespace GaltaRa.AIManager.Controller
                         if (modelDBEntry.MDLFile.ToLower().EndsWith(".xml")) {
                             using (StreamWriter sw = new StreamWriter(Path.Combine(oldDir, "model.cfg"))) {
                                 sw.WriteLine("[models]");                     
-                                if (simObject.OCIInformation.Entries.Where(x => x.Modelfolder != "").Single().Modelfolder != "") {
-                                    sw.WriteLine("normal=../model." + simObject.OCIInformation.Entries.Where(x => x.Modelfolder != "").Single().Modelfolder + "/" + modelDBEntry.MDLFile.Split('\\').Last());
+                                if (modelDBEntry.Folder != null && modelDBEntry.Folder != "") {
+                                    sw.WriteLine("normal=../model." + modelDBEntry.Folder + "/" + modelDBEntry.MDLFile.Split('\\').Last());
                                 } else {
-                                    sw.WriteLine("normal=../model" + simObject.OCIInformation.Entries.Where(x => x.Modelfolder != "").Single().Modelfolder + "/" + modelDBEntry.MDLFile.Split('\\').Last());
+                                    sw.WriteLine("normal=../model/" + modelDBEntry.MDLFile.Split('\\').Last());
                                 }
                             }
                         } else {
                             using (StreamWriter sw = new StreamWriter(Path.Combine(oldDir, "model.cfg"))) {
                                 sw.WriteLine("[models]");
-                                if (simObject.OCIInformation.Entries.Where(x => x.Modelfolder != "").Single().Modelfolder != "") {
-                                    sw.WriteLine("normal=../model." + simObject.OCIInformation.Entries.Where(x => x.Modelfolder != "").Single().Modelfolder + "/" + modelDBEntry.MDLFile.Split('\\').Last().Replace(".MDL", "").Replace(".mdl", ""));
+                                if (modelDBEntry.Folder != null && modelDBEntry.Folder != "") {
+                                    sw.WriteLine("normal=../model." + modelDBEntry.Folder + "/" + modelDBEntry.MDLFile.Split('\\').Last().Replace(".MDL", "").Replace(".mdl", ""));
                                 } else {
                                     sw.WriteLine("normal=../model/" + modelDBEntry.MDLFile.Split('\\').Last().Replace(".MDL", "").Replace(".mdl", ""));
                                 }
@@ -401,7 +404,7 @@ namespace GaltaRa.AIManager.Controller
                     // For MSFS2020 glTF models, plain .dds files are renamed to .PNG.DDS,
                     // replacing any file of that name, and flipped vertically. The whole path is
                     // upper-cased, which Windows paths tolerate.
-                    if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS2020 && modelDBEntry.MDLFile.ToLower().EndsWith(".xml")) {
+                    if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS2020 && modelDBEntry.MDLFile.ToLower().EndsWith(".xml") && Directory.Exists(Path.Combine(finalDirectory, "texture." + cfgEntry.Texture))) {
                         string texturePath = Path.Combine(finalDirectory, "texture." + cfgEntry.Texture);
                         foreach (string textureFileDDS in Directory.EnumerateFiles(texturePath, "*.dds")) {
                             if (!textureFileDDS.ToLower().EndsWith(".png.dds")) {
@@ -451,9 +454,10 @@ namespace GaltaRa.AIManager.Controller
                 } else {
                     OCI_InstallSoundAI(modelDBEntry, simObject);
                 }
-                // Version, folder name and developer are recorded only after all file steps
-                // succeed. A failed update keeps the old version recorded.
+                // Version, model folder, folder name and developer are recorded only after all
+                // file steps succeed. A failed update keeps the old version recorded.
                 SimObjects.Where(x => x == simObject).Single().UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.INSTALLED, modelDBEntry.Version);
+                SimObjects.Where(x => x == simObject).Single().UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.FOLDER, modelDBEntry.Folder);
                 SimObjects.Where(x => x == simObject).Single().UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.SimObject_Foldername, modelDBEntry.Identifyer);
                 SimObjects.Where(x => x == simObject).Single().UpdateOCIInformation(modelDBEntry.Identifyer, OCIInformationType.DEVELOPER, modelDBEntry.DeveloperName);
                 OCI_UpdateCFG(simObject, modelDBEntry);
