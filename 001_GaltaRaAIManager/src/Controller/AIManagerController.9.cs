@@ -392,6 +392,11 @@ namespace GaltaRa.AIManager.Controller
                     downloadRepaint(set, FSType.FSX, set.AircraftSet.FlightplanConfiguration, true);
                     while (set.DownloadStatus != 100)
                     {
+                        if (set.Status == Status.OFFLINE)
+                        {
+                            AIManagerLogger.logStackTrace(DateTime.Now + " - File offline");
+                            break;
+                        }
                         currentOCIFlightplan.OCIStatusText = "Download Repaint " + set.Title + " - " + set.DownloadStatus + "%";
                         Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new ThreadStart(delegate
                         {
