@@ -155,7 +155,7 @@ namespace GaltaRa.AIManager.Controller
             }
         }
 
-        private void OCI_DownloadModel(ModelDBEntry modelDBEntry, Boolean skipManualDownload)
+        private void OCI_DownloadModel(ModelDBEntry modelDBEntry, Boolean skipManualDownload, Boolean redownload = true)
         {
             for (int i = 0; i < modelDBEntry.URLS.Count; i++)
             {
@@ -192,6 +192,10 @@ namespace GaltaRa.AIManager.Controller
                             if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                             {
                                 File.Copy(new FileInfo(openFileDialog.FileName).FullName, Path.Combine(AIGAIM_FOLDER_TEMP_MODEL, modelDBEntry.Archives[i]), true);
+                            }
+                            else
+                            {
+                                return;
                             }
                         }
                         else
@@ -300,8 +304,8 @@ namespace GaltaRa.AIManager.Controller
                             Directory.Delete(extractPathmodel, true);
                         }
 
-                        if (!File.Exists(Archive))
-                            OCI_DownloadModel(modelDBEntry, skipManualDownload);
+                        if (!File.Exists(Archive) && redownload)
+                            OCI_DownloadModel(modelDBEntry, skipManualDownload, false);
                     }
                 }
                 else
@@ -318,7 +322,8 @@ namespace GaltaRa.AIManager.Controller
                         AIManagerLogger.logStackTrace("Model needs to be redownloaded");
                         File.Delete(Archive);
 
-                        OCI_DownloadModel(modelDBEntry, skipManualDownload);
+                        if (redownload)
+                            OCI_DownloadModel(modelDBEntry, skipManualDownload, false);
                     }
                 }
             }
