@@ -148,8 +148,10 @@ namespace GaltaRa.AIManager.Controller
 
 					foreach (var fltsim in fltsims)
 					{
-						var ifltplan = InstalledFlightplans.Where(n => n.Flightplan.Schedule.Variations.Where(x => x.Title == fltsim.Title).Count() > 0).Single();
+						var ifltplan = InstalledFlightplans.Where(n => n.Flightplan.Schedule.Variations.Where(x => x.Title == fltsim.Title).Count() > 0).SingleOrDefault();
 						simObject.CFG.remove(fltsim, false);
+						if (ifltplan == null)
+							continue;
 
 						foreach (var vin in ifltplan.Flightplan.Schedule.Variations)
 							if (vin.Title == fltsim.Title)
@@ -374,9 +376,13 @@ namespace GaltaRa.AIManager.Controller
 					AIMW.IsEnabled = true;
 					MessageBox.Show("AIGAIM - OCI has been removed");
 				}
-				catch
+				catch (Exception e)
 				{
-
+					AIManagerLogger.log($"Could not remove OCI");
+					AIManagerLogger.logStackTrace(e.Message);
+					AIManagerLogger.logStackTrace(e.StackTrace);
+					AIMW.IsEnabled = true;
+					MessageBox.Show("AIGAIM - OCI could not be removed");
 				}
 			}
 		}

@@ -126,6 +126,20 @@ namespace GaltaRa.Tests.AIManager
             Assert.True(controller.OCI_AllSimObjectContentUpToDate());
         }
 
+        [Fact]
+        public void OCIInvalidModelID_FltsimUsedByNoPlanIsRemoved()
+        {
+            controller.combinedDB = combinedDB(dir);
+            SimObject b738 = simObject("B738", "[fltsim.0]\ntitle=AIGAIM_Boeing 737-800 Lufthansa\ndescription=OLD_B738\n");
+            b738.OCIInformation = new OCISimObjectInformation();
+            b738.OCIInformation.Entries.Add(new OCISimObjectEntry("OLD_B738"));
+            controller.InstalledFlightplans = new ObservableCollection<InstalledFlightplan>();
+            MethodInfo check = typeof(AIManagerController).GetMethod("OCI_ForceModelUpdateCheckForSimObject", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            Assert.False((bool)check.Invoke(controller, new object[] { b738 }));
+            Assert.Empty(b738.CFG.Entries);
+        }
+
         SimObject simObject(string name, string cfg, params Model[] models)
         {
             string folder = Path.Combine(dir, name);
