@@ -339,7 +339,7 @@ namespace GaltaRa.AIManager.Controller
                 if (aircraftDataSet.Status == Status.INSTALLED)
                 {
                     ac.Fltsim = fltsim;
-                    ac.Status = Status.REPAINT_MISSING;
+                    ac.Status = Status.INSTALLED;
                 }
             }
             catch (Exception e)
