@@ -240,13 +240,12 @@ namespace GaltaRa.AIManager.Controller
                                         Tuple<string, Int32> new_file_PrioValue = null;
                                         try
                                         {
-                                            // Match on the second-to-last dot segment of each kept
-                                            // path. For "C:\s\texture.x\FUSE.dds" the split on '.'
-                                            // gives "C:\s\texture", "x\FUSE" and "dds", and
-                                            // "x\FUSE" ends with "fuse". When Single() finds no
-                                            // match it throws, the throw is swallowed, and the
-                                            // file is added as a new entry.
-                                            new_file_PrioValue = texturefilesForCopy.Where(n => n.Item1.Split('.')[n.Item1.Split('.').Count() - 2].ToLower().EndsWith(file_filename.ToLower())).Single();
+                                            // Match on the base name of each kept file. For
+                                            // "C:\s\texture.x\FUSE.png.dds" it is "FUSE", which
+                                            // equals "fuse". When Single() finds no match it
+                                            // throws, the throw is swallowed, and the file is
+                                            // added as a new entry.
+                                            new_file_PrioValue = texturefilesForCopy.Where(n => n.Item1.Split('\\').Last().Split('.').First().ToLower() == file_filename.ToLower()).Single();
                                         }
                                         catch { }
 
