@@ -90,8 +90,8 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
                 while (br.BaseStream.Position + 8 <= bytes.Length)
                 {
                     // Chunk tags are read as four ASCII characters; a skipped or unknown tag's
-                    // body is stepped over by its size, and a tail shorter than a chunk header
-                    // (a pad byte) ends the walk.
+                    // body is stepped over by its size (an unknown odd-sized body also by its pad
+                    // byte), and a tail shorter than a chunk header (a pad byte) ends the walk.
                     string subchunk = new string(br.ReadChars(4));
                     switch (subchunk)
                     {
@@ -229,13 +229,19 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
                         case "plst": //Skip
                             br.BaseStream.Position = br.ReadUInt32() + br.BaseStream.Position;
                             break;
+                        case "LIST":
                         case "list":
-                            AssociatedDataListChunk = new AssociatedDataListChunk();
-
                             // The end of the list is the position after the size field plus the
                             // size, because the size counts from the type ID onward.
                             int list_end = br.ReadInt32() + (int)br.BaseStream.Position;
-                            br.ReadInt32();
+                            // Only an associated data list holds labels and notes; another list,
+                            // such as INFO, is stepped over.
+                            if (new string(br.ReadChars(4)) != "adtl")
+                            {
+                                br.BaseStream.Position = list_end;
+                                break;
+                            }
+                            AssociatedDataListChunk = new AssociatedDataListChunk();
                             while (br.BaseStream.Position < list_end)
                             {
                                 subchunk = new string(br.ReadChars(4));
@@ -251,7 +257,7 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
                                         var labelChunk = new LabelChunk
                                         {
                                             CuePoint = CueChunk.CuePoints.Where(n => n.ID == labelCueID).Single(),
-                                            Text = ReadText(br, labelLength - 4)
+                                            Text = ReadText(br, ((labelLength + 1) & ~1) - 4)
                                         };
 
                                         AssociatedDataListChunk.Chunks.Add(labelChunk);
@@ -263,14 +269,16 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
                                         var noteChunk = new NoteChunk
                                         {
                                             CuePoint = CueChunk.CuePoints.Where(n => n.ID == noteCueID).Single(),
-                                            Text = ReadText(br, noteLength - 4)
+                                            Text = ReadText(br, ((noteLength + 1) & ~1) - 4)
                                         };
 
                                         AssociatedDataListChunk.Chunks.Add(noteChunk);
                                         break;
                                     case "ltxt":
+                                        br.BaseStream.Position = ((br.ReadUInt32() + 1) & ~1u) + br.BaseStream.Position;
                                         break;
                                     default:
+                                        br.BaseStream.Position = ((br.ReadUInt32() + 1) & ~1u) + br.BaseStream.Position;
                                         break;
                                 }
                             }
@@ -280,7 +288,7 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
                             br.BaseStream.Position = br.ReadUInt32() + br.BaseStream.Position;
                             break;
                         default:
-                            br.BaseStream.Position = br.ReadUInt32() + br.BaseStream.Position;
+                            br.BaseStream.Position = ((br.ReadUInt32() + 1) & ~1u) + br.BaseStream.Position;
                             break;
                     }
                 }
@@ -296,9 +304,9 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
         {
             if (length < 0)
                 throw new FileLoadException("The stream does not contain wave data");
-            // Callers pass the chunk length less the 4-byte cue ID already read; Trim removes
-            // spaces only, not the trailing null.
-            return new string(br.ReadChars((int)Math.Min(length, Remaining(br)))).Trim();
+            // Callers pass the chunk length with its pad byte, less the 4-byte cue ID already
+            // read; the trailing null and pad are trimmed off.
+            return new string(br.ReadChars((int)Math.Min(length, Remaining(br)))).TrimEnd('\0').Trim();
         }
 
         /// <summary>

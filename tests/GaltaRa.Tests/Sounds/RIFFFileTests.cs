@@ -45,6 +45,38 @@ namespace GaltaRa.Tests.Sounds
         }
 
         [Fact]
+        public void Pcm_OddSizedChunkBeforeData_IsSteppedOverWithItsPadByte()
+        {
+            var file = new RIFFFile();
+            file.Read(Riff(("fmt ", PcmFmt), ("junk", new byte[5]), ("data", Samples(5, 6, 7))));
+            Assert.Equal(new short[] { 5, 6, 7 }, file.data);
+        }
+
+        [Fact]
+        public void Pcm_ListWithOddLabelTextAndNote_ReadsEachEntry()
+        {
+            var file = new RIFFFile();
+            file.Read(Riff(("fmt ", PcmFmt), ("cue ", Cue(1, 2)),
+                ("list", Join(Encoding.ASCII.GetBytes("adtl"), Chunk("labl", CueText(1, "ab")), Chunk("ltxt", new byte[21]), Chunk("note", CueText(2, "cd")))),
+                ("data", Samples(5, 6, 7))));
+            var entries = file.AssociatedDataListChunk.Chunks;
+            Assert.Equal(2, entries.Count);
+            Assert.Equal("ab", Assert.IsType<LabelChunk>(entries[0]).Text);
+            Assert.Equal("cd", Assert.IsType<NoteChunk>(entries[1]).Text);
+            Assert.Equal(new short[] { 5, 6, 7 }, file.data);
+        }
+
+        [Fact]
+        public void Pcm_UppercaseLabelListThenInfoList_KeepsTheLabel()
+        {
+            var file = new RIFFFile();
+            file.Read(Riff(("fmt ", PcmFmt), ("data", Samples(5, 6, 7)), ("cue ", Cue(1)),
+                ("LIST", Join(Encoding.ASCII.GetBytes("adtl"), Chunk("labl", CueText(1, "abc")))),
+                ("LIST", Encoding.ASCII.GetBytes("INFOINAM\u0006\0\0\0abcde\0"))));
+            Assert.Equal("abc", Assert.IsType<LabelChunk>(Assert.Single(file.AssociatedDataListChunk.Chunks)).Text);
+        }
+
+        [Fact]
         public void Adpcm_OtherBlockSize_SavesWhatReadsBack()
         {
             var file = new RIFFFile();

@@ -16,19 +16,37 @@ namespace GaltaRa.Tests.Sounds
             return ms.ToArray();
         }
 
-        // RIFF/WAVE with the given chunks in order, each as tag, size, body.
-        public static byte[] Riff(params (string Tag, byte[] Body)[] chunks) => Bytes(w =>
+        // A chunk as tag, size, body, with a pad byte after an odd-sized body.
+        public static byte[] Chunk(string tag, byte[] body) => Bytes(w =>
         {
-            w.Write(Encoding.ASCII.GetBytes("RIFF"));
-            w.Write(4 + chunks.Sum(c => 8 + c.Body.Length));
-            w.Write(Encoding.ASCII.GetBytes("WAVE"));
-            foreach (var (tag, body) in chunks)
+            w.Write(Encoding.ASCII.GetBytes(tag));
+            w.Write(body.Length);
+            w.Write(body);
+            if (body.Length % 2 == 1)
+                w.Write((byte)0);
+        });
+
+        public static byte[] Join(params byte[][] parts) => parts.SelectMany(p => p).ToArray();
+
+        // RIFF/WAVE with the given chunks in order.
+        public static byte[] Riff(params (string Tag, byte[] Body)[] chunks)
+        {
+            byte[] body = Join(chunks.Select(c => Chunk(c.Tag, c.Body)).ToArray());
+            return Join(Encoding.ASCII.GetBytes("RIFF"), BitConverter.GetBytes(4 + body.Length), Encoding.ASCII.GetBytes("WAVE"), body);
+        }
+
+        // A "cue " body with one cue point in the data chunk for each ID.
+        public static byte[] Cue(params int[] ids) => Bytes(w =>
+        {
+            w.Write(ids.Length);
+            foreach (int id in ids)
             {
-                w.Write(Encoding.ASCII.GetBytes(tag));
-                w.Write(body.Length);
-                w.Write(body);
+                w.Write(id); w.Write(0); w.Write(Encoding.ASCII.GetBytes("data")); w.Write(0); w.Write(0); w.Write(0);
             }
         });
+
+        // A label or note body: the cue ID, then the text and its null.
+        public static byte[] CueText(int id, string text) => Join(BitConverter.GetBytes(id), Encoding.ASCII.GetBytes(text + "\0"));
 
         public static byte[] PcmFmt => Bytes(w => { w.Write((short)1); w.Write((short)1); w.Write(11025); w.Write(22050); w.Write((short)2); w.Write((short)16); });
 
