@@ -74,8 +74,8 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
         {
             get
             {
-                // Text plus a null terminator; the 4-byte cue ID is not counted.
-                return Encoding.ASCII.GetBytes(Text).Length + 1;
+                // Text plus a null terminator, plus the 4-byte cue ID.
+                return Encoding.ASCII.GetBytes(Text).Length + 5;
             }
         }
         internal string Text = "";
@@ -85,15 +85,13 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
     {
         internal override int ID
         {
-            // Returns the same ID as LabelChunk, so a note written with this ID would read back as
-            // a label.
-            get { return 1818321516; }
+            get { return 1852798053; }
         }
         internal override int Size
         {
             get
             {
-                return Encoding.ASCII.GetBytes(Text).Length + 1;
+                return Encoding.ASCII.GetBytes(Text).Length + 5;
             }
         }
         internal string Text = "";
