@@ -74,6 +74,9 @@ namespace GaltaRa.Textures.Files
                     case 0x30315844: //DX10
                         Compression = TextureFileComprassion.DX10;
                         break;
+                    case 0x53354342: //BC5S
+                        Compression = TextureFileComprassion.BC5S;
+                        break;
                     default:
                         Compression = TextureFileComprassion.NONE;
                         break;
@@ -163,7 +166,7 @@ namespace GaltaRa.Textures.Files
                 int iblub = BitConverter.ToInt32(fileData, 80);
                 int iSecondHeaderSize = BitConverter.ToInt32(fileData, 84);
                 // The Int32 at offset 84 is matched against the same four-byte codes as the bitmap
-                // branch. An unmatched code leaves Compression at NONE.
+                // branch, and ATI2. An unmatched code leaves Compression at NONE.
                 switch (iSecondHeaderSize)
                 {
                     case 0x31545844:
