@@ -29,9 +29,8 @@ namespace GaltaRa.Textures
         {
             try
             {
-            // Writer is not disposed on exception, so a failed write can leave the file handle
-            // open until finalization.
-            StreamWriter sw = File.AppendText(filename);
+            // The writer is disposed on exception too, so a retry can open the file again.
+            using StreamWriter sw = File.AppendText(filename);
             sw.Write("\r\nLog Entry : ");
             sw.WriteLine("{0} {1}", DateTime.Now.ToLongTimeString(),DateTime.Now.ToLongDateString());
             sw.WriteLine("  :");
@@ -59,7 +58,7 @@ namespace GaltaRa.Textures
         {
 			try
 			{
-            StreamWriter sw = File.AppendText(filename);
+            using StreamWriter sw = File.AppendText(filename);
             sw.WriteLine(trace);
             sw.Close();
 			}
