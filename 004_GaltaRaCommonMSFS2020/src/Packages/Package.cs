@@ -66,6 +66,8 @@ namespace GaltaRa.Common.MSFS2020.Packages
 				// Strips the package root including its trailing backslash, e.g. "C:\P\" plus
 				// "a\b.dds" gives "a\b.dds".
 				var relpath = file.Remove(0, path.Length);
+				// layout.json and manifest.json are rewritten below, so they are not listed.
+				if(relpath.ToLower() == "layout.json" || relpath.ToLower() == "manifest.json") { continue; }
 				var ent = new PackageContentEntry()
 				{
 					path = relpath,

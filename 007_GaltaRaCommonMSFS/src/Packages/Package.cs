@@ -59,6 +59,9 @@ namespace GaltaRa.Common.MSFS.Packages
                     // Example: with Location C:\P and file C:\P\a\b.bgl, the prefix is four
                     // characters and the entry is a\b.bgl.
                     var filepath = file.Remove(0, path.Length);
+                    // layout.json and manifest.json are rewritten below, so they are not listed.
+                    if (filepath.ToLower() == "layout.json" || filepath.ToLower() == "manifest.json")
+                    { continue; }
                     var entry = new PackageContentEntry()
                     {
                         path = filepath,

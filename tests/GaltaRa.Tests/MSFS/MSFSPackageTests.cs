@@ -80,13 +80,14 @@ namespace GaltaRa.Tests.MSFS
             new GaltaRa.Common.MSFS2020.Packages.Package(dir).Update();
             var p2020 = new GaltaRa.Common.MSFS2020.Packages.Package(dir);
             Assert.Contains(p2020.Content.content, n => n.path == "scenery/new.bgl" && n.size == 5);
-            Assert.DoesNotContain(p2020.Content.content, n => n.path.EndsWith(".pln"));
+            Assert.DoesNotContain(p2020.Content.content, n => n.path.EndsWith(".pln") || n.path.EndsWith(".json"));
             Assert.Equal("Pack", p2020.Manifest.title);
 
             File.WriteAllText(Path.Combine(dir, "scenery", "newer.bgl"), "1");
             new GaltaRa.Common.MSFS.Packages.Package(dir).Update();
             var pMSFS = new GaltaRa.Common.MSFS.Packages.Package(dir);
             Assert.Contains(pMSFS.Content.content, n => n.path == "scenery/newer.bgl" && n.size == 1);
+            Assert.DoesNotContain(pMSFS.Content.content, n => n.path.EndsWith(".json"));
             Assert.Equal(new DirectoryInfo(dir).EnumerateFiles("*", SearchOption.AllDirectories).Sum(n => n.Length).ToString(), pMSFS.Manifest.total_package_size);
         }
 
