@@ -70,7 +70,7 @@ namespace GaltaRa.Common.MSFS2020.Config
 						System.IO.File.Exists(Path.Combine(subdir, "manifest.json")))
 					{
 						CommonLogger.logStackTrace("\t" + subdir);
-						// A package that fails to load is skipped silently, but it may already be
+						// A package that fails to load is logged and skipped, but it may already be
 						// in msfspackages with some of its directories added.
 						try
 						{
@@ -103,8 +103,9 @@ namespace GaltaRa.Common.MSFS2020.Config
 							}
 							CommonLogger.logStackTrace("\t" + pack.Manifest.title);
 						}
-						catch
+						catch(Exception e)
 						{
+							CommonLogger.logStackTrace("\tUnable to load package: " + e.Message);
 						}
 					}
 				}

@@ -92,7 +92,10 @@ namespace GaltaRa.Common.MSFS.Config
                             }
                             CommonLogger.logStackTrace("\t" + pack.Manifest.title);
                         }
-                        catch { }
+                        catch (System.Exception e)
+                        {
+                            CommonLogger.logStackTrace("\tUnable to load package: " + e.Message);
+                        }
                     }
 
                 }
