@@ -219,6 +219,7 @@ namespace GaltaRa.Common.Flightplans.ALRAZO
             {
                 Console.WriteLine(ex.Message);
                 Console.WriteLine(ex.StackTrace);
+                throw;
             }
         }
 

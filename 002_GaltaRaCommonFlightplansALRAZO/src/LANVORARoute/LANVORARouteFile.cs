@@ -192,6 +192,7 @@ namespace GaltaRa.Common.Flightplans.ALRAZO.LANVORARoute
             catch
             {
                 Console.WriteLine("Unable to load: " + filelocation);
+                throw;
             }
         }
 

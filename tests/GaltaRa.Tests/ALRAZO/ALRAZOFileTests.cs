@@ -72,6 +72,15 @@ namespace GaltaRa.Tests.ALRAZO
         }
 
         [Fact]
+        public void Open_ThrowsOnAFileThatIsNoArchive()
+        {
+            string file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "LH.alrazo");
+            File.WriteAllText(file, "<Flightplan version=\"1.0\" />");
+
+            Assert.Throws<InvalidDataException>(() => new ALRAZOFile().Open(file));
+        }
+
+        [Fact]
         public void RouteFile_SavesWhatItReadsAndKeepsToItsDirectory()
         {
             string dir = Directory.CreateTempSubdirectory().FullName;
