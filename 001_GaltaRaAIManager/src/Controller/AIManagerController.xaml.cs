@@ -62,6 +62,10 @@ namespace GaltaRa.AIManager.Controller
                     // The airport step reads the scenery folders of scenery.cfg, kept as P3D keeps it.
                     loadP3DData();
                     updateLocalAirportCache();
+                };
+                // Set from RunWorkerCompleted, which fires even if DoWork threw.
+                backgroundWorker.RunWorkerCompleted += delegate
+                {
                     backgroundProgress_done = true;
                 };
                 backgroundWorker.RunWorkerAsync();
@@ -229,6 +233,9 @@ namespace GaltaRa.AIManager.Controller
                 backgroundWorker2.DoWork += delegate
                 {
                     updateLocalAirportCache();
+                };
+                backgroundWorker2.RunWorkerCompleted += delegate
+                {
                     backgroundProgress_done = true;
                 };
 
@@ -301,7 +308,9 @@ namespace GaltaRa.AIManager.Controller
                     // From a worker thread this Invoke blocks until the UI thread, pumping in the
                     // wait loop below, reaches Background priority.
                     Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, (ThreadStart)delegate { });
-
+                };
+                backgroundWorker3.RunWorkerCompleted += delegate
+                {
                     backgroundProgress_done = true;
                 };
 
@@ -435,6 +444,9 @@ namespace GaltaRa.AIManager.Controller
                 backgroundWorker2.DoWork += delegate
                 {
                     updateLocalAirportCache();
+                };
+                backgroundWorker2.RunWorkerCompleted += delegate
+                {
                     backgroundProgress_done = true;
                 };
 
@@ -518,7 +530,9 @@ namespace GaltaRa.AIManager.Controller
                         AIManagerLogger.logStackTrace(ex.Message);
                         AIManagerLogger.logStackTrace(ex.StackTrace);
                     }
-
+                };
+                backgroundWorker3.RunWorkerCompleted += delegate
+                {
                     backgroundProgress_done = true;
                 };
                 backgroundWorker3.RunWorkerAsync();
