@@ -141,60 +141,66 @@ namespace GaltaRa.AIManager.Controller
 
                         string curDB = file.Split('\\')[file.Split('\\').Length - 2];
 
-                        FlightplanDatabase fpdb = null;
-                        if (curDB.ToLower().Equals("alrazo"))
+                        // Every worker reads, adds to and saves the same database file, so the
+                        // lock keeps one worker's save from dropping the entries another added.
+                        lock (LocalFlightplanDatabases)
                         {
-                            fpdb = new InstalledFlightplanDatabase(Path.Combine(aigaim_addon_alrazo_directory, "FP_Database.xml"));
-                        }
-                        else
-                        {
-                            fpdb = new FlightplanDatabase(Path.Combine(aigaim_addon_alrazo_directory, curDB, "FP_Database.xml"));
-                        }
-
-                        installedFlightplan.FlightplanInformation = fpdb.getByFlightAwareEntry(fp);
-                        if (installedFlightplan.FlightplanInformation != null && installedFlightplan.FlightplanInformation.IdentifierOCI.Equals(""))
-                        {
-                            installedFlightplan.FlightplanInformation = null;
-                        }
-
-                        //Something wrong
-                        if (installedFlightplan.FlightplanInformation == null)
-                        {
-                            installedFlightplan.FlightplanInformation = null;
-
-                            if (fp.Tags != null && Regex.IsMatch(name, Resources.AIGAIM_OCI_FILENAME_REGEX))
+                            FlightplanDatabase fpdb = null;
+                            if (curDB.ToLower().Equals("alrazo"))
                             {
-                                FlightplanTag tag = fp.Tags.Where(n => n is FlightplanOCI).SingleOrDefault();
-                                if (tag != null && ((FlightplanOCI)tag).IdentifierOCI.Trim() != "")
-                                {
-                                    fpdb.add(fp, fp.Tags);
-                                    fpdb.save();
-                                }
+                                fpdb = new InstalledFlightplanDatabase(Path.Combine(aigaim_addon_alrazo_directory, "FP_Database.xml"));
                             }
                             else
                             {
-                                if (Regex.IsMatch(name, Resources.AIGAIM_OCI_FILENAME_REGEX))
-                                {
-                                    string FPOCIIdentifier = name.Replace(".alrazo", "").Split('_')[name.Replace(".alrazo", "").Split('_').Length - 1];
+                                fpdb = new FlightplanDatabase(Path.Combine(aigaim_addon_alrazo_directory, curDB, "FP_Database.xml"));
+                            }
 
-                                    if (FPOCIIdentifier.Trim() != "")
+                            installedFlightplan.FlightplanInformation = fpdb.getByFlightAwareEntry(fp);
+                            if (installedFlightplan.FlightplanInformation != null && installedFlightplan.FlightplanInformation.IdentifierOCI.Equals(""))
+                            {
+                                installedFlightplan.FlightplanInformation = null;
+                            }
+
+                            //Something wrong
+                            if (installedFlightplan.FlightplanInformation == null)
+                            {
+                                installedFlightplan.FlightplanInformation = null;
+
+                                if (fp.Tags != null && Regex.IsMatch(name, Resources.AIGAIM_OCI_FILENAME_REGEX))
+                                {
+                                    FlightplanTag tag = fp.Tags.Where(n => n is FlightplanOCI).SingleOrDefault();
+                                    if (tag != null && ((FlightplanOCI)tag).IdentifierOCI.Trim() != "")
                                     {
-                                        installedFlightplan.FlightplanInformation = (FlightplanInformation.parseFile(name, Utilities.FlightSimulator.FSType.NONE, true));
+                                        fpdb.add(fp, fp.Tags);
+                                        fpdb.save();
+                                        installedFlightplan.FlightplanInformation = fpdb.getByFlightAwareEntry(fp);
+                                    }
+                                }
+                                else
+                                {
+                                    if (Regex.IsMatch(name, Resources.AIGAIM_OCI_FILENAME_REGEX))
+                                    {
+                                        string FPOCIIdentifier = name.Replace(".alrazo", "").Split('_')[name.Replace(".alrazo", "").Split('_').Length - 1];
+
+                                        if (FPOCIIdentifier.Trim() != "")
+                                        {
+                                            installedFlightplan.FlightplanInformation = (FlightplanInformation.parseFile(name, Utilities.FlightSimulator.FSType.NONE, true));
+                                        }
+                                        else
+                                        {
+                                            installedFlightplan.FlightplanInformation = (FlightplanInformation.parseFile(name, Utilities.FlightSimulator.FSType.NONE, false));
+                                        }
                                     }
                                     else
                                     {
                                         installedFlightplan.FlightplanInformation = (FlightplanInformation.parseFile(name, Utilities.FlightSimulator.FSType.NONE, false));
                                     }
                                 }
-                                else
-                                {
-                                    installedFlightplan.FlightplanInformation = (FlightplanInformation.parseFile(name, Utilities.FlightSimulator.FSType.NONE, false));
-                                }
-                            }
 
-                            if (installedFlightplan.FlightplanInformation == null)
-                            {
-                                installedFlightplan.FlightplanInformation = FlightplanInformation.parseFile("Invalid_AAA-ZZZZ-XXX.alrazo", Utilities.FlightSimulator.FSType.NONE, false);
+                                if (installedFlightplan.FlightplanInformation == null)
+                                {
+                                    installedFlightplan.FlightplanInformation = FlightplanInformation.parseFile("Invalid_AAA-ZZZZ-XXX.alrazo", Utilities.FlightSimulator.FSType.NONE, false);
+                                }
                             }
                         }
 
