@@ -396,16 +396,17 @@ namespace GaltaRa.AIManager.Controller
         {
             // FileShare.None makes the open fail while any other process holds the file. If the
             // length is outside minSize..maxSize, null is returned and nothing is read.
-            FileStream f = new FileStream(location, FileMode.Open, FileAccess.Read, FileShare.None);
-
             byte[] result = null;
-            if (f.Length <= maxSize && f.Length >= minSize)
+            using (FileStream f = new FileStream(location, FileMode.Open, FileAccess.Read, FileShare.None))
             {
-                BinaryReader br = new BinaryReader(f);
-                br.BaseStream.Position = 0;
+                if (f.Length <= maxSize && f.Length >= minSize)
+                {
+                    BinaryReader br = new BinaryReader(f);
+                    br.BaseStream.Position = 0;
 
-                result = br.ReadBytes((int)f.Length);
-                br.Close();
+                    result = br.ReadBytes((int)f.Length);
+                    br.Close();
+                }
             }
 
             return result;
@@ -416,14 +417,16 @@ namespace GaltaRa.AIManager.Controller
          */
         private byte[] readBGL(FileInfo file)
         {
-            FileStream f = new FileStream(file.FullName, FileMode.Open, FileAccess.Read, FileShare.None);
-            BinaryReader br = new BinaryReader(f);
-            br.BaseStream.Position = 0;
-            // The cast to int limits this to files under 2 GB.
-            byte[] result = br.ReadBytes((int)f.Length);
-            br.Close();
+            using (FileStream f = new FileStream(file.FullName, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                BinaryReader br = new BinaryReader(f);
+                br.BaseStream.Position = 0;
+                // The cast to int limits this to files under 2 GB.
+                byte[] result = br.ReadBytes((int)f.Length);
+                br.Close();
 
-            return result;
+                return result;
+            }
         }
 
         ///////////////////////////

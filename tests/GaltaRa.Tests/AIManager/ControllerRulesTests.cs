@@ -188,6 +188,17 @@ namespace GaltaRa.Tests.AIManager
         }
 
         [Fact]
+        public void ReadBGL_AFileOutsideTheSizeRange_IsNotLeftLocked()
+        {
+            string path = Path.Combine(dir, "Traffic_DLH.bgl");
+            File.WriteAllBytes(path, new byte[100]);
+            MethodInfo read = typeof(AIManagerController).GetMethod("readBGL", BindingFlags.NonPublic | BindingFlags.Instance, new[] { typeof(string), typeof(int), typeof(int) });
+
+            Assert.Null(read.Invoke(controller, new object[] { path, 50, 10 }));
+            new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.None).Dispose();
+        }
+
+        [Fact]
         public void AircraftCFGParser_FltsimsOfP3DAndMSFSFiles()
         {
             string cfg = "[fltsim.0]\ntitle=Airbus A320 Lufthansa\natc_airline=LUFTHANSA\n\n[fltsim.1]\ntitle=Boeing 737-800 Condor\natc_airline=CONDOR\n\n[General]\natc_type=AIRBUS\n";
