@@ -274,7 +274,7 @@ namespace GaltaRa.AIManager.Controller
         {
             AIManagerLogger.logStackTrace("Assign Online Data");
 
-            foreach (InstalledFlightplan installed in InstalledFlightplans)
+            foreach (InstalledFlightplan installed in InstalledFlightplans.Where(n => n != null))
             {
                 AIManagerLogger.logStackTrace("\tInstalled airline: " + installed.Airline);
 
@@ -318,11 +318,11 @@ namespace GaltaRa.AIManager.Controller
                                         // Names are compared exactly here. When exactly one
                                         // installed flightplan carries the old name and exactly
                                         // one carries the new name, the old one is marked Defunct.
-                                        if (InstalledFlightplans.Where(n => n.Airline == online.AirlineStatus.Airline).Count() == 1
-                                            && InstalledFlightplans.Where(n => n.Airline == online.AirlineStatus.NewName).Count() == 1)
+                                        if (InstalledFlightplans.Where(n => n != null && n.Airline == online.AirlineStatus.Airline).Count() == 1
+                                            && InstalledFlightplans.Where(n => n != null && n.Airline == online.AirlineStatus.NewName).Count() == 1)
                                         {
                                             //remove local copy because there is a bought copy with a new name
-                                            InstalledFlightplans.Where(n => n.Airline == online.AirlineStatus.Airline).Single().Defunct = true;
+                                            InstalledFlightplans.Where(n => n != null && n.Airline == online.AirlineStatus.Airline).Single().Defunct = true;
                                         }
                                     }
                                     else if (online.AirlineStatus.Status == AirlineStatus.Bought

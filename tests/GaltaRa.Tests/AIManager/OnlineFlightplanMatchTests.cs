@@ -55,7 +55,7 @@ namespace GaltaRa.Tests.AIManager
             InstalledFlightplan oldName = InstalledFlightplanNameTests.identify("Traffic_LANVORA_Germania_Summer_2017.bgl");
             InstalledFlightplan newName = InstalledFlightplanNameTests.identify("Traffic_LANVORA_Nordic_Summer_2018.bgl");
             InstalledFlightplan representative = InstalledFlightplanNameTests.identify("Traffic_LANVORA_EWG_Representative.bgl");
-            controller.InstalledFlightplans = new ObservableCollection<InstalledFlightplan> { dlh, condor, berlin, oldName, newName, representative };
+            controller.InstalledFlightplans = new ObservableCollection<InstalledFlightplan> { null, dlh, condor, berlin, oldName, newName, representative };
 
             OnlineFlightplan sameBeta = online("LANVORA_DLH_Summer_2023b5.zip");
             OnlineFlightplan condorWinter = online("LANVORA_CON-DOR_Winter_2022.zip");
