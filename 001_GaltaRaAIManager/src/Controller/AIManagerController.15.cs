@@ -72,7 +72,7 @@ namespace GaltaRa.AIManager.Controller
                     {
                         // Variations whose title contains "NO PAINT" or "NO MODEL" are never
                         // listed. The test is case-sensitive.
-                        if (v.Status == Common.Flightplans.Configuration.Enum.Status.Valid && !v.Title.Contains("NO PAINT") && !v.Title.Contains("NO MODEL"))
+                        if (v.Fltsim == null && !v.Title.Contains("NO PAINT") && !v.Title.Contains("NO MODEL"))
                         {
                             sr.WriteLine("\tMissing Fltsim-Entry: " + v.Title);
                         }
