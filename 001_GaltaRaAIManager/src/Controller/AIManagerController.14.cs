@@ -440,6 +440,11 @@ namespace GaltaRa.AIManager.Controller
                 AIManagerLogger.log("Unbale to collect ORBX Data");
                 AIManagerLogger.logStackTrace(ex.Message);
                 AIManagerLogger.logStackTrace(ex.StackTrace);
+                // The half-filled temp folder goes, so the next run does not fail on the files it kept.
+                if (AIGAIM_AddonPath != null && Directory.Exists(Path.Combine(AIGAIM_AddonPath, "ORBX_TEMP")))
+                {
+                    Directory.Delete(Path.Combine(AIGAIM_AddonPath, "ORBX_TEMP"), true);
+                }
             }
         }
         private void OCI_InstallSoundAI(Databases.Models.ModelDBEntry modelDBEntry, SimObject ociSimObject)

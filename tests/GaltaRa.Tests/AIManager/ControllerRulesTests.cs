@@ -188,6 +188,25 @@ namespace GaltaRa.Tests.AIManager
         }
 
         [Fact]
+        public void CollectFTXModels_AFailedRunLeavesNoTempFolder()
+        {
+            string addon = Path.Combine(dir, "ORBX");
+            Directory.CreateDirectory(Path.Combine(addon, "SimObjects", "Airplanes", "FTX_A320"));
+            controller.FS_Selected = FSType.P3Dv5;
+            controller.aigaim_addon = new GaltaRa.Common.Prepar3D.Addons.AddOn { Path = Path.Combine(dir, "OCI", "OCI-Configuration") };
+
+            AIManagerCwd.Run(cwd =>
+            {
+                Directory.CreateDirectory(Path.Combine(cwd, "Resources", "AIM"));
+                File.WriteAllText(Path.Combine(cwd, "Resources", "AIM", "ORBXPacks.xml"), "<ORBX><ORBX_SimObjects><SimObjectFolder>FTX_A320</SimObjectFolder></ORBX_SimObjects></ORBX>");
+                // The copied aircraft has no aircraft.cfg, so the run stops
+                controller.OCI_CollectFTXModels(addon);
+            });
+
+            Assert.False(Directory.Exists(Path.Combine(dir, "OCI", "ORBX_TEMP")));
+        }
+
+        [Fact]
         public void ReadBGL_AFileOutsideTheSizeRange_IsNotLeftLocked()
         {
             string path = Path.Combine(dir, "Traffic_DLH.bgl");
