@@ -202,6 +202,36 @@ namespace GaltaRa.Tests.AIManager
         }
 
         [Fact]
+        public void CollectFTXModels_AFailedRunLeavesNoTempFolder()
+        {
+            string addon = Path.Combine(dir, "ORBX");
+            Directory.CreateDirectory(Path.Combine(addon, "SimObjects", "Airplanes", "FTX_A320"));
+            controller.FS_Selected = FSType.P3Dv5;
+            controller.aigaim_addon = new GaltaRa.Common.Prepar3D.Addons.AddOn { Path = Path.Combine(dir, "OCI", "OCI-Configuration") };
+
+            AIManagerCwd.Run(cwd =>
+            {
+                Directory.CreateDirectory(Path.Combine(cwd, "Resources", "AIM"));
+                File.WriteAllText(Path.Combine(cwd, "Resources", "AIM", "ORBXPacks.xml"), "<ORBX><ORBX_SimObjects><SimObjectFolder>FTX_A320</SimObjectFolder></ORBX_SimObjects></ORBX>");
+                // The copied aircraft has no aircraft.cfg, so the run stops
+                controller.OCI_CollectFTXModels(addon);
+            });
+
+            Assert.False(Directory.Exists(Path.Combine(dir, "OCI", "ORBX_TEMP")));
+        }
+
+        [Fact]
+        public void ReadBGL_AFileOutsideTheSizeRange_IsNotLeftLocked()
+        {
+            string path = Path.Combine(dir, "Traffic_DLH.bgl");
+            File.WriteAllBytes(path, new byte[100]);
+            MethodInfo read = typeof(AIManagerController).GetMethod("readBGL", BindingFlags.NonPublic | BindingFlags.Instance, new[] { typeof(string), typeof(int), typeof(int) });
+
+            Assert.Null(read.Invoke(controller, new object[] { path, 50, 10 }));
+            new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.None).Dispose();
+        }
+
+        [Fact]
         public void AircraftCFGParser_FltsimsOfP3DAndMSFSFiles()
         {
             string cfg = "[fltsim.0]\ntitle=Airbus A320 Lufthansa\natc_airline=LUFTHANSA\n\n[fltsim.1]\ntitle=Boeing 737-800 Condor\natc_airline=CONDOR\n\n[General]\natc_type=AIRBUS\n";
