@@ -11,7 +11,8 @@ namespace GaltaRa.Utilities.Systems
         /// <summary>
         /// Unpacks the archive into the target directory, which is created when missing. Without
         /// overwrite the files already there are kept (two models of one pack share a folder); a
-        /// broken archive throws, so the callers download it again.
+        /// broken archive, or an entry whose path leads outside the target, throws, so the
+        /// callers download it again.
         /// </summary>
         public static void Unzip(string archive, string targetDirectory, bool overwrite)
         {
@@ -24,7 +25,9 @@ namespace GaltaRa.Utilities.Systems
             {
                 foreach (ZipArchiveEntry entry in zip.Entries)
                 {
-                    string file = Path.Combine(targetDirectory, entry.FullName);
+                    string file = Path.GetFullPath(Path.Combine(targetDirectory, entry.FullName));
+                    if (!file.StartsWith(Path.GetFullPath(targetDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar))
+                        throw new IOException("Entry outside the target directory: " + entry.FullName);
                     Directory.CreateDirectory(Path.GetDirectoryName(file));
                     if (entry.Name != "" && !File.Exists(file))
                         entry.ExtractToFile(file);
