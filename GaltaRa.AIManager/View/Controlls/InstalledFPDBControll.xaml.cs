@@ -5,7 +5,7 @@ using System.Windows.Controls;
 namespace GaltaRa.AIManager.View.Controlls
 {
 	/// <summary>
-	/// Interaction logic for installedFPDBControll.xaml
+	/// Interaction logic for InstalledFPDBControll.xaml
 	/// </summary>
 	public partial class InstalledFPDBControll : UserControl
 	{
