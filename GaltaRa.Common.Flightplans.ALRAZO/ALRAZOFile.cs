@@ -69,9 +69,9 @@ namespace GaltaRa.Common.Flightplans.ALRAZO
                 var doc = new XmlDocument();
 
                 doc.Load(xml);
-                var temp = doc.GetElementsByTagName("Flightplan")[0].Attributes["version"].Value;
-                double versionpart1 = int.Parse(temp.Split('.')[0]);
-                var versionpart2 = int.Parse(temp.Split('.')[1]) / 10;
+                var version = doc.GetElementsByTagName("Flightplan")[0].Attributes["version"].Value;
+                double versionpart1 = int.Parse(version.Split('.')[0]);
+                var versionpart2 = int.Parse(version.Split('.')[1]) / 10;
                 foreach (XmlNode xmlnode in doc.GetElementsByTagName("LANVORARoute"))
                 {
                     ALRAZO_ROUTE_INFO info = new ALRAZO_ROUTE_INFO();
@@ -98,57 +98,57 @@ namespace GaltaRa.Common.Flightplans.ALRAZO
 
                 foreach (XmlNode aircraft in doc.GetElementsByTagName("Aircraft"))
                 {
-                    var Aircraft = new ALRAZO_Aircraft();
-                    Aircraft.Number = int.Parse(aircraft.Attributes["id"].Value);
-                    Aircraft.Title = aircraft.Attributes["title"].Value.Trim();
-                    Aircraft.Registrations = new List<ALRAZO_Registration>();
+                    var newaircraft = new ALRAZO_Aircraft();
+                    newaircraft.Number = int.Parse(aircraft.Attributes["id"].Value);
+                    newaircraft.Title = aircraft.Attributes["title"].Value.Trim();
+                    newaircraft.Registrations = new List<ALRAZO_Registration>();
                     switch (aircraft.Attributes["type"].Value ?? "")
                     {
                         case "0":
                             {
-                                Aircraft.AircraftType = ALRAZO_AircraftType.AIRPLANE;
+                                newaircraft.AircraftType = ALRAZO_AircraftType.AIRPLANE;
                                 break;
                             }
 
                         case "1":
                             {
-                                Aircraft.AircraftType = ALRAZO_AircraftType.HELI;
+                                newaircraft.AircraftType = ALRAZO_AircraftType.HELI;
                                 break;
                             }
 
                         case "2":
                             {
-                                Aircraft.AircraftType = ALRAZO_AircraftType.SEAPLANE;
+                                newaircraft.AircraftType = ALRAZO_AircraftType.SEAPLANE;
                                 break;
                             }
 
                         case "3":
                             {
-                                Aircraft.AircraftType = ALRAZO_AircraftType.MIXEDSEAPLANE;
+                                newaircraft.AircraftType = ALRAZO_AircraftType.MIXEDSEAPLANE;
                                 break;
                             }
 
                         case "AIRPLANE":
                             {
-                                Aircraft.AircraftType = ALRAZO_AircraftType.AIRPLANE;
+                                newaircraft.AircraftType = ALRAZO_AircraftType.AIRPLANE;
                                 break;
                             }
 
                         case "HELI":
                             {
-                                Aircraft.AircraftType = ALRAZO_AircraftType.HELI;
+                                newaircraft.AircraftType = ALRAZO_AircraftType.HELI;
                                 break;
                             }
 
                         case "SEAPLANE":
                             {
-                                Aircraft.AircraftType = ALRAZO_AircraftType.SEAPLANE;
+                                newaircraft.AircraftType = ALRAZO_AircraftType.SEAPLANE;
                                 break;
                             }
 
                         case "MIXEDSEAPLANE":
                             {
-                                Aircraft.AircraftType = ALRAZO_AircraftType.MIXEDSEAPLANE;
+                                newaircraft.AircraftType = ALRAZO_AircraftType.MIXEDSEAPLANE;
                                 break;
                             }
                     }
@@ -208,11 +208,11 @@ namespace GaltaRa.Common.Flightplans.ALRAZO
                                 }
                             }
 
-                            Aircraft.Registrations.Add(newregistration);
+                            newaircraft.Registrations.Add(newregistration);
                         }
                     }
 
-                    this.Aircraft.Add(Aircraft);
+                    this.Aircraft.Add(newaircraft);
                 }
             }
             catch (Exception ex)
