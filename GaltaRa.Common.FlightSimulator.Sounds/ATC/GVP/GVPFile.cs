@@ -139,19 +139,19 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.GVP
         void readIdentifiers(BinaryReader br)
         {
             //Reading Sound Identifiers
-            GVPSoundIdentifier tkn = new GVPSoundIdentifier();
+            GVPSoundIdentifier identifier = new GVPSoundIdentifier();
             br.BaseStream.Position = Header.offsetIdentifiers;
 
             while (SoundIdentifiers.Count < Header.totalIdentifiers)
             {
-                tkn.ID = br.ReadUInt32();
+                identifier.ID = br.ReadUInt32();
                 char token;
                 while ((token = br.ReadChar()) != 0) //char(0) line terminator
                 {
-                    tkn.Identifier = tkn.Identifier + token;
+                    identifier.Identifier = identifier.Identifier + token;
                 }
-                SoundIdentifiers.Add(tkn);
-                tkn = new GVPSoundIdentifier();
+                SoundIdentifiers.Add(identifier);
+                identifier = new GVPSoundIdentifier();
             }
         }
 
@@ -206,8 +206,8 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.GVP
         void readSoundData(BinaryReader br)
         {
             uint soundvariationoffset = Header.offsetSounds;
-            uint tokenscount = Header.totalindexentries;
-            for (int h = 0; h < tokenscount; h++)
+            uint soundcount = Header.totalindexentries;
+            for (int h = 0; h < soundcount; h++)
             {
                 br.BaseStream.Position = (int)soundvariationoffset + h * 4;
                 uint masterID = br.ReadUInt32();
@@ -304,14 +304,14 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.GVP
             SoundIdentifiers.Sort();
 
             uint offsetTokens = 0;
-            uint endTokens = 0;
-            uint endCategories = 0;
+            uint sizeTokens = 0;
+            uint relativeoffsetCategories = 0;
             uint offsetIdentifiers = 0;
             uint offsetSounds = 0;
             uint offsetPhrases = 0;
-            uint endPhrases = 0;
+            uint sizePhrases = 0;
             uint offsetWAVs = 0;
-            uint endWavs = 0;
+            uint sizeWAVs = 0;
             uint offsetVoices = 0;
             uint sizeVoices = 0;
 
@@ -380,7 +380,7 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.GVP
                     bw.Write(new byte[2]);
                 }
 
-                endTokens = (uint)fs.Position - offsetTokens;
+                sizeTokens = (uint)fs.Position - offsetTokens;
                 offsetIdentifiers = (uint)fs.Position;
 
                 for (uint i = 0; i < SoundIdentifiers.Count; i++)
@@ -391,7 +391,7 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.GVP
                     bw.Write(new byte[2]);
                 }
 
-                endCategories = ((uint)fs.Position - offsetIdentifiers);
+                relativeoffsetCategories = ((uint)fs.Position - offsetIdentifiers);
 
                 for (int i = 0; i < Categories.Count; i++)
                 {
@@ -418,7 +418,7 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.GVP
                     soundlength = soundlength + 4; ;
                 }
 
-                uint phraseslength = (uint)fs.Position;
+                uint soundphraseoffset = (uint)fs.Position;
                 foreach (GVPSoundEntry snd in this.Sounds)
                 {
                     foreach (GVPSoundData wav in snd.SoundData)
@@ -436,7 +436,7 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.GVP
                     bw.Write(new byte[2]);
                 }
 
-                endPhrases = (uint)fs.Position - offsetPhrases;
+                sizePhrases = (uint)fs.Position - offsetPhrases;
                 offsetWAVs = (uint)fs.Position;
 
                 for (int o = 0; o < WavData.Count; o++)
@@ -449,9 +449,9 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.GVP
                         bw.Write(new byte[1]);
                     }
                 }
-                endWavs = (uint)fs.Position - offsetWAVs;
+                sizeWAVs = (uint)fs.Position - offsetWAVs;
 
-                fs.Position = phraseslength;
+                fs.Position = soundphraseoffset;
                 foreach (GVPSoundEntry snd in this.Sounds)
                 {
                     foreach (GVPSoundData wav in snd.SoundData)
@@ -461,11 +461,11 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.GVP
                     }
                 }
                 fs.Position = 32;
-                bw.Write(endTokens);
+                bw.Write(sizeTokens);
                 fs.Position = 36;
                 bw.Write(offsetTokens);
                 fs.Position = 44;
-                bw.Write(endCategories);
+                bw.Write(relativeoffsetCategories);
                 fs.Position = 48;
                 bw.Write(offsetIdentifiers);
                 fs.Position = 60;
@@ -473,11 +473,11 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.GVP
                 fs.Position = 64;
                 bw.Write(offsetSounds);
                 fs.Position = 72;
-                bw.Write(endPhrases);
+                bw.Write(sizePhrases);
                 fs.Position = 76;
                 bw.Write(offsetPhrases);
                 fs.Position = 84;
-                bw.Write(endWavs);
+                bw.Write(sizeWAVs);
                 fs.Position = 88;
                 bw.Write(offsetWAVs);
                 fs.Position = 92;
