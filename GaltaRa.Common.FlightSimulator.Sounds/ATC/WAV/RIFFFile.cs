@@ -40,13 +40,13 @@ namespace GaltaRa.Common.FlightSimulator.Sounds.ATC.WAV
             using (BinaryReader br = new BinaryReader(new MemoryStream(bytes), Encoding.ASCII))
             {
                 //Assuming the file has the integer 1179011410 as the first 4 bytes
-                if (br.ReadInt32() != 1179011410)
+                if (br.ReadInt32() != Header.ChunkID)
                     throw new FileLoadException("The stream does not contain wave data");
 
                 Header.ChunkSize = br.ReadInt32();
                 // The 4-byte chunk size after "RIFF" is kept but never checked against the real
                 // length.
-                if (br.ReadInt32() != 1163280727)
+                if (br.ReadInt32() != Header.Format)
                     throw new FileLoadException("The stream does not contain wave data");
 
                 // Skips the "fmt " tag without checking it; the fields below are read at fixed
