@@ -134,14 +134,14 @@ namespace GaltaRa.Textures.Files
                 //DDS
                 FileFormat = TextureFileFormat.DDS;
 
-                int itest = BitConverter.ToInt32(fileData, 4);
-                int itest2 = BitConverter.ToInt32(fileData, 8);
-                int iFlags = BitConverter.ToInt32(fileData, 12);
+                int iHeaderSize = BitConverter.ToInt32(fileData, 4);
+                int iFlags = BitConverter.ToInt32(fileData, 8);
+                int iHeight = BitConverter.ToInt32(fileData, 12);
                 // Size is the Int32 at offset 16.
                 Size = BitConverter.ToInt32(fileData, 16);
-                int iSomething = BitConverter.ToInt32(fileData, 20);
+                int iPitchOrLinearSize = BitConverter.ToInt32(fileData, 20);
 
-                int itest3 = BitConverter.ToInt32(fileData, 24);
+                int iDepth = BitConverter.ToInt32(fileData, 24);
                 int imipMapCount = BitConverter.ToInt32(fileData, 28);
                 // A count of 0 or 1 means no mip chain beyond the base level.
                 if (imipMapCount > 1)
@@ -149,25 +149,25 @@ namespace GaltaRa.Textures.Files
                     Mipmaps = true;
                 }
 
-                int ibla5 = BitConverter.ToInt32(fileData, 32);
-                int ibla6 = BitConverter.ToInt32(fileData, 36);
-                int ibla7 = BitConverter.ToInt32(fileData, 40);
-                int ibla8 = BitConverter.ToInt32(fileData, 44);
-                int ibla9 = BitConverter.ToInt32(fileData, 48);
-                int ibla10 = BitConverter.ToInt32(fileData, 52);
-                int ibla11 = BitConverter.ToInt32(fileData, 56);
-                int ibla12 = BitConverter.ToInt32(fileData, 60);
-                int ibla13 = BitConverter.ToInt32(fileData, 64);
-                int ibla14 = BitConverter.ToInt32(fileData, 68);
-                int ibla15 = BitConverter.ToInt32(fileData, 72);
+                int iReserved1 = BitConverter.ToInt32(fileData, 32);
+                int iReserved2 = BitConverter.ToInt32(fileData, 36);
+                int iReserved3 = BitConverter.ToInt32(fileData, 40);
+                int iReserved4 = BitConverter.ToInt32(fileData, 44);
+                int iReserved5 = BitConverter.ToInt32(fileData, 48);
+                int iReserved6 = BitConverter.ToInt32(fileData, 52);
+                int iReserved7 = BitConverter.ToInt32(fileData, 56);
+                int iReserved8 = BitConverter.ToInt32(fileData, 60);
+                int iReserved9 = BitConverter.ToInt32(fileData, 64);
+                int iReserved10 = BitConverter.ToInt32(fileData, 68);
+                int iReserved11 = BitConverter.ToInt32(fileData, 72);
 
 
-                int ibla = BitConverter.ToInt32(fileData, 76);
-                int iblub = BitConverter.ToInt32(fileData, 80);
-                int iSecondHeaderSize = BitConverter.ToInt32(fileData, 84);
+                int iPixelFormatSize = BitConverter.ToInt32(fileData, 76);
+                int iPixelFormatFlags = BitConverter.ToInt32(fileData, 80);
+                int iFourCC = BitConverter.ToInt32(fileData, 84);
                 // The Int32 at offset 84 is matched against the same four-byte codes as the bitmap
                 // branch, and ATI2. An unmatched code leaves Compression at NONE.
-                switch (iSecondHeaderSize)
+                switch (iFourCC)
                 {
                     case 0x31545844:
                         Compression = TextureFileComprassion.DXT1;
@@ -190,21 +190,21 @@ namespace GaltaRa.Textures.Files
                 }
 
 
-                int itest10 = BitConverter.ToInt32(fileData, 88);
-                int itest11 = BitConverter.ToInt32(fileData, 92);
-                int itest12 = BitConverter.ToInt32(fileData, 96);
-                int itest13 = BitConverter.ToInt32(fileData, 100);
+                int iRGBBitCount = BitConverter.ToInt32(fileData, 88);
+                int iRBitMask = BitConverter.ToInt32(fileData, 92);
+                int iGBitMask = BitConverter.ToInt32(fileData, 96);
+                int iBBitMask = BitConverter.ToInt32(fileData, 100);
                 // 16 bits per pixel with the masks F800, 07E0, 001F: uncompressed R5G6B5.
-                if (itest10 == 16 && itest11 == 0xF800 && itest12 == 0x07E0 && itest13 == 0x001F)
+                if (iRGBBitCount == 16 && iRBitMask == 0xF800 && iGBitMask == 0x07E0 && iBBitMask == 0x001F)
                 {
                     Compression = TextureFileComprassion.Uncompressed565;
                 }
-                int itest14 = BitConverter.ToInt32(fileData, 104);
-                int itest15 = BitConverter.ToInt32(fileData, 108);
-                int itest17 = BitConverter.ToInt32(fileData, 112);
-                int itest18 = BitConverter.ToInt32(fileData, 116);
-                int itest19 = BitConverter.ToInt32(fileData, 120);
-                int itest20 = BitConverter.ToInt32(fileData, 124);
+                int iABitMask = BitConverter.ToInt32(fileData, 104);
+                int iCaps = BitConverter.ToInt32(fileData, 108);
+                int iCaps2 = BitConverter.ToInt32(fileData, 112);
+                int iCaps3 = BitConverter.ToInt32(fileData, 116);
+                int iCaps4 = BitConverter.ToInt32(fileData, 120);
+                int iReserved12 = BitConverter.ToInt32(fileData, 124);
             }
 
         }
