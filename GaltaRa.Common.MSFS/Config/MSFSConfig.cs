@@ -25,16 +25,16 @@ namespace GaltaRa.Common.MSFS.Config
         {
             // Matching is case-insensitive; the trailing separator keeps a sibling folder whose
             // name starts with this package's name.
-            var _dir = package.Location.ToLower();
-            var _prefix = _dir.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            var d = ((IEnumerable<string>)SimObjectDirectories).Where(n => n.ToLower() == _dir || n.ToLower().StartsWith(_prefix)).ToList();
-            var s = ((IEnumerable<string>)SceneryDirectories).Where(n => n.ToLower() == _dir || n.ToLower().StartsWith(_prefix)).ToList();
+            var dir = package.Location.ToLower();
+            var prefix = dir.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            var simReferences = SimObjectDirectories.Where(n => n.ToLower() == dir || n.ToLower().StartsWith(prefix)).ToList();
+            var sceRefs = SceneryDirectories.Where(n => n.ToLower() == dir || n.ToLower().StartsWith(prefix)).ToList();
 
             // Matches are copied to lists first because removing while enumerating the same list
             // would throw.
-            foreach (var r in d)
+            foreach (var r in simReferences)
                 simobjectDirectories.Remove(r);
-            foreach (var r in s)
+            foreach (var r in sceRefs)
                 sceneryDirectories.Remove(r);
         }
 
@@ -67,9 +67,9 @@ namespace GaltaRa.Common.MSFS.Config
                             // later in this block still leaves it in the list while its folders
                             // may be partly collected.
                             msfspackages.Add(pack);
-                            foreach (var x in pack.Content.content)
+                            foreach (var entry in pack.Content.content)
                             {
-                                var fi = new FileInfo(Path.Combine(pack.Location, x.path));
+                                var fi = new FileInfo(Path.Combine(pack.Location, entry.path));
                                 // A folder holding any .bgl file counts as a scenery folder;
                                 // Contains keeps each folder once, comparing case-sensitively.
                                 if (fi.Extension.ToLower() == ".bgl")
