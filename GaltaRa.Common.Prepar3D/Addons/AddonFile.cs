@@ -27,9 +27,9 @@ namespace GaltaRa.Common.Prepar3D.Addons
             {
                 try
                 {
-                    AddOn v = new AddOn(ini[s, "Path"].ToString() + "\\add-on.xml", this);
-                    v.SectionName = s;
-                    Addons.Add(v);
+                    AddOn addon = new AddOn(ini[s, "Path"].ToString() + "\\add-on.xml", this);
+                    addon.SectionName = s;
+                    Addons.Add(addon);
                 }
                 catch (Exception e)
                 {

@@ -133,10 +133,10 @@ namespace GaltaRa.Common.Prepar3D.Config
                 string rec = sceneryFile[s, "Local"].ToString();
                 try
                 {
-                    string tmp = sceneryFile[s, "Remote"].ToString();
-                    if (tmp != null && tmp != "")
+                    string remote = sceneryFile[s, "Remote"].ToString();
+                    if (remote != null && remote != "")
                     {
-                        rec = tmp;
+                        rec = remote;
                     }
                 }
                 catch { }
