@@ -316,7 +316,7 @@ namespace GaltaRa.Common.Prepar3D.Config
                             string newCompPath = component.Path;
                             // Scenery component paths go through GetPath before the existence
                             // check. SimObjects paths below do not.
-                            newCompPath = newCompPath = FlightSimulator.SceneryBGL.SceneryDirectory.GetPath(newCompPath);
+                            newCompPath = FlightSimulator.SceneryBGL.SceneryDirectory.GetPath(newCompPath);
                             if (Directory.Exists(newCompPath))
                             {
                                 sceneryDirectories.Add(newCompPath);
