@@ -36,7 +36,7 @@ namespace GaltaRa.Textures.Converter
         {
             // The tool path is resolved next to this assembly, not from the working directory.
             string texconv = "\"" + Path.Combine(new FileInfo(Assembly.GetExecutingAssembly().Location).DirectoryName, "Resources", "TexConv", "texconv.exe") + "\"";
-            string dircetoty = (new System.IO.FileInfo(file)).DirectoryName;
+            string directory = (new System.IO.FileInfo(file)).DirectoryName;
 
             Files.TextureFile textureFile = new Files.TextureFile(file);
 
@@ -49,12 +49,12 @@ namespace GaltaRa.Textures.Converter
                 if (!mips)
                 {
                     TextureLogger.logStackTrace(file.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Convert to DDS DXT1 noMIP");
-                    compressCommand = texconv + " -f DXT1 -sepalpha -y -m 1 -o \"" + dircetoty + "\" \"" + file + "\"";
+                    compressCommand = texconv + " -f DXT1 -sepalpha -y -m 1 -o \"" + directory + "\" \"" + file + "\"";
                 }
                 else
                 {
                     TextureLogger.logStackTrace(file.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Convert to DDS DXT1");
-                    compressCommand = texconv + " -f DXT1 -sepalpha -y -o \"" + dircetoty + "\" \"" + file + "\"";
+                    compressCommand = texconv + " -f DXT1 -sepalpha -y -o \"" + directory + "\" \"" + file + "\"";
                 }
 
                 convert(compressCommand);
@@ -67,12 +67,12 @@ namespace GaltaRa.Textures.Converter
                 if (!mips)
                 {
                     TextureLogger.logStackTrace(file.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Convert to DDS DXT5 noMIP");
-                    compressCommand = texconv + " -f DXT5 -sepalpha -y -m 1 -o \"" + dircetoty + "\" \"" + file + "\"";
+                    compressCommand = texconv + " -f DXT5 -sepalpha -y -m 1 -o \"" + directory + "\" \"" + file + "\"";
                 }
                 else
                 {
                     TextureLogger.logStackTrace(file.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Convert to DDS DXT5");
-                    compressCommand = texconv + " -f DXT5 -sepalpha -y -o \"" + dircetoty + "\" \"" + file + "\"";
+                    compressCommand = texconv + " -f DXT5 -sepalpha -y -o \"" + directory + "\" \"" + file + "\"";
                 }
 
                 convert(compressCommand);
@@ -85,12 +85,12 @@ namespace GaltaRa.Textures.Converter
                 {
                     TextureLogger.logStackTrace(file.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Convert to DDS DXT5 noMIP");
                     // Only uncompressed bitmaps get -vflip.
-                    compressCommand = texconv + " -vflip -f DXT5 -sepalpha -y -m 1 -o \"" + dircetoty + "\" \"" + file + "\"";
+                    compressCommand = texconv + " -vflip -f DXT5 -sepalpha -y -m 1 -o \"" + directory + "\" \"" + file + "\"";
                 }
                 else
                 {
                     TextureLogger.logStackTrace(file.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Convert to DDS DXT5");
-                    compressCommand = texconv + " -vflip -f DXT5 -sepalpha -y -o \"" + dircetoty + "\" \"" + file + "\"";
+                    compressCommand = texconv + " -vflip -f DXT5 -sepalpha -y -o \"" + directory + "\" \"" + file + "\"";
                 }
 
                 convert(compressCommand);
@@ -105,12 +105,12 @@ namespace GaltaRa.Textures.Converter
                     if (!mips)
                     {
                         TextureLogger.logStackTrace(file.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Convert to DDS DXT1 noMIP");
-                        compressCommand = texconv + " -f DXT1 -sepalpha -y -m 1 -o \"" + dircetoty + "\" \"" + file + "\"";
+                        compressCommand = texconv + " -f DXT1 -sepalpha -y -m 1 -o \"" + directory + "\" \"" + file + "\"";
                     }
                     else
                     {
                         TextureLogger.logStackTrace(file.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Convert to DDS DXT1");
-                        compressCommand = texconv + " -f DXT1 -sepalpha -y -o \"" + dircetoty + "\" \"" + file + "\"";
+                        compressCommand = texconv + " -f DXT1 -sepalpha -y -o \"" + directory + "\" \"" + file + "\"";
                     }
 
                     convert(compressCommand);
@@ -122,12 +122,12 @@ namespace GaltaRa.Textures.Converter
                     if (!mips)
                     {
                         TextureLogger.logStackTrace(file.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Convert to DDS DXT5 noMIP");
-                        compressCommand = texconv + " -f DXT5 -sepalpha -y -m 1 -o  \"" + dircetoty + "\" \"" + file + "\"";
+                        compressCommand = texconv + " -f DXT5 -sepalpha -y -m 1 -o  \"" + directory + "\" \"" + file + "\"";
                     }
                     else
                     {
                         TextureLogger.logStackTrace(file.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Convert to DDS DXT5");
-                        compressCommand = texconv + " -f DXT5 -sepalpha -y -o \"" + dircetoty + "\" \"" + file + "\"";
+                        compressCommand = texconv + " -f DXT5 -sepalpha -y -o \"" + directory + "\" \"" + file + "\"";
                     }
                     convert(compressCommand);
                 }
@@ -138,12 +138,12 @@ namespace GaltaRa.Textures.Converter
                     if (!mips)
                     {
                         TextureLogger.logStackTrace(file.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Convert to DDS DXT5 noMIP");
-                        compressCommand = texconv + " -f DXT5 -sepalpha -y -m 1 -o \"" + dircetoty + "\" \"" + file + "\"";
+                        compressCommand = texconv + " -f DXT5 -sepalpha -y -m 1 -o \"" + directory + "\" \"" + file + "\"";
                     }
                     else
                     {
                         TextureLogger.logStackTrace(file.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Convert to DDS DXT5");
-                        compressCommand = texconv + " -f DXT5 -sepalpha -y -o \"" + dircetoty + "\" \"" + file + "\"";
+                        compressCommand = texconv + " -f DXT5 -sepalpha -y -o \"" + directory + "\" \"" + file + "\"";
                     }
                     convert(compressCommand);
                 }
@@ -197,7 +197,7 @@ namespace GaltaRa.Textures.Converter
         public static void ReduceFileTo2048Pixels(string file, bool mips)
         {
             string texconv = "\"" + Path.Combine(new FileInfo(Assembly.GetExecutingAssembly().Location).DirectoryName, "Resources", "TexConv", "texconv.exe") + "\"";
-            string dircetoty = (new System.IO.FileInfo(file)).DirectoryName;
+            string directory = (new System.IO.FileInfo(file)).DirectoryName;
 
             Files.TextureFile textureFile = new Files.TextureFile(file.ToLower().Replace(".bmp", ".dds"));
 
@@ -207,18 +207,18 @@ namespace GaltaRa.Textures.Converter
                 {
                     TextureLogger.logStackTrace(file.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Resize to 2048");
                     // "-m 1" (a single level) only when no mips are wanted.
-                    string command_DXT1 = texconv + " -w 2048 -h 2048 -f DXT1 -sepalpha -y -o \"" + dircetoty + "\" \"" + file + "\"";
+                    string command_DXT1 = texconv + " -w 2048 -h 2048 -f DXT1 -sepalpha -y -o \"" + directory + "\" \"" + file + "\"";
                     if (!mips)
-                        command_DXT1 = texconv + " -w 2048 -h 2048 -f DXT1 -sepalpha -y -m 1 -o \"" + dircetoty + "\" \"" + file + "\"";
+                        command_DXT1 = texconv + " -w 2048 -h 2048 -f DXT1 -sepalpha -y -m 1 -o \"" + directory + "\" \"" + file + "\"";
 
                     convert(command_DXT1);
                 }
                 else if (textureFile.Compression == TextureFileComprassion.DXT5)
                 {
                     TextureLogger.logStackTrace(file.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Resize to 2048");
-                    string command_DXT5 = texconv + " -w 2048 -h 2048 -f DXT5 -sepalpha -y -o \"" + dircetoty + "\" \"" + file + "\"";
+                    string command_DXT5 = texconv + " -w 2048 -h 2048 -f DXT5 -sepalpha -y -o \"" + directory + "\" \"" + file + "\"";
                     if (!mips)
-                        command_DXT5 = texconv + " -w 2048 -h 2048 -f DXT5 -sepalpha -y -m 1 -o \"" + dircetoty + "\" \"" + file + "\"";
+                        command_DXT5 = texconv + " -w 2048 -h 2048 -f DXT5 -sepalpha -y -m 1 -o \"" + directory + "\" \"" + file + "\"";
 
                     convert(command_DXT5);
                 }
@@ -233,18 +233,18 @@ namespace GaltaRa.Textures.Converter
         public static void ConvertImageToDDS_DXT5_NoMIPs(string filename)
         {
             string texconv = "\"" + Path.Combine(new FileInfo(Assembly.GetExecutingAssembly().Location).DirectoryName, "Resources", "TexConv", "texconv.exe") + "\"";
-            string dircetoty = (new System.IO.FileInfo(filename)).Directory.FullName;
+            string directory = (new System.IO.FileInfo(filename)).Directory.FullName;
 
             TextureLogger.log("File: " + filename);
             TextureLogger.logStackTrace("Direct Conversion");
             TextureLogger.logStackTrace("Convert to DDS DXT5");
-            convert(texconv + " -f DXT5 -sepalpha -y -m 1 -o  \"" + dircetoty + "\" \"" + filename + "\"");
+            convert(texconv + " -f DXT5 -sepalpha -y -m 1 -o  \"" + directory + "\" \"" + filename + "\"");
         }
 
         public static void ConvertToDDS_DXT1_MIPs(string filename, bool mips)
         {
             string texconv = "\"" + Path.Combine(new FileInfo(Assembly.GetExecutingAssembly().Location).DirectoryName, "Resources", "TexConv", "texconv.exe") + "\"";
-            string dircetoty = (new System.IO.FileInfo(filename)).Directory.FullName;
+            string directory = (new System.IO.FileInfo(filename)).Directory.FullName;
 
             TextureLogger.log("File: " + filename);
             TextureLogger.logStackTrace("Direct Conversion");
@@ -252,9 +252,9 @@ namespace GaltaRa.Textures.Converter
             string command = "";
             // "-m 1" (a single level) only when no mips are wanted.
             if (mips)
-                command = texconv + " -f DXT1 -sepalpha -y -o  \"" + dircetoty + "\" \"" + filename + "\"";
+                command = texconv + " -f DXT1 -sepalpha -y -o  \"" + directory + "\" \"" + filename + "\"";
             else
-                command = texconv + " -f DXT1 -sepalpha -y -m 1 -o  \"" + dircetoty + "\" \"" + filename + "\"";
+                command = texconv + " -f DXT1 -sepalpha -y -m 1 -o  \"" + directory + "\" \"" + filename + "\"";
 
 
             convert(command);
@@ -277,14 +277,14 @@ namespace GaltaRa.Textures.Converter
         /// <summary>
         /// Always encodes to DXT5 with a full mip chain at the given dimensions.
         /// </summary>
-        public static void ReziseDDS(string filename, int width, int hight)
+        public static void ReziseDDS(string filename, int width, int height)
         {
             TextureFile textureFile = new TextureFile(filename);
 
             string texconv = "\"" + Path.Combine(new FileInfo(Assembly.GetExecutingAssembly().Location).DirectoryName, "Resources", "TexConv", "texconv.exe") + "\"";
 
             TextureLogger.logStackTrace(filename.Split('\\').Last() + " [" + textureFile.FileFormat + " " + textureFile.Compression.ToString() + " " + textureFile.Mipmaps.ToString() + " " + textureFile.Size.ToString() + "] --> Resize");
-            convert(texconv + " -w " + width + " -h " + hight + " -sepalpha -f DXT5 -y -o \"" + (new FileInfo(filename)).DirectoryName + "\" \"" + filename + "\"");
+            convert(texconv + " -w " + width + " -h " + height + " -sepalpha -f DXT5 -y -o \"" + (new FileInfo(filename)).DirectoryName + "\" \"" + filename + "\"");
         }
 
 
