@@ -57,7 +57,7 @@ namespace GaltaRa.Common.MSFS2020.Textures
 			var json = JsonSerializer.Serialize(this, new JsonSerializerOptions());
 			// Clean up the path separators
 			json = json.Replace("\\\\", "/");
-			File.WriteAllText(Path.Combine(filename), json);
+			File.WriteAllText(filename, json);
 		}
 	}
 }
