@@ -21,9 +21,7 @@ namespace GaltaRa.Common.MSFS.Textures
             // Der serialisierte JSON-String enthält doppelte Backslashes. diese müssen entfernt werden
             json = json.Replace(@"\\", "/");
 
-            // Path.Combine with one argument returns it unchanged, so filename is the full target
-            // path.
-            File.WriteAllText(Path.Combine(filename), json);
+            File.WriteAllText(filename, json);
         }
     }
 
