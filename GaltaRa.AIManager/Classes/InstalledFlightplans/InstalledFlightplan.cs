@@ -392,7 +392,7 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans
             String s = inputString;
             foreach (String ss in inputString.Split('_'))
             {
-                String ssss = ss.ToLower();
+                String lower = ss.ToLower();
                 if (yearRegex.IsMatch(ss) || twoYearLongRegex.IsMatch(ss) || twoYearShortRegex.IsMatch(ss))
                 {
                     // The form with a leading underscore is removed first, so the separator goes
@@ -400,14 +400,14 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans
                     s = s.Replace("_" + ss, "");
                     s = s.Replace(ss, "");
                 }
-                else if (ssss.Equals("summer") || ssss.Equals("winter") || ssss.Equals("fall") || ssss.Equals("spring"))
+                else if (lower.Equals("summer") || lower.Equals("winter") || lower.Equals("fall") || lower.Equals("spring"))
                 {
                     s = s.Replace("_" + ss, "");
                     s = s.Replace(ss, "");
                 }
                 else
                 {
-                    if (seasonCombined.IsMatch(ssss) || seasonCombinedWinter.IsMatch(ssss))
+                    if (seasonCombined.IsMatch(lower) || seasonCombinedWinter.IsMatch(lower))
                     {
                         s = s.Replace("_" + ss, "");
                         s = s.Replace(ss, "");

@@ -190,8 +190,8 @@ namespace GaltaRa.AIManager.Classes.OnlineFlightplans
                     break;
             }
 
-            string[] airlines = filename.Split('_');
-            this.Airline = airlines[0];
+            string[] parts = filename.Split('_');
+            this.Airline = parts[0];
 
             this.AirlineStatus = new AirlineStatusDBEntry()
             {
@@ -203,26 +203,26 @@ namespace GaltaRa.AIManager.Classes.OnlineFlightplans
             {
                 this.Representative = true;
             }
-            else if (airlines.Length == 3)
+            else if (parts.Length == 3)
             {
-                if (!airlines[airlines.Length - 1].Contains("-"))
+                if (!parts[parts.Length - 1].Contains("-"))
                 {
-                    this.Season = new Season(int.Parse(airlines[2]), airlines[1]);
+                    this.Season = new Season(int.Parse(parts[2]), parts[1]);
                 }
                 else
                 {
-                    this.Season = new Season(int.Parse(airlines[2].Split('-')[0]), airlines[1]);
+                    this.Season = new Season(int.Parse(parts[2].Split('-')[0]), parts[1]);
                 }
             }
-            else if (airlines.Length == 4 && airlines[3] != "")
+            else if (parts.Length == 4 && parts[3] != "")
             {
-                if (!airlines[2].Contains("-"))
+                if (!parts[2].Contains("-"))
                 {
-                    this.Season = new Season(int.Parse(airlines[2]), airlines[1]);
+                    this.Season = new Season(int.Parse(parts[2]), parts[1]);
                 }
                 else
                 {
-                    this.Season = new Season(int.Parse(airlines[2].Split('-')[0]), airlines[1]);
+                    this.Season = new Season(int.Parse(parts[2].Split('-')[0]), parts[1]);
                 }
             }
 

@@ -38,15 +38,15 @@ namespace GaltaRa.AIManager.Classes.Parser
             }
         }
 
-        private void readCFG(FSGameEngine fstype)
+        private void readCFG(FSGameEngine engine)
         {
             try
             {
-                if (fstype == FSGameEngine.Prepar3D)
+                if (engine == FSGameEngine.Prepar3D)
                 {
                     aircraftCFG = new AircraftCFG_ESP(ini, file.DirectoryName);
                 }
-                else if (fstype == FSGameEngine.MSFS)
+                else if (engine == FSGameEngine.MSFS)
                 {
                     aircraftCFG = new AircraftCFG_MSFS(ini, file.DirectoryName);
                 }

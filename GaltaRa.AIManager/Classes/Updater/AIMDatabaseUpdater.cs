@@ -74,23 +74,23 @@ namespace GaltaRa.AIManager.Classes.Updater
 
         internal static string LocalVersion()
         {
-            string file = @"19000101_0000";
+            string version = @"19000101_0000";
 
             try
             {
-                foreach (string value_online in Directory.EnumerateFiles("Resources", "LANVORA_AIMDatabases_*"))
+                foreach (string path in Directory.EnumerateFiles("Resources", "LANVORA_AIMDatabases_*"))
                 {
-                    string filename = new FileInfo(value_online).Name;
+                    string filename = new FileInfo(path).Name;
 
-                    file = filename.Split('_')[2] + "_" + filename.Split('_')[3].Split('.').First();
+                    version = filename.Split('_')[2] + "_" + filename.Split('_')[3].Split('.').First();
 
                     break;
                 }
-                return file;
+                return version;
             }
             catch { }
 
-            return file;
+            return version;
         }
     }
 }

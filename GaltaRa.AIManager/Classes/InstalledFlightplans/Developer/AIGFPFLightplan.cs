@@ -26,7 +26,7 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
             identifySeason(s.Split('_'));
             s = removeSeasonFromString(s);
             string[] parts = s.Split('_');
-            string newFilename = "";
+            string airline = "";
             bool[] useNameFlag = new bool[parts.Length];
             for (int i = 0; i < parts.Length; i++)
             {
@@ -41,10 +41,10 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
                 else
                 {
                     if (!useNameFlag[i])
-                        newFilename += parts[i];
+                        airline += parts[i];
                 }
             }
-            Airline = newFilename;
+            Airline = airline;
             checkNameForRegistraion();
 
             // A file with no season is treated as representative and gets a default season.

@@ -22,7 +22,7 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
             identifySeason(s.Split('_'));
             s = removeSeasonFromString(s);
             string[] parts = s.Split('_');
-            string newFilename = "";
+            string airline = "";
             bool[] useNameFlag = new bool[parts.Length];
             for(int i = 0; i < parts.Length; i++)
             {
@@ -38,10 +38,10 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
                 else
                 {
                     if (!useNameFlag[i])
-                        newFilename += parts[i];
+                        airline += parts[i];
                 }
             }
-            Airline = newFilename;
+            Airline = airline;
             checkNameForRegistraion();
 
             // No representative check runs here, so only a missing season marks the file as
