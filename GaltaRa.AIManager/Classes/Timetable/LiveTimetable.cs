@@ -57,9 +57,7 @@ namespace GaltaRa.AIManager.Classes.Timetable
                 {
                     if (Airport.DBEntry != null)
                     {
-                        System.DateTime timeutc = this.SimTimeUTC;
-
-                        controller.airportDB.UpdateAirportTimeZones(timeutc);
+                        controller.airportDB.UpdateAirportTimeZones(this.SimTimeUTC);
                     }
 
                 } catch(Exception ex)

@@ -57,7 +57,7 @@ namespace GaltaRa.AIManager.Classes.OCI.Sounds
                                     aiSoundFile.Host = dataNote.InnerText;
                                     break;
                                 case "URL":
-                                    aiSoundFile.URL = dataNote.InnerText.ToString();
+                                    aiSoundFile.URL = dataNote.InnerText;
                                     break;
                             }
                         }

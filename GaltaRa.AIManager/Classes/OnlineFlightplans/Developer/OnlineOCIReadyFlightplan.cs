@@ -122,8 +122,7 @@ namespace GaltaRa.AIManager.Classes.OnlineFlightplans.Developer
                 }
                 else
                     Season = new Season(Int32.Parse(parts[2].Split('-')[0]), parts[1]);
-                String firstLetter = parts[3].Last().ToString();
-                Version = int.Parse(firstLetter);
+                Version = int.Parse(parts[3].Last().ToString());
             }
         }
     }
