@@ -61,7 +61,7 @@ namespace GaltaRa.AIManager.Classes.Timetable
         {
             get
             {
-                return Flight.STA.ToLocal(Flight.ArrivalAirport.getUTCOffset()).TwentyfourHourFormat; ;
+                return Flight.STA.ToLocal(Flight.ArrivalAirport.getUTCOffset()).TwentyfourHourFormat;
             }
         }
 
@@ -69,7 +69,7 @@ namespace GaltaRa.AIManager.Classes.Timetable
         {
             get
             {
-                return Flight.STD.ToLocal(Flight.DepartureAirport.getUTCOffset()).TwentyfourHourFormat; ;
+                return Flight.STD.ToLocal(Flight.DepartureAirport.getUTCOffset()).TwentyfourHourFormat;
             }
         }
 
@@ -86,7 +86,6 @@ namespace GaltaRa.AIManager.Classes.Timetable
             get
             {
                 return Flight.STD.Hour.ToString().PadLeft(2, '0') + ":" + Flight.STD.Minute.ToString().PadLeft(2, '0');
-                ;
             }
         }
 
