@@ -51,7 +51,7 @@ namespace GaltaRa.AIManager.Classes.Updater
                     catch { }
 
                     AIManagerLogger.logStackTrace("\tPerform update");
-                    string url = Properties.Settings.Default.Server_FilesURL + @"Resources/AIM_data/Database/LANVORA_AIMDatabases_" + value_online + ".zip";
+                    string url = Properties.Settings.Default.Server_FilesURL + Properties.Resources.SERVER_AIMDB_RELATIVEPATH + "LANVORA_AIMDatabases_" + value_online + ".zip";
 
                     AIManagerLogger.logStackTrace(url);
 
