@@ -366,14 +366,14 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans
             int year = 0;
             foreach (String s in split)
             {
-                String ss = s.ToLower();
+                String lower = s.ToLower();
                 if (yearRegex.IsMatch(s) || twoYearLongRegex.IsMatch(s) || twoYearShortRegex.IsMatch(s))
                     year = Int32.Parse(s.Split('-')[0]);
-                else if (ss.Equals("summer") || ss.Equals("winter") || ss.Equals("fall") || ss.Equals("spring"))
+                else if (lower.Equals("summer") || lower.Equals("winter") || lower.Equals("fall") || lower.Equals("spring"))
                     word = s;
-                else if (seasonCombined.IsMatch(ss) || seasonCombinedWinter.IsMatch(ss))
+                else if (seasonCombined.IsMatch(lower) || seasonCombinedWinter.IsMatch(lower))
                 {
-                    Match m = seasonCombined.IsMatch(ss) ? seasonCombined.Match(ss) : seasonCombinedWinter.Match(ss);
+                    Match m = seasonCombined.IsMatch(lower) ? seasonCombined.Match(lower) : seasonCombinedWinter.Match(lower);
                     Season = new Season(Int32.Parse(m.Groups[2].Value), m.Groups[1].Value);
                     return;
                 }

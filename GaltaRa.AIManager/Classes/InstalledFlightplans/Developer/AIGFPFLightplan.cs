@@ -27,7 +27,7 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
             s = removeSeasonFromString(s);
             string[] parts = s.Split('_');
             string airline = "";
-            bool[] useNameFlag = new bool[parts.Length];
+            bool[] developerToken = new bool[parts.Length];
             for (int i = 0; i < parts.Length; i++)
             {
                 string ss = parts[i].ToLower();
@@ -36,11 +36,11 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
                 // "LANVORA_Lufthansa" gives "Lufthansa".
                 if (i == 0 && ss.Length <= 4 && ss.Length >= 1 && parts.Length > 1)
                 {
-                    useNameFlag[i] = true;
+                    developerToken[i] = true;
                 }
                 else
                 {
-                    if (!useNameFlag[i])
+                    if (!developerToken[i])
                         airline += parts[i];
                 }
             }

@@ -23,7 +23,7 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
             s = removeSeasonFromString(s);
             string[] parts = s.Split('_');
             string airline = "";
-            bool[] useNameFlag = new bool[parts.Length];
+            bool[] developerToken = new bool[parts.Length];
             for(int i = 0; i < parts.Length; i++)
             {
                 string ss = parts[i].ToLower();
@@ -33,11 +33,11 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
                 if(i == 0 && ss.Length <= 4 && ss.Length >= 1 && parts.Length > 1)
                 {
                     Developer = parts[i].ToUpper();
-                    useNameFlag[i] = true;
+                    developerToken[i] = true;
                 }
                 else
                 {
-                    if (!useNameFlag[i])
+                    if (!developerToken[i])
                         airline += parts[i];
                 }
             }
