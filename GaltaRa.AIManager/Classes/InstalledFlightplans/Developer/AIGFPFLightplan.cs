@@ -26,8 +26,8 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
             identifySeason(s.Split('_'));
             s = removeSeasonFromString(s);
             string[] parts = s.Split('_');
-            string newFilename = "";
-            bool[] useNameFlag = new bool[parts.Length];
+            string airline = "";
+            bool[] developerToken = new bool[parts.Length];
             for (int i = 0; i < parts.Length; i++)
             {
                 string ss = parts[i].ToLower();
@@ -36,15 +36,15 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
                 // "LANVORA_Lufthansa" gives "Lufthansa".
                 if (i == 0 && ss.Length <= 4 && ss.Length >= 1 && parts.Length > 1)
                 {
-                    useNameFlag[i] = true;
+                    developerToken[i] = true;
                 }
                 else
                 {
-                    if (!useNameFlag[i])
-                        newFilename += parts[i];
+                    if (!developerToken[i])
+                        airline += parts[i];
                 }
             }
-            Airline = newFilename;
+            Airline = airline;
             checkNameForRegistraion();
 
             // A file with no season is treated as representative and gets a default season.

@@ -22,8 +22,8 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
             identifySeason(s.Split('_'));
             s = removeSeasonFromString(s);
             string[] parts = s.Split('_');
-            string newFilename = "";
-            bool[] useNameFlag = new bool[parts.Length];
+            string airline = "";
+            bool[] developerToken = new bool[parts.Length];
             for(int i = 0; i < parts.Length; i++)
             {
                 string ss = parts[i].ToLower();
@@ -33,15 +33,15 @@ namespace GaltaRa.AIManager.Classes.InstalledFlightplans.Developer
                 if(i == 0 && ss.Length <= 4 && ss.Length >= 1 && parts.Length > 1)
                 {
                     Developer = parts[i].ToUpper();
-                    useNameFlag[i] = true;
+                    developerToken[i] = true;
                 }
                 else
                 {
-                    if (!useNameFlag[i])
-                        newFilename += parts[i];
+                    if (!developerToken[i])
+                        airline += parts[i];
                 }
             }
-            Airline = newFilename;
+            Airline = airline;
             checkNameForRegistraion();
 
             // No representative check runs here, so only a missing season marks the file as
