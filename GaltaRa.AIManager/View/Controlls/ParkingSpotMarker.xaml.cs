@@ -24,11 +24,11 @@ namespace GaltaRa.AIManager.View.Controlls
         private void layout(double ZoomLevel)
         {
             var RadiusParking = ((Parking_FlightSimulator)this.DataContext).Radius;
-            var RadiusMeter = BingMapsScaleValue.Local(((Parking_FlightSimulator)this.DataContext).Location.getLAT(), ZoomLevel);
+            var MetersPerPixel = BingMapsScaleValue.Local(((Parking_FlightSimulator)this.DataContext).Location.getLAT(), ZoomLevel);
             // The scale is made positive so the ellipse never gets a negative size.
-            if (RadiusMeter < 0)
-                RadiusMeter = RadiusMeter * -1;
-            double markerRadius = RadiusParking / RadiusMeter;
+            if (MetersPerPixel < 0)
+                MetersPerPixel = MetersPerPixel * -1;
+            double markerRadius = RadiusParking / MetersPerPixel;
             this.elipse.Width = markerRadius * 2;
             this.elipse.Height = markerRadius * 2;
             // Gate names show only above zoom 15. Layout runs once from the constructor, so a

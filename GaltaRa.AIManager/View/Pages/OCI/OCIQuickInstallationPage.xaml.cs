@@ -71,14 +71,14 @@ namespace GaltaRa.AIManager.View.Pages.OCI
             // Unlike the constructor, this gathers flightplans from every preset whose name
             // contains the region text, so "Europe Global" also feeds this list. AddRange keeps a
             // flightplan twice if two presets both hold it.
-            var airports = new List<Classes.OnlineFlightplans.OnlineFlightplan>();
+            var flightplans = new List<Classes.OnlineFlightplans.OnlineFlightplan>();
 
             foreach (var preset in controller.OCIPresetDB.Presets.Where(n => n.Name.ToLower().Contains("global")).ToList())
             {
-                airports.AddRange(preset.Flightplans);
+                flightplans.AddRange(preset.Flightplans);
             }
 
-            var preview = new OCIPresetInstallPreviewWindow("Global", airports, this.controller);
+            var preview = new OCIPresetInstallPreviewWindow("Global", flightplans, this.controller);
             preview.ShowDialog();
         }
 
@@ -87,14 +87,14 @@ namespace GaltaRa.AIManager.View.Pages.OCI
         /// </summary>
         private void buttonPresetNA_Click(object sender, RoutedEventArgs e)
         {
-            var airports = new List<Classes.OnlineFlightplans.OnlineFlightplan>();
+            var flightplans = new List<Classes.OnlineFlightplans.OnlineFlightplan>();
 
             foreach (var preset in controller.OCIPresetDB.Presets.Where(n => n.Name.ToLower().Contains("north america")).ToList())
             {
-                airports.AddRange(preset.Flightplans);
+                flightplans.AddRange(preset.Flightplans);
             }
 
-            var preview = new OCIPresetInstallPreviewWindow("North America", airports, this.controller);
+            var preview = new OCIPresetInstallPreviewWindow("North America", flightplans, this.controller);
             preview.ShowDialog();
         }
 
@@ -103,14 +103,14 @@ namespace GaltaRa.AIManager.View.Pages.OCI
         /// </summary>
         private void buttonPresetSA_Click(object sender, RoutedEventArgs e)
         {
-            var airports = new List<Classes.OnlineFlightplans.OnlineFlightplan>();
+            var flightplans = new List<Classes.OnlineFlightplans.OnlineFlightplan>();
 
             foreach (var preset in controller.OCIPresetDB.Presets.Where(n => n.Name.ToLower().Contains("south america")).ToList())
             {
-                airports.AddRange(preset.Flightplans);
+                flightplans.AddRange(preset.Flightplans);
             }
 
-            var preview = new OCIPresetInstallPreviewWindow("South America", airports, this.controller);
+            var preview = new OCIPresetInstallPreviewWindow("South America", flightplans, this.controller);
             preview.ShowDialog();
         }
 
@@ -119,14 +119,14 @@ namespace GaltaRa.AIManager.View.Pages.OCI
         /// </summary>
         private void buttonPresetEU_Click(object sender, RoutedEventArgs e)
         {
-            var airports = new List<Classes.OnlineFlightplans.OnlineFlightplan>();
+            var flightplans = new List<Classes.OnlineFlightplans.OnlineFlightplan>();
 
             foreach (var preset in controller.OCIPresetDB.Presets.Where(n => n.Name.ToLower().Contains("europe")).ToList())
             {
-                airports.AddRange(preset.Flightplans);
+                flightplans.AddRange(preset.Flightplans);
             }
 
-            var preview = new OCIPresetInstallPreviewWindow("Europe", airports, this.controller);
+            var preview = new OCIPresetInstallPreviewWindow("Europe", flightplans, this.controller);
             preview.ShowDialog();
         }
 
@@ -135,14 +135,14 @@ namespace GaltaRa.AIManager.View.Pages.OCI
         /// </summary>
         private void buttonPresetAfrica_Click(object sender, RoutedEventArgs e)
         {
-            var airports = new List<Classes.OnlineFlightplans.OnlineFlightplan>();
+            var flightplans = new List<Classes.OnlineFlightplans.OnlineFlightplan>();
 
             foreach (var preset in controller.OCIPresetDB.Presets.Where(n => n.Name.ToLower().Contains("africa")).ToList())
             {
-                airports.AddRange(preset.Flightplans);
+                flightplans.AddRange(preset.Flightplans);
             }
 
-            var preview = new OCIPresetInstallPreviewWindow("Africa", airports, this.controller);
+            var preview = new OCIPresetInstallPreviewWindow("Africa", flightplans, this.controller);
             preview.ShowDialog();
         }
 
@@ -151,14 +151,14 @@ namespace GaltaRa.AIManager.View.Pages.OCI
         /// </summary>
         private void buttonPresetAsia_Click(object sender, RoutedEventArgs e)
         {
-            var airports = new List<Classes.OnlineFlightplans.OnlineFlightplan>();
+            var flightplans = new List<Classes.OnlineFlightplans.OnlineFlightplan>();
 
             foreach (var preset in controller.OCIPresetDB.Presets.Where(n => n.Name.ToLower().Contains("asia")).ToList())
             {
-                airports.AddRange(preset.Flightplans);
+                flightplans.AddRange(preset.Flightplans);
             }
 
-            var preview = new OCIPresetInstallPreviewWindow("Asia", airports, this.controller);
+            var preview = new OCIPresetInstallPreviewWindow("Asia", flightplans, this.controller);
             preview.ShowDialog();
         }
 

@@ -183,11 +183,11 @@ namespace GaltaRa.AIManager.View.Pages.Settings
 
             var fbd = new System.Windows.Forms.FolderBrowserDialog();
             fbd.Description = "Select AIGAIM OCI directory";
-            var ofd_result = fbd.ShowDialog();
+            var fbd_result = fbd.ShowDialog();
 
             // Abort and Cancel end here, and any other picker result goes on with SelectedPath.
-            if (ofd_result == System.Windows.Forms.DialogResult.Abort) { return; }
-            else if (ofd_result == System.Windows.Forms.DialogResult.Cancel) { return; }
+            if (fbd_result == System.Windows.Forms.DialogResult.Abort) { return; }
+            else if (fbd_result == System.Windows.Forms.DialogResult.Cancel) { return; }
             path = fbd.SelectedPath;
 
             try
