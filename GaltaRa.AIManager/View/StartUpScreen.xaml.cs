@@ -13,10 +13,10 @@ namespace GaltaRa.AIManager.View
 		public StartUpScreen(List<string> screens)
 		{
 			InitializeComponent();
-			rendomize(screens);
+			randomize(screens);
 		}
 
-		private void rendomize(List<string> screens)
+		private void randomize(List<string> screens)
 		{
 			try
 			{

@@ -7,16 +7,16 @@ namespace GaltaRa.AIManager.View.Pages.Top
 {
     public partial class FlightplansTopPage : System.Windows.Controls.Page
     {
-        private Controller.AIManagerController conroller;
+        private Controller.AIManagerController controller;
         /// <summary>
         /// Hosts the flight-plan sub-pages in the frame. It opens on the installed list, which
         /// matches the button the XAML marks as selected.
         /// </summary>
-        internal FlightplansTopPage(Controller.AIManagerController conroller)
+        internal FlightplansTopPage(Controller.AIManagerController controller)
         {
             this.InitializeComponent();
-            this.conroller = conroller;
-            this.page.Content = new InstalledFlightplanPage(conroller);
+            this.controller = controller;
+            this.page.Content = new InstalledFlightplanPage(controller);
         }
 
         /// <summary>
@@ -26,27 +26,27 @@ namespace GaltaRa.AIManager.View.Pages.Top
         /// </summary>
         private void buttonInstalled_Click(object sender, RoutedEventArgs e)
         {
-            this.page.Content = new InstalledFlightplanPage(conroller);
+            this.page.Content = new InstalledFlightplanPage(controller);
             resetBackgroundForMainMenu();
             this.buttonInstalled.Style = this.FindResource("buttonTopNavigation_Selected") as Style;
         }
         private void buttonOnline_Click(object sender, RoutedEventArgs e)
         {
-            this.page.Content = new OnlineFlightplanPage(conroller);
+            this.page.Content = new OnlineFlightplanPage(controller);
             resetBackgroundForMainMenu();
             this.buttonOnline.Style = this.FindResource("buttonTopNavigation_Selected") as Style;
         }
 
         private void buttonDuplicates_Click(object sender, RoutedEventArgs e)
         {
-            this.page.Content = new DuplicateInfoPage(conroller);
+            this.page.Content = new DuplicateInfoPage(controller);
             resetBackgroundForMainMenu();
             this.buttonDuplicates.Style = this.FindResource("buttonTopNavigation_Selected") as Style;
         }
 
         private void buttonErrors_Click(object sender, RoutedEventArgs e)
         {
-            this.page.Content = new ErrorInfoPage(conroller);
+            this.page.Content = new ErrorInfoPage(controller);
             resetBackgroundForMainMenu();
             this.buttonErrors.Style = this.FindResource("buttonTopNavigation_Selected") as Style;
         }
@@ -60,7 +60,7 @@ namespace GaltaRa.AIManager.View.Pages.Top
 
             if (result != DialogResult.OK) { return; }
 
-            this.conroller.installZIPFlightplan(openFileDialog.FileName, "");
+            this.controller.installZIPFlightplan(openFileDialog.FileName, "");
         }
 
         private void resetBackgroundForMainMenu()
