@@ -21,7 +21,6 @@ namespace GaltaRa.AIManager.View
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            LiveTimetable t = controlLiveTimetable.Timetable;
         }
     }
 }

@@ -166,8 +166,7 @@ namespace GaltaRa.AIManager.View.Pages.OCI
         private void buttonInstallOCI_Click(object sender, RoutedEventArgs e)
         {
             // ShowDialog blocks until the setup window closes, so the refresh sees its result.
-            var x = new OCIInitialSetupWindow(controller);
-            x.ShowDialog();
+            new OCIInitialSetupWindow(controller).ShowDialog();
             updataLayout();
         }
 
