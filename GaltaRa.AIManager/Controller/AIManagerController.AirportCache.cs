@@ -28,7 +28,7 @@ namespace GaltaRa.AIManager.Controller {
 	/// </summary>
 	internal partial class AIManagerController {
 
-		#region Airport cachÃ¯ng
+		#region Airport caching
 
 		/// <summary>
 		/// Updates and caches the Scenery database directories and airport-cache

@@ -28,7 +28,7 @@ namespace GaltaRa.AIManager.Controller
         {
             Classes.Util.AIManagerLogger.logStackTrace("Compile Flightplan");
 
-            //Local-Flugh√§fen zuweisen
+            //Local-Flughäfen zuweisen
             flightplan_input = changeToLocalAirports(flightplan_input);
 
             Classes.Util.AIManagerLogger.logStackTrace("\tSet Activity-Level: " + Properties.Settings.Default.Flightplan_Compiler_Activity_Min + "% - " + Properties.Settings.Default.Flightplan_Compiler_Activity_Max + "%");
