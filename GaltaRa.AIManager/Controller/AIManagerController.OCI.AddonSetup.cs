@@ -53,7 +53,7 @@ namespace GaltaRa.AIManager.Controller
 
                 try
                 {
-                    // The traffic and airport components share the AREA_TRAFFIC category, so the
+                    // The traffic and airport components share the Scenery category, so the
                     // component name tells them apart. Single() throws if that name is missing or
                     // appears twice.
                     aigaim_addon_trafficfiles_sceneryLocation = aigaim_addon.Components.Where(x => x.Category == Common.Prepar3D.Addons.Category.Scenery).Single(x => x.Name == "AIGAIM AI Traffic Files").Path;
@@ -107,8 +107,8 @@ namespace GaltaRa.AIManager.Controller
                 #region simobjects
                 try
                 {
-                    // Single() without a predicate requires exactly one AIRCRAFTS component. The
-                    // same rule applies to TEXTURES, SCRIPTS and EFFECTS below.
+                    // Single() without a predicate requires exactly one SimObjects component. The
+                    // same rule applies to Texture, Scripts and Effects below.
                     aigaim_addon_airplanesLocation = aigaim_addon.Components.Where(x => x.Category == Common.Prepar3D.Addons.Category.SimObjects).Single().Path;
                 }
                 catch (Exception ex)
@@ -407,7 +407,7 @@ namespace GaltaRa.AIManager.Controller
                 #endregion
 
                 #region create P3D Addon
-                // setOCIPathsP3D finds the two AREA_TRAFFIC components only by these exact names,
+                // setOCIPathsP3D finds the two Scenery components only by these exact names,
                 // so they must stay identical there. The remaining components are found by
                 // category alone, so each of those categories may hold only one component.
                 AddOn addon = new AddOn();
@@ -721,7 +721,7 @@ namespace GaltaRa.AIManager.Controller
                 AIManagerLogger.logStackTrace(dt.ToString() + " - Detect Additional AILRP-Effects");
 
                 #region Get Location AILRP-Effects
-                // First() throws if no add-on matches or it has no EFFECTS component. Nothing here
+                // First() throws if no add-on matches or it has no Effects component. Nothing here
                 // catches that, so the exception reaches the caller.
                 String SourceDirectory = P3D_Addons.Where(n => n.Name.ToLower().Contains(Resources.P3DV4_ADDON_NAME_FSRebornProfessional.ToLower())).First().Components.Where(n => n.Category == Category.Effects).First().Path;
                 AIManagerLogger.logStackTrace("\tAILRP-Effects: " + SourceDirectory);

@@ -565,7 +565,7 @@ namespace GaltaRa.AIManager.Controller
                         if (FS_Selected == FSType.P3D_47 || FS_Selected == FSType.P3D_46 || FS_Selected == FSType.P3Dv4_5)
                         {
                             // First throws when no add-on name contains this text. Single throws
-                            // unless exactly one EFFECT component exists. Either exception aborts
+                            // unless exactly one Effects component exists. Either exception aborts
                             // the effect copy and everything after it in this method.
                             var ai_lights_reborn = P3D_Addons.Where(n => n.Name.ToLower().Contains("ai lights reborn")).First();
                             var ai_lights_reborn_effects_component = ai_lights_reborn.Components.Where(n => n.Category == Category.Effects).Single();

@@ -524,7 +524,7 @@ namespace GaltaRa.AIManager.Controller
 
         internal bool OCI_AllSimObjectContentUpToDate()
         {
-            // With no OCI SimObjects this returns true without running the visibility-library and
+            // With no OCI SimObjects this returns true without running the visual-library and
             // model-behaviour checks.
             if (SimObjects.Where(n => n != null && n.OCIInformation != null).Count() == 0)
                 return true;

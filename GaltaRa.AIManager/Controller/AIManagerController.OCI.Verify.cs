@@ -315,8 +315,8 @@ namespace GaltaRa.AIManager.Controller
                 {
                     if (addon.Name.ToLower().Contains(Resources.P3DV4_ADDON_NAME_FSRebornProfessional.ToLower()))
                     {
-                        // The uninstaller folder is the parent of the single EFFECT component
-                        // path. Single throws if the addon has no EFFECT component or more than
+                        // The uninstaller folder is the parent of the single Effects component
+                        // path. Single throws if the addon has no Effects component or more than
                         // one, and the exception is not caught here.
                         String pathToUninstall = new FileInfo(Path.Combine(addon.Components.Where(n => n.Category == Category.Effects).Single().Path, "..", "UninstallEffects.exe")).DirectoryName;
                         String arguments = "/C \"UninstallEffects.exe Unistall_Key56453759D63\"";
