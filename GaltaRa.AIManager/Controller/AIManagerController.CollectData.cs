@@ -410,7 +410,7 @@ namespace GaltaRa.AIManager.Controller
                                     database.First().addCustomModification(file.Name + ": " + "ed44c349037c9272f7a8deec8b9323addc2b49cb1fa3a18739b85b7eb06eeb4b");
                                     var fileOffsets = collectFileOffsetsFrom(file);
                                     // One flight plan is built for each offset found in the file.
-                                    foreach (var file_temp in fileOffsets)
+                                    foreach (var fileOffset in fileOffsets)
                                     {
                                         bool alternative_install = false;
                                         // When the database rejects the file, every FILE entry is
@@ -428,7 +428,7 @@ namespace GaltaRa.AIManager.Controller
                                             {
                                                 if (entry.Type == DBEntryType.FILE)
                                                 {
-                                                    if (database.First().getSendAbleTrafficEntry(file_temp, entry))
+                                                    if (database.First().getSendAbleTrafficEntry(fileOffset, entry))
                                                     {
                                                         AIManagerLogger.logStackTrace("Found DB Entry: " + entry.Filename);
                                                         alternative_install = true;
@@ -439,7 +439,7 @@ namespace GaltaRa.AIManager.Controller
                                         AIManagerLogger.logStackTrace("No DBEntry found for file (parse from scratch): " + file.FullName);
                                         AIManagerLogger.logStackTrace("DB Entry Filehash: " + database.First().getFile(file).File_Hash);
                                         InstalledFlightplan inflp = new InstalledFlightplanBuilder().buildFromFile(combinedDB,
-                                              file.FullName, database.First(), file_temp, isOCIDirectory);
+                                              file.FullName, database.First(), fileOffset, isOCIDirectory);
 
                                         if (alternative_install) { inflp.PartialInDatabase = false; }
                                         InstalledFlightplans_threadsafe.Add(inflp);

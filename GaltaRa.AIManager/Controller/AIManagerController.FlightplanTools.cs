@@ -95,7 +95,7 @@ namespace GaltaRa.AIManager.Controller
          */
         internal List<Airport> findMissingAirports()
         {
-            List<String> airlineCodes = new List<string>();
+            List<String> airportCodes = new List<string>();
             List<Airport> ret = new List<Airport>();
             foreach (Airport_FlightSimulator airport in Airports)
             {
@@ -103,9 +103,9 @@ namespace GaltaRa.AIManager.Controller
                 // entries are skipped.
                 if (airport != null && airport.AirportBGLs.Count == 0)
                 {
-                    if (!airlineCodes.Contains(airport.ICAO))
+                    if (!airportCodes.Contains(airport.ICAO))
                     {
-                        airlineCodes.Add(airport.ICAO);
+                        airportCodes.Add(airport.ICAO);
                         ret.Add(airport);
                     }
                 }

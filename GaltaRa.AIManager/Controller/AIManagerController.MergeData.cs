@@ -304,7 +304,7 @@ namespace GaltaRa.AIManager.Controller
                                 try
                                 {
                                     string _installedAirline = installed.Airline.ToLower().Replace(" ", "").Replace("-", "");
-                                    string _onlineAirlineg = online.Airline.ToLower().Replace(" ", "").Replace("-", "");
+                                    string _onlineAirline = online.Airline.ToLower().Replace(" ", "").Replace("-", "");
 
                                     // Three rules are tried in order, and only the first that fits
                                     // applies to a pair. The bought airline's old name matches, or
@@ -330,7 +330,7 @@ namespace GaltaRa.AIManager.Controller
                                     {
                                         assignOnlineInfoToLocalFlightplan(online, installed);
                                     }
-                                    else if (!online.Representative && _installedAirline.Equals(_onlineAirlineg))
+                                    else if (!online.Representative && _installedAirline.Equals(_onlineAirline))
                                     {
                                         assignOnlineInfoToLocalFlightplan(online, installed);
                                     }

@@ -38,9 +38,9 @@ namespace GaltaRa.AIManager.Controller
     {
         private void OCI_InstallModel(ModelDBEntry modelDBEntry)
         {
-            bool installFLights = false;
-            bool hasAlphaConversationFiles = false;
-            bool hasLightConversationFiles = false;
+            bool hasDynamicLights = false;
+            bool hasAlphaConversionFiles = false;
+            bool hasLocalTextures = false;
             bool createdSimObjectFolder = false;
             bool hasLMFromAlphaFiles = false;
 
@@ -122,16 +122,16 @@ namespace GaltaRa.AIManager.Controller
             // This flag is recorded as HASTEXTURES in both the create and the extend branch.
             if (modelDBEntry.Texture_Local_Directories.Count != 0)
             {
-                hasLightConversationFiles = true;
+                hasLocalTextures = true;
                 OCI_CopyLocalTextureFiles(modelDBEntry, aigaim_simObject);
             }
             #endregion
 
             #region DynamicLightConvesion
-            // installFLights is recorded as WITHDYNLIGHTS.
+            // hasDynamicLights is recorded as WITHDYNLIGHTS.
             if (modelDBEntry.DynamicLightConversionLightmaps.Count != 0)
             {
-                installFLights = true;
+                hasDynamicLights = true;
                 // Lightmaps are kept per Identifyer, so several models in one SimObject keep
                 // separate sets. Files are flattened to their names, so two sources with the same
                 // name leave only the last one copied.
@@ -150,10 +150,10 @@ namespace GaltaRa.AIManager.Controller
             #endregion DynamicLightConvesion
 
             #region AlphaConvesion
-            // hasAlphaConversationFiles is recorded as ALPHA.
+            // hasAlphaConversionFiles is recorded as ALPHA.
             if (modelDBEntry.AlphaConversionFiles.Count != 0)
             {
-                hasAlphaConversationFiles = true;
+                hasAlphaConversionFiles = true;
                 string aigaim_simObject_temp_alpha = Path.Combine(aigaim_simObject, "oci.alpha", modelDBEntry.Identifyer);
                 if (!Directory.Exists(aigaim_simObject_temp_alpha))
                 {
@@ -345,11 +345,11 @@ namespace GaltaRa.AIManager.Controller
                         simObject.UpdateOCIInformation(
                             identifyer: modelDBEntry.Identifyer,
                             type: OCIInformationType.HASTEXTURES,
-                            value: hasLightConversationFiles);
+                            value: hasLocalTextures);
                         simObject.UpdateOCIInformation(
                             identifyer: modelDBEntry.Identifyer,
                             type: OCIInformationType.WITHDYNLIGHTS,
-                            value: installFLights);
+                            value: hasDynamicLights);
 
                         simObject.UpdateOCIInformation(
                             identifyer: modelDBEntry.Identifyer,
@@ -370,7 +370,7 @@ namespace GaltaRa.AIManager.Controller
                         simObject.UpdateOCIInformation(
                             identifyer: modelDBEntry.Identifyer,
                             type: OCIInformationType.ALPHA,
-                            value: hasAlphaConversationFiles);
+                            value: hasAlphaConversionFiles);
 
                         simObject.UpdateOCIInformation(
                             identifyer: modelDBEntry.Identifyer,
@@ -461,10 +461,10 @@ namespace GaltaRa.AIManager.Controller
 
                     try
                     {
-                        installFLights = false;
+                        hasDynamicLights = false;
                         if (modelDBEntry.DynamicLightConversionLightmaps.Count > 0)
                         {
-                            installFLights = true;
+                            hasDynamicLights = true;
                         }
 
                         OCISimObjectEntry ociSimObjectEntry = new OCISimObjectEntry(modelDBEntry.Identifyer);
@@ -477,16 +477,16 @@ namespace GaltaRa.AIManager.Controller
                         simObject.UpdateOCIInformation(
                             identifyer: modelDBEntry.Identifyer,
                             type: OCIInformationType.HASTEXTURES,
-                            value: hasLightConversationFiles);
+                            value: hasLocalTextures);
 
                         simObject.UpdateOCIInformation(
                             identifyer: modelDBEntry.Identifyer,
                             type: OCIInformationType.WITHDYNLIGHTS,
-                            value: installFLights);
+                            value: hasDynamicLights);
                         simObject.UpdateOCIInformation(
                             identifyer: modelDBEntry.Identifyer,
                             type: OCIInformationType.ALPHA,
-                            value: hasAlphaConversationFiles);
+                            value: hasAlphaConversionFiles);
 
                         simObject.UpdateOCIInformation(
                             identifyer: modelDBEntry.Identifyer,

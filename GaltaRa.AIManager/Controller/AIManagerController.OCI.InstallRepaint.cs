@@ -205,11 +205,11 @@ namespace GaltaRa.AIManager.Controller
                                     texturefilesStrings.AddRange(Directory.GetFiles(setfolder, "*.DDS", SearchOption.AllDirectories));
                                     texturefilesStrings.AddRange(Directory.GetFiles(setfolder, "*.bmp", SearchOption.AllDirectories));
                                     texturefilesStrings.AddRange(Directory.GetFiles(setfolder, "*.BMP", SearchOption.AllDirectories));
-                                    foreach (string texturefilefile in texturefilesStrings)
+                                    foreach (string texturefilePath in texturefilesStrings)
                                     {
-                                        if (regex.IsMatch(texturefilefile.ToLower()))
+                                        if (regex.IsMatch(texturefilePath.ToLower()))
                                         {
-                                            string tff = texturefilefile.Split('\\').Last();
+                                            string tff = texturefilePath.Split('\\').Last();
                                             // On Prepar3D, ".png.dds" files are never taken.
                                             if (this.FSGameEngine != Utilities.FlightSimulator.FSGameEngine.Prepar3D || !tff.ToLower().EndsWith(".png.dds"))
                                             {
@@ -217,13 +217,13 @@ namespace GaltaRa.AIManager.Controller
                                                 // or the part before its first dot, is in the
                                                 // model's valid or old name lists.
                                                 if (model.ValidTextureNames.Contains(tff.ToLower()))
-                                                    texturefiles.Add(new Textures.Files.TextureFile(texturefilefile));
+                                                    texturefiles.Add(new Textures.Files.TextureFile(texturefilePath));
                                                 else if (model.ValidTextureNames.Contains(tff.ToLower().Split('.').First()))
-                                                    texturefiles.Add(new Textures.Files.TextureFile(texturefilefile));
+                                                    texturefiles.Add(new Textures.Files.TextureFile(texturefilePath));
                                                 else if (model.OldTextureNames.Contains(tff.ToLower()))
-                                                    texturefiles.Add(new Textures.Files.TextureFile(texturefilefile));
+                                                    texturefiles.Add(new Textures.Files.TextureFile(texturefilePath));
                                                 else if (model.OldTextureNames.Contains(tff.ToLower().Split('.').First()))
-                                                    texturefiles.Add(new Textures.Files.TextureFile(texturefilefile));
+                                                    texturefiles.Add(new Textures.Files.TextureFile(texturefilePath));
                                             }
                                         }
                                     }
@@ -237,7 +237,7 @@ namespace GaltaRa.AIManager.Controller
                                         int prio_value = file.PrioValueForOCI(false);
                                         if (this.FS_Selected == FSType.MSFS2020)
                                             prio_value = file.PrioValueForOCI(true);
-                                        Tuple<string, Int32> new_file_PrioValue = null;
+                                        Tuple<string, Int32> kept_file_PrioValue = null;
                                         try
                                         {
                                             // Match on the base name of each kept file. For
@@ -245,15 +245,15 @@ namespace GaltaRa.AIManager.Controller
                                             // equals "fuse". When Single() finds no match it
                                             // throws, the throw is swallowed, and the file is
                                             // added as a new entry.
-                                            new_file_PrioValue = texturefilesForCopy.Where(n => n.Item1.Split('\\').Last().Split('.').First().ToLower() == file_filename.ToLower()).Single();
+                                            kept_file_PrioValue = texturefilesForCopy.Where(n => n.Item1.Split('\\').Last().Split('.').First().ToLower() == file_filename.ToLower()).Single();
                                         }
                                         catch { }
 
-                                        if (new_file_PrioValue == null)
+                                        if (kept_file_PrioValue == null)
                                             texturefilesForCopy.Add(new Tuple<string, Int32>(file.fileinfo.FullName, prio_value));
-                                        else if (new_file_PrioValue.Item2 < prio_value)
+                                        else if (kept_file_PrioValue.Item2 < prio_value)
                                         {
-                                            texturefilesForCopy.Remove(new_file_PrioValue);
+                                            texturefilesForCopy.Remove(kept_file_PrioValue);
                                             texturefilesForCopy.Add(new Tuple<string, Int32>(file.fileinfo.FullName, prio_value));
                                         }
                                     }

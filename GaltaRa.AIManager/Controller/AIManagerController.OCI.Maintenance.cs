@@ -393,9 +393,8 @@ namespace GaltaRa.AIManager.Controller
             {
                 string oldLocation = AIGAIM_AddonPath;
                 string newLocation = Path.Combine(dialog.SelectedPath, "AIGAIM - OCI");
-                // This local shadows the field of the same name. From here on it means the new
-                // OCI-Configuration folder.
-                string aigaim_addon_airplanesLocation = Path.Combine(newLocation, "OCI-Configuration");
+                // The OCI-Configuration folder inside the new location.
+                string ociConfigurationLocation = Path.Combine(newLocation, "OCI-Configuration");
 
 
 
@@ -440,8 +439,8 @@ namespace GaltaRa.AIManager.Controller
                 }
 
 
-                aigaim_addon.Path = aigaim_addon_airplanesLocation;
-                aigaim_addon.XMLFile = Path.Combine(aigaim_addon_airplanesLocation, "add-on.xml");
+                aigaim_addon.Path = ociConfigurationLocation;
+                aigaim_addon.XMLFile = Path.Combine(ociConfigurationLocation, "add-on.xml");
                 for (int i = 0; i < aigaim_addon.Components.Count; i++)
                 {
                     // Component paths are rewritten by plain text replacement of the old location
@@ -451,10 +450,10 @@ namespace GaltaRa.AIManager.Controller
 
                 // The add-on XML, the ini Path entry and the stored setting all point to the
                 // OCI-Configuration subfolder, not to newLocation itself.
-                aigaim_addon.saveXML(aigaim_addon_airplanesLocation);
-                aigaim_addon.AddonFile.ini[aigaim_addon.SectionName, "Path"] = aigaim_addon_airplanesLocation;
+                aigaim_addon.saveXML(ociConfigurationLocation);
+                aigaim_addon.AddonFile.ini[aigaim_addon.SectionName, "Path"] = ociConfigurationLocation;
                 aigaim_addon.AddonFile.ini.Save();
-                Settings.Default.OCI_LastValidPath_P3D = aigaim_addon_airplanesLocation;
+                Settings.Default.OCI_LastValidPath_P3D = ociConfigurationLocation;
                 Settings.Default.Save();
 
 

@@ -313,7 +313,7 @@ namespace GaltaRa.AIManager.Controller
             }
             else
             {
-                bool shouldCompileMSFSPackage = true;
+                bool shouldCompileBGL = true;
                 // If flightplan is ALRAZO only -> warn user
                 if (!Properties.Settings.Default.Flightplan_Compiler_UseALRAZO && flightplan_OCI.Flightplan.FlightplanConfiguration.IsALRAZOOnly)
                 {
@@ -336,7 +336,7 @@ namespace GaltaRa.AIManager.Controller
 
                         InstalledFlightplans.Where(n => n.DBEntry != null && n.DBEntry == dbEntry).Single().IsOCI = true;
 
-                        shouldCompileMSFSPackage = false;
+                        shouldCompileBGL = false;
                     }
                     else
                     {
@@ -347,7 +347,7 @@ namespace GaltaRa.AIManager.Controller
                 }
 
 
-                if (shouldCompileMSFSPackage)
+                if (shouldCompileBGL)
                 {
                     #region FSX
                     dbEntry.Filename = filename + ".bgl";

@@ -31,18 +31,18 @@ namespace GaltaRa.AIManager.Controller
         private void OCI_DynmiclightmapConversion(SimObject simObject, ModelDBEntry modelDBEntry, Fltsim fltsim)
         {
             string[] dynamicLightimagesFiles = Directory.GetFiles(Path.Combine(simObject.Directory, "oci.dynamiclight", modelDBEntry.Identifyer));
-            foreach (string dynmicLightiamgefiel in dynamicLightimagesFiles)
+            foreach (string dynamicLightImageFile in dynamicLightimagesFiles)
             {
                 // The base name is the text before the first dot, so an overlay "wing.night.bmp"
                 // pairs with "wing.dds".
-                string textureFile = new FileInfo(dynmicLightiamgefiel).Name.Split('.')[0];
+                string textureFile = new FileInfo(dynamicLightImageFile).Name.Split('.')[0];
 
                 string textureFileFullpath = Path.Combine(simObject.Directory, "texture." + fltsim.Texture, textureFile + ".dds");
                 if (File.Exists(textureFileFullpath))
                 {
                     DDSImage dDSImage = new DDSImage(textureFileFullpath,255);
 
-                    Bitmap dynm = new Bitmap(dynmicLightiamgefiel);
+                    Bitmap dynm = new Bitmap(dynamicLightImageFile);
                     // The texture is resized to the overlay's width and height and decoded again,
                     // so both images are read at the same size below.
                     if (dynm.Height != dDSImage.BitmapImage.Height || dynm.Width != dDSImage.BitmapImage.Width)
@@ -105,8 +105,8 @@ namespace GaltaRa.AIManager.Controller
                 // The mask is matched by file name, ignoring case, against the ending of each
                 // AlphaConversionFiles path. Single throws on zero or several matches, and this
                 // method does not catch it.
-                string prepar3DFileEntry = modelDBEntry.AlphaConversionFiles.Where(n => n.ToLower().EndsWith("\\" + new FileInfo(alphaAddonFile).Name.ToLower())).Single();
-                int pos = modelDBEntry.AlphaConversionFiles.IndexOf(prepar3DFileEntry);
+                string alphaConversionFile = modelDBEntry.AlphaConversionFiles.Where(n => n.ToLower().EndsWith("\\" + new FileInfo(alphaAddonFile).Name.ToLower())).Single();
+                int pos = modelDBEntry.AlphaConversionFiles.IndexOf(alphaConversionFile);
                 // AlphaConversionFilesBaseAlphaValue is read as a list parallel to
                 // AlphaConversionFiles, at the same position.
                 int alphaValue = modelDBEntry.AlphaConversionFilesBaseAlphaValue[pos];
@@ -123,12 +123,12 @@ namespace GaltaRa.AIManager.Controller
                         texturFileP3D = new DDSImage(textureFileP3D, alphaValue);
                     }
 
-                    // origTime is a second decode of the texture bytes without a base alpha value,
+                    // origImage is a second decode of the texture bytes without a base alpha value,
                     // taken after any resize. Magenta mask pixels are restored from it, so they
                     // keep the file's own alpha while all other pixels keep the alpha-adjusted
                     // decode.
-                    Bitmap origTime = new DDSImage(File.ReadAllBytes(textureFileP3D)).BitmapImage;
-                    Bitmap cur_1 = texturFileP3D.BitmapImage;
+                    Bitmap origImage = new DDSImage(File.ReadAllBytes(textureFileP3D)).BitmapImage;
+                    Bitmap textureImage = texturFileP3D.BitmapImage;
                     for (int i = 0; i < alphaAddon.Height; i++)
                     {
                         for (int j = 0; j < alphaAddon.Width; j++)
@@ -136,8 +136,8 @@ namespace GaltaRa.AIManager.Controller
                             Color p = alphaAddon.GetPixel(j, i);
                             if (p.G == 0 && p.R == 255 && p.B == 255)
                             {
-                                Color pr = origTime.GetPixel(j, i);
-                                cur_1.SetPixel(j, i, pr);
+                                Color pr = origImage.GetPixel(j, i);
+                                textureImage.SetPixel(j, i, pr);
                             }
                         }
                     }
@@ -145,7 +145,7 @@ namespace GaltaRa.AIManager.Controller
                     // stores interpolated alpha, unlike the 1-bit alpha of the DXT1 output of the
                     // other methods.
                     string newTexturFileP3D_TIFF = Path.Combine(new FileInfo(textureFileP3D).DirectoryName, "temp.tiff");
-                    cur_1.Save(newTexturFileP3D_TIFF, ImageFormat.Tiff);
+                    textureImage.Save(newTexturFileP3D_TIFF, ImageFormat.Tiff);
                     GaltaRa.Textures.Converter.TextureConverter.ConvertImageToDDS_DXT5_NoMIPs(newTexturFileP3D_TIFF);
                     GaltaRa.AIManager.Classes.Util.AIManagerLogger.logStackTrace("\t\t\t\tRemove old: " + textureFileP3D);
                     File.Delete(textureFileP3D);
@@ -221,17 +221,17 @@ namespace GaltaRa.AIManager.Controller
         {
             try
             {
-                string simObjectName = AIManager.Properties.Resources.AIGAIM_OCI_ADDON_SIMOBJECT_PREFIX +ads.Title;
+                string fltsimTitle = AIManager.Properties.Resources.AIGAIM_OCI_ADDON_SIMOBJECT_PREFIX +ads.Title;
                 if (ads.IsTemp)
                 {
-                    simObjectName +=  " (TEMP)";
+                    fltsimTitle +=  " (TEMP)";
                 }
-                GaltaRa.AIManager.Classes.Util.AIManagerLogger.logStackTrace("Update Fltsim for ADS: " + simObjectName);
+                GaltaRa.AIManager.Classes.Util.AIManagerLogger.logStackTrace("Update Fltsim for ADS: " + fltsimTitle);
 
                 // The title is the add-on prefix plus the data set title, with " (TEMP)" added for
                 // temporary sets. Single throws on zero or several matches, and the outer catch
                 // then ends the update with nothing written.
-                Fltsim fltsim = Fltsims.Where(n => n.Title.Equals(simObjectName)).Single();
+                Fltsim fltsim = Fltsims.Where(n => n.Title.Equals(fltsimTitle)).Single();
                 bool change = false;
                 if (fltsim.ParkingCode != ads.AircraftSet.FlightplanConfiguration.ICAO)
                 {

@@ -321,18 +321,18 @@ namespace GaltaRa.AIManager.Controller
                 // the captured entries are re-added. Reading them after the replacement would lose
                 // the installed liveries.
                 List<Common.FlightSimulator.SimObjects.Fltsim> fltsimEntries = simObject.CFG.Entries.ToList();
-                string configDir = Path.Combine(finalDirectory, "aircraft.cfg");
-                if (File.Exists(configDir)) {
-                    File.Delete(configDir);
+                string configFile = Path.Combine(finalDirectory, "aircraft.cfg");
+                if (File.Exists(configFile)) {
+                    File.Delete(configFile);
                 }
-                File.Copy(Path.Combine(Path.Combine(new string[] { AIGAIM_FOLDER_TEMP_MODEL }), modelDBEntry.CFGFile), configDir);
-                INI ini = new INI(configDir);
+                File.Copy(Path.Combine(Path.Combine(new string[] { AIGAIM_FOLDER_TEMP_MODEL }), modelDBEntry.CFGFile), configFile);
+                INI ini = new INI(configFile);
                 ini.Open();
                 foreach (string name in ini.GetSectionsMatching("fltsim.")) {
                     ini.DeleteSection(name);
                 }
                 ini.Save();
-                SimObject recallSimObject = createSimObjectFromPath(configDir);
+                SimObject recallSimObject = createSimObjectFromPath(configFile);
                 // The rebuilt object replaces the old one in SimObjects, so the reference lookups
                 // at the end find the new instance.
                 SimObjects.Remove(simObject);
@@ -374,15 +374,15 @@ namespace GaltaRa.AIManager.Controller
                     // glTF keeps the xml file name; MDL drops the extension. For example, MDLFile
                     // "x\a.mdl" with Folder "b" gives "normal=../model.b/a".
                     if (FS_Selected == Utilities.FlightSimulator.FSType.MSFS2020 && combinedDB.getModelByIdentifyer(cfgEntry.Description).Short_Identifyer == modelDBEntry.Short_Identifyer && modelDBEntry.FSType.Contains(Utilities.FlightSimulator.FSType.FSX) == false) {
-                        string oldDir = Path.Combine(finalDirectory, "model." + cfgEntry.Texture);
-                        if (!Directory.Exists(oldDir)) {
-                            Directory.CreateDirectory(oldDir);
+                        string liveryModelDir = Path.Combine(finalDirectory, "model." + cfgEntry.Texture);
+                        if (!Directory.Exists(liveryModelDir)) {
+                            Directory.CreateDirectory(liveryModelDir);
                         }
-                        if (!File.Exists(Path.Combine(oldDir, "model.cfg"))) {
-                            File.Delete(Path.Combine(oldDir, "model.cfg"));
+                        if (!File.Exists(Path.Combine(liveryModelDir, "model.cfg"))) {
+                            File.Delete(Path.Combine(liveryModelDir, "model.cfg"));
                         }
                         if (modelDBEntry.MDLFile.ToLower().EndsWith(".xml")) {
-                            using (StreamWriter sw = new StreamWriter(Path.Combine(oldDir, "model.cfg"))) {
+                            using (StreamWriter sw = new StreamWriter(Path.Combine(liveryModelDir, "model.cfg"))) {
                                 sw.WriteLine("[models]");                     
                                 if (modelDBEntry.Folder != null && modelDBEntry.Folder != "") {
                                     sw.WriteLine("normal=../model." + modelDBEntry.Folder + "/" + modelDBEntry.MDLFile.Split('\\').Last());
@@ -391,7 +391,7 @@ namespace GaltaRa.AIManager.Controller
                                 }
                             }
                         } else {
-                            using (StreamWriter sw = new StreamWriter(Path.Combine(oldDir, "model.cfg"))) {
+                            using (StreamWriter sw = new StreamWriter(Path.Combine(liveryModelDir, "model.cfg"))) {
                                 sw.WriteLine("[models]");
                                 if (modelDBEntry.Folder != null && modelDBEntry.Folder != "") {
                                     sw.WriteLine("normal=../model." + modelDBEntry.Folder + "/" + modelDBEntry.MDLFile.Split('\\').Last().Replace(".MDL", "").Replace(".mdl", ""));

@@ -199,12 +199,12 @@ namespace GaltaRa.AIManager.Controller
                                 // URL it was actually fetched from.
                                 fp.ZIPSourceURL = oflp.URL;
                                 preparOCIInstalltion(fp);
-                                foreach (Variation_Setup Variation_Installed in fp.Schedule.Variations)
+                                foreach (Variation_Setup variation in fp.Schedule.Variations)
                                 {
                                     // The plan is queued once, at the first installed variation
                                     // that is a real paint and still has no replacement aircraft
                                     // after preparation.
-                                    if (Variation_Installed.Status == Status.INSTALLED && !Variation_Installed.Title.Contains("NO PAINT") && !Variation_Installed.Title.Contains("NO MODEL") && Variation_Installed.AircraftDataSet.Replacement == null)
+                                    if (variation.Status == Status.INSTALLED && !variation.Title.Contains("NO PAINT") && !variation.Title.Contains("NO MODEL") && variation.AircraftDataSet.Replacement == null)
                                     {
                                         faultyFlightplans.Add(fp);
                                         break;
