@@ -498,7 +498,7 @@ namespace GaltaRa.AIManager.Controller
                 removeOldFlightplanByName(plan);
             }
 
-            Classes.Util.AIManagerLogger.logStackTrace("Installed new Plan: " + ((object)flightplan).ToString());
+            Classes.Util.AIManagerLogger.logStackTrace("Installed new Plan: " + flightplan.ToString());
 
             if (currentlyInstalledOnlineFlightplan != null)
             {

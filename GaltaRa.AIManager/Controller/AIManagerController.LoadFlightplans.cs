@@ -1,7 +1,6 @@
 using GaltaRa.AIManager.Classes.Parser;
 using GaltaRa.AIManager.Classes.Util;
 using GaltaRa.Common.Flightplans.Database;
-using GaltaRa.Common.Flightplans.Database.Local;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -59,7 +58,7 @@ namespace GaltaRa.AIManager.Controller
                                 // one entry must match the file name. Otherwise this throws and fp
                                 // keeps no DBEntry, and the error is logged only for the add-on
                                 // folder.
-                                fp.DBEntry = LocalFlightplanDatabases.Where(n => n.Directory == dir).Single().Airlines.Where(n => ((LANVORAFlightplanDatabaseLocalEntry)n).Filename.Equals(file.Name)).Single();
+                                fp.DBEntry = LocalFlightplanDatabases.Where(n => n.Directory == dir).Single().Airlines.Where(n => n.Filename.Equals(file.Name)).Single();
                             }
                             catch (Exception e)
                             {

@@ -570,7 +570,7 @@ namespace GaltaRa.AIManager.Controller
                                 if (FS_Selected == FSType.MSFS2020)
                                 {
                                     (fltsim_instance as Common.FlightSimulator.SimObjects.MSFS.Fltsim_MSFS).IsAirTraffic = true;
-                                    ((fltsim_instance as GaltaRa.Common.FlightSimulator.SimObjects.MSFS.Fltsim_MSFS) as GaltaRa.Common.FlightSimulator.SimObjects.Fltsim).UITyperole = "Commercial Airliner";
+                                    fltsim_instance.UITyperole = "Commercial Airliner";
                                 }
 
                                 AIManagerLogger.logStackTrace(DateTime.Now.ToString() + " - Add to CFG");

@@ -194,7 +194,7 @@ namespace GaltaRa.AIManager.Controller
                                 // Appending "" turns a missing or null value into an empty string,
                                 // so an absent key is handled the same way as an empty one and
                                 // removed below.
-                                string value = ((object)fltsim.CFG.AircraftCFGFile[fltsim.SectionName, keyName]) + "";
+                                string value = fltsim.CFG.AircraftCFGFile[fltsim.SectionName, keyName] + "";
 
                                 if (value != null)
                                 {
@@ -215,7 +215,7 @@ namespace GaltaRa.AIManager.Controller
                                         string value = null;
                                         try
                                         {
-                                            value = ((object)fltsim.CFG.AircraftCFGFile[fltsim.SectionName, keyName]) + "";
+                                            value = fltsim.CFG.AircraftCFGFile[fltsim.SectionName, keyName] + "";
                                         }
                                         catch { }
                                         if (value != null && value.TrimEnd(' ') == "")
