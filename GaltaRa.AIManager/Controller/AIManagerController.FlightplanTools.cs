@@ -486,7 +486,6 @@ namespace GaltaRa.AIManager.Controller
                     return;
                 }
 
-                FileInfo file = new FileInfo(location);
                 installFlightplan(setup);
             }
             catch (Exception e)

@@ -226,7 +226,6 @@ namespace GaltaRa.AIManager.Controller
                         {
                             string targetFile = aircraftDataSet.Filename;
                             var assembly = Assembly.GetExecutingAssembly();
-                            var resourceName = assembly.GetManifestResourceNames();
 
                             using (Stream stream = assembly.GetManifestResourceStream("GaltaRa.AIManager.Resources.AIM.JCAIFileUrls.txt"))
                             using (StreamReader reader = new StreamReader(stream))
