@@ -112,12 +112,12 @@ namespace GaltaRa.AIManager.Controller
                     // ObservableCollection has no Sort, so the items are sorted in a list copy and
                     // re-added. List.Sort is not stable, so SimObjects sharing a Directory may end
                     // up in any order.
-                    List<SimObject> observableCollection = SimObjects.ToList();
+                    List<SimObject> sortedSimObjects = SimObjects.ToList();
                     // String.CompareTo compares culture-sensitively. A null Directory on the left
                     // side throws, which lands in the catch below.
-                    observableCollection.Sort(delegate (SimObject x, SimObject y) { return x.Directory.CompareTo(y.Directory); });
+                    sortedSimObjects.Sort(delegate (SimObject x, SimObject y) { return x.Directory.CompareTo(y.Directory); });
                     SimObjects.Clear();
-                    foreach (SimObject simobj in observableCollection)
+                    foreach (SimObject simobj in sortedSimObjects)
                     {
                         SimObjects.Add(simobj);
                     }
@@ -275,10 +275,10 @@ namespace GaltaRa.AIManager.Controller
                     ObservableCollection<SimObject> copy_location = SimObjects;
                     try
                     {
-                        List<SimObject> observableCollection = SimObjects.ToList();
-                        observableCollection.Sort(delegate (SimObject x, SimObject y) { return x.Directory.CompareTo(y.Directory); });
+                        List<SimObject> sortedSimObjects = SimObjects.ToList();
+                        sortedSimObjects.Sort(delegate (SimObject x, SimObject y) { return x.Directory.CompareTo(y.Directory); });
                         SimObjects.Clear();
-                        foreach (SimObject simobj in observableCollection)
+                        foreach (SimObject simobj in sortedSimObjects)
                         {
                             SimObjects.Add(simobj);
                         }
@@ -504,10 +504,10 @@ namespace GaltaRa.AIManager.Controller
                     ObservableCollection<SimObject> copy_location = SimObjects;
                     try
                     {
-                        List<SimObject> observableCollection = SimObjects.ToList();
-                        observableCollection.Sort(delegate (SimObject x, SimObject y) { return x.Directory.CompareTo(y.Directory); });
+                        List<SimObject> sortedSimObjects = SimObjects.ToList();
+                        sortedSimObjects.Sort(delegate (SimObject x, SimObject y) { return x.Directory.CompareTo(y.Directory); });
                         SimObjects.Clear();
-                        foreach (SimObject simobj in observableCollection)
+                        foreach (SimObject simobj in sortedSimObjects)
                         {
                             SimObjects.Add(simobj);
                         }

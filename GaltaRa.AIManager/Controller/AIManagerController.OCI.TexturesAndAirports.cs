@@ -116,11 +116,11 @@ namespace GaltaRa.AIManager.Controller
                 string textureFileP3D = Path.Combine(simObject.Directory, "texture." + fltsim.Texture, textureFile + ".dds");
                 if (File.Exists(textureFileP3D))
                 {
-                    DDSImage texturFileP3D = new DDSImage(textureFileP3D, alphaValue);
-                    if (alphaAddon.Height != texturFileP3D.BitmapImage.Height || alphaAddon.Width != texturFileP3D.BitmapImage.Width)
+                    DDSImage textureDDSImage = new DDSImage(textureFileP3D, alphaValue);
+                    if (alphaAddon.Height != textureDDSImage.BitmapImage.Height || alphaAddon.Width != textureDDSImage.BitmapImage.Width)
                     {
                         GaltaRa.Textures.Converter.TextureConverter.ReziseDDS(textureFileP3D, alphaAddon.Width, alphaAddon.Height);
-                        texturFileP3D = new DDSImage(textureFileP3D, alphaValue);
+                        textureDDSImage = new DDSImage(textureFileP3D, alphaValue);
                     }
 
                     // origImage is a second decode of the texture bytes without a base alpha value,
@@ -128,7 +128,7 @@ namespace GaltaRa.AIManager.Controller
                     // keep the file's own alpha while all other pixels keep the alpha-adjusted
                     // decode.
                     Bitmap origImage = new DDSImage(File.ReadAllBytes(textureFileP3D)).BitmapImage;
-                    Bitmap textureImage = texturFileP3D.BitmapImage;
+                    Bitmap textureImage = textureDDSImage.BitmapImage;
                     for (int i = 0; i < alphaAddon.Height; i++)
                     {
                         for (int j = 0; j < alphaAddon.Width; j++)

@@ -507,9 +507,9 @@ namespace GaltaRa.AIManager.Controller
                                     foreach (String mandatoryTextureName in dbEntry.MandatoryTextureNames)
                                     {
                                         bool textureFileFound = false;
-                                        foreach (String fp in Directory.EnumerateFiles(textureDirectory))
+                                        foreach (String textureFile in Directory.EnumerateFiles(textureDirectory))
                                         {
-                                            if (new FileInfo(fp).Name.ToLower().StartsWith(mandatoryTextureName.ToLower()))
+                                            if (new FileInfo(textureFile).Name.ToLower().StartsWith(mandatoryTextureName.ToLower()))
                                             {
                                                 textureFileFound = true;
                                                 break;

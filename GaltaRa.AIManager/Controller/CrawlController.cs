@@ -78,7 +78,7 @@ namespace GaltaRa.AIManager.Controller
                 {
                     // This match ignores case but not spaces, unlike the defunct and renamed
                     // matches below.
-                    var test = cleanList.Find(x => x.Airline.ToLower() == oF.Airline.ToLower());
+                    var listed = cleanList.Find(x => x.Airline.ToLower() == oF.Airline.ToLower());
 
                     if (DefunctAirlines.Where(n => n.Airline.ToLower().Replace(" ", "") == oF.Airline.ToLower().Replace(" ", "") && n.Status == AirlineStatus.Defunct).Count() <= 0)
                     {
@@ -102,28 +102,28 @@ namespace GaltaRa.AIManager.Controller
                                 }
                             }
                         }
-                        else if (test == null) //no airlines already in list
+                        else if (listed == null) //no airlines already in list
                         {
                             cleanList.Add(oF);
                         }
-                        else if (test.Season.Year < oF.Season.Year) //check for a newer year
+                        else if (listed.Season.Year < oF.Season.Year) //check for a newer year
                         {
-                            cleanList.Remove(test);
+                            cleanList.Remove(listed);
                             cleanList.Add(oF);
                         }
-                        else if (test.Season.Year == oF.Season.Year && test.Season.TimeOfYear < oF.Season.TimeOfYear) //check if for a more recent time within the same year
+                        else if (listed.Season.Year == oF.Season.Year && listed.Season.TimeOfYear < oF.Season.TimeOfYear) //check if for a more recent time within the same year
                         {
-                            cleanList.Remove(test);
+                            cleanList.Remove(listed);
                             cleanList.Add(oF);
                         }
-                        else if (test.Season.Year == oF.Season.Year && test.Season.TimeOfYear == oF.Season.TimeOfYear && test.Version < oF.Version) //check if its the same time within the same year, but it's a newer version
+                        else if (listed.Season.Year == oF.Season.Year && listed.Season.TimeOfYear == oF.Season.TimeOfYear && listed.Version < oF.Version) //check if its the same time within the same year, but it's a newer version
                         {
-                            cleanList.Remove(test);
+                            cleanList.Remove(listed);
                             cleanList.Add(oF);
                         }
-                        else if (test.Season.Year == oF.Season.Year && test.Season.TimeOfYear == oF.Season.TimeOfYear && test.Version == oF.Version && !test.SpecialModelString.Equals(oF.SpecialModelString)) //check if its the same time within the same year and same version but it's a new special model
+                        else if (listed.Season.Year == oF.Season.Year && listed.Season.TimeOfYear == oF.Season.TimeOfYear && listed.Version == oF.Version && !listed.SpecialModelString.Equals(oF.SpecialModelString)) //check if its the same time within the same year and same version but it's a new special model
                         {
-                            cleanList.Remove(test);
+                            cleanList.Remove(listed);
                             cleanList.Add(oF);
                         }
                     }
