@@ -110,10 +110,10 @@ namespace GaltaRa.AIManager.Controller
 
             // Each model gets its own subfolder named after Folder, for example Folder "B738"
             // gives "model.B738".
-            string aigaim_simObject_temp_model = Path.Combine(aigaim_simObject, "model." + modelDBEntry.Folder);
-            if (!Directory.Exists(aigaim_simObject_temp_model))
+            string aigaim_simObject_model = Path.Combine(aigaim_simObject, "model." + modelDBEntry.Folder);
+            if (!Directory.Exists(aigaim_simObject_model))
             {
-                Folder.Create(aigaim_simObject_temp_model);
+                Folder.Create(aigaim_simObject_model);
             }
 
             #endregion  DirectorySetup
@@ -135,16 +135,16 @@ namespace GaltaRa.AIManager.Controller
                 // Lightmaps are kept per Identifyer, so several models in one SimObject keep
                 // separate sets. Files are flattened to their names, so two sources with the same
                 // name leave only the last one copied.
-                string aigaim_simObject_temp_dyn = Path.Combine(aigaim_simObject, "oci.dynamiclight", modelDBEntry.Identifyer);
-                if (!Directory.Exists(aigaim_simObject_temp_dyn))
+                string aigaim_simObject_dyn = Path.Combine(aigaim_simObject, "oci.dynamiclight", modelDBEntry.Identifyer);
+                if (!Directory.Exists(aigaim_simObject_dyn))
                 {
-                    Directory.CreateDirectory(aigaim_simObject_temp_dyn);
+                    Directory.CreateDirectory(aigaim_simObject_dyn);
                 }
                 foreach (var path in modelDBEntry.DynamicLightConversionLightmaps)
                 {
                     string aigaim_simObject_temp_path = Path.Combine(Path.Combine(new string[] { AIGAIM_FOLDER_TEMP_MODEL }), path);
                     var info = new FileInfo(aigaim_simObject_temp_path);
-                    File.Copy(aigaim_simObject_temp_path, Path.Combine(aigaim_simObject_temp_dyn, info.Name), true);
+                    File.Copy(aigaim_simObject_temp_path, Path.Combine(aigaim_simObject_dyn, info.Name), true);
                 }
             }
             #endregion DynamicLightConvesion
@@ -154,16 +154,16 @@ namespace GaltaRa.AIManager.Controller
             if (modelDBEntry.AlphaConversionFiles.Count != 0)
             {
                 hasAlphaConversionFiles = true;
-                string aigaim_simObject_temp_alpha = Path.Combine(aigaim_simObject, "oci.alpha", modelDBEntry.Identifyer);
-                if (!Directory.Exists(aigaim_simObject_temp_alpha))
+                string aigaim_simObject_alpha = Path.Combine(aigaim_simObject, "oci.alpha", modelDBEntry.Identifyer);
+                if (!Directory.Exists(aigaim_simObject_alpha))
                 {
-                    Directory.CreateDirectory(aigaim_simObject_temp_alpha);
+                    Directory.CreateDirectory(aigaim_simObject_alpha);
                 }
                 foreach (var path in modelDBEntry.AlphaConversionFiles)
                 {
                     string aigaim_simObject_temp_path = Path.Combine(Path.Combine(new string[] { AIGAIM_FOLDER_TEMP_MODEL }), path);
                     var info = new FileInfo(aigaim_simObject_temp_path);
-                    File.Copy(aigaim_simObject_temp_path, Path.Combine(aigaim_simObject_temp_alpha, info.Name), true);
+                    File.Copy(aigaim_simObject_temp_path, Path.Combine(aigaim_simObject_alpha, info.Name), true);
                 }
             }
             #endregion AlphaConvesion
@@ -174,16 +174,16 @@ namespace GaltaRa.AIManager.Controller
             if (modelDBEntry.LightmapBasedOnAlphaFiles.Count != 0)
             {
                 hasLMFromAlphaFiles = true;
-                string aigaim_simObject_temp_alpha = Path.Combine(aigaim_simObject, "oci.lmfromalpha", modelDBEntry.Identifyer);
-                if (!Directory.Exists(aigaim_simObject_temp_alpha))
+                string aigaim_simObject_alpha = Path.Combine(aigaim_simObject, "oci.lmfromalpha", modelDBEntry.Identifyer);
+                if (!Directory.Exists(aigaim_simObject_alpha))
                 {
-                    Directory.CreateDirectory(aigaim_simObject_temp_alpha);
+                    Directory.CreateDirectory(aigaim_simObject_alpha);
                 }
                 foreach (var path in modelDBEntry.LightmapBasedOnAlphaFiles)
                 {
                     string aigaim_simObject_temp_path = Path.Combine(Path.Combine(new string[] { AIGAIM_FOLDER_TEMP_MODEL }), path);
                     var info = new FileInfo(aigaim_simObject_temp_path);
-                    File.Copy(aigaim_simObject_temp_path, Path.Combine(aigaim_simObject_temp_alpha, info.Name), true);
+                    File.Copy(aigaim_simObject_temp_path, Path.Combine(aigaim_simObject_alpha, info.Name), true);
                 }
             }
             #endregion LMFromAlphaConvesion
@@ -200,8 +200,8 @@ namespace GaltaRa.AIManager.Controller
                     string aigaim_simObject_temp_mdl = Path.Combine(Path.Combine(new string[] { AIGAIM_FOLDER_TEMP_MODEL }), modelDBEntry.MDLFile);
                     AIManagerLogger.logStackTrace("Location of MDL: " + aigaim_simObject_temp_mdl);
                     var f_info = new FileInfo(aigaim_simObject_temp_mdl);
-                    File.Copy(aigaim_simObject_temp_mdl, Path.Combine(aigaim_simObject_temp_model, f_info.Name), true);
-                    AIManagerLogger.logStackTrace("File copied to: " + Path.Combine(aigaim_simObject_temp_model, f_info.Name));
+                    File.Copy(aigaim_simObject_temp_mdl, Path.Combine(aigaim_simObject_model, f_info.Name), true);
+                    AIManagerLogger.logStackTrace("File copied to: " + Path.Combine(aigaim_simObject_model, f_info.Name));
                 }
                 else if (modelDBEntry.MDLFile.ToLower().EndsWith(".xml"))
                 {
@@ -209,7 +209,7 @@ namespace GaltaRa.AIManager.Controller
                     string aigaim_simObject_temp_gltf_path = new FileInfo(aigaim_simObject_temp_gltf).DirectoryName;
                     AIManagerLogger.logStackTrace("Location of MDL: " + aigaim_simObject_temp_gltf);
                     var f_info = new FileInfo(aigaim_simObject_temp_gltf);
-                    File.Copy(aigaim_simObject_temp_gltf, Path.Combine(aigaim_simObject_temp_model, f_info.Name), true);
+                    File.Copy(aigaim_simObject_temp_gltf, Path.Combine(aigaim_simObject_model, f_info.Name), true);
                     XmlDocument doc = new XmlDocument();
                     doc.Load(aigaim_simObject_temp_gltf);
 
@@ -225,10 +225,10 @@ namespace GaltaRa.AIManager.Controller
                         string sBinFile = iModelFile.ToLower().Replace(".gltf", ".bin");
                         var vG_info = new FileInfo(Path.Combine(aigaim_simObject_temp_gltf_path, iModelFile));
                         var vB_info = new FileInfo(Path.Combine(aigaim_simObject_temp_gltf_path, sBinFile));
-                        File.Copy(vG_info.FullName, Path.Combine(aigaim_simObject_temp_model, vG_info.Name), true);
-                        AIManagerLogger.logStackTrace("File copied to: " + Path.Combine(aigaim_simObject_temp_model, vG_info.Name));
-                        File.Copy(vB_info.FullName, Path.Combine(aigaim_simObject_temp_model, vB_info.Name), true);
-                        AIManagerLogger.logStackTrace("File copied to: " + Path.Combine(aigaim_simObject_temp_model, vB_info.Name));
+                        File.Copy(vG_info.FullName, Path.Combine(aigaim_simObject_model, vG_info.Name), true);
+                        AIManagerLogger.logStackTrace("File copied to: " + Path.Combine(aigaim_simObject_model, vG_info.Name));
+                        File.Copy(vB_info.FullName, Path.Combine(aigaim_simObject_model, vB_info.Name), true);
+                        AIManagerLogger.logStackTrace("File copied to: " + Path.Combine(aigaim_simObject_model, vB_info.Name));
                     }
                 }
             
@@ -248,7 +248,7 @@ namespace GaltaRa.AIManager.Controller
 
                 // The converted result is written into the model folder under the source MDL's
                 // file name.
-                ModelConverter.ModelConverter.ConvertMDLToMDL(aigaim_simObject_temp_mdl_source, aigaim_simObject_temp_mdl, aigaim_simObject_temp_mdl_con, Path.Combine(aigaim_simObject_temp_model, f_info.Name));
+                ModelConverter.ModelConverter.ConvertMDLToMDL(aigaim_simObject_temp_mdl_source, aigaim_simObject_temp_mdl, aigaim_simObject_temp_mdl_con, Path.Combine(aigaim_simObject_model, f_info.Name));
                 AIManagerLogger.logStackTrace("MDL-File converted");
             }
             #endregion MdlGltfCopy
@@ -256,12 +256,12 @@ namespace GaltaRa.AIManager.Controller
             #region Model.cfgCreate
             // model.cfg is rewritten on every install into this model folder. The last install
             // therefore decides the "normal" entry.
-            if (File.Exists(Path.Combine(aigaim_simObject_temp_model, "model.cfg")))
+            if (File.Exists(Path.Combine(aigaim_simObject_model, "model.cfg")))
             {
-                File.Delete(Path.Combine(aigaim_simObject_temp_model, "model.cfg"));
+                File.Delete(Path.Combine(aigaim_simObject_model, "model.cfg"));
             }
             // Encoding.Default writes in the system ANSI code page.
-            using (StreamWriter sw = new StreamWriter(Path.Combine(aigaim_simObject_temp_model, "model.cfg"), false, System.Text.Encoding.Default))
+            using (StreamWriter sw = new StreamWriter(Path.Combine(aigaim_simObject_model, "model.cfg"), false, System.Text.Encoding.Default))
             {
                 sw.WriteLine("[models]");
                 // The model name is the last path segment without ".MDL" or ".mdl", for example
