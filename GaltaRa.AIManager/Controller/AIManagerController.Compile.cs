@@ -42,9 +42,7 @@ namespace GaltaRa.AIManager.Controller
             int maxRandom = Properties.Settings.Default.Flightplan_Compiler_Activity_Max + 1;
             foreach (Registration registration in flightplan_input.Schedule.Aircraft)
             {
-                int randomActivity = randomActivityLevel.Next(minRandom, maxRandom);
-
-                registration.ActivityLevel = randomActivity;
+                registration.ActivityLevel = randomActivityLevel.Next(minRandom, maxRandom);
                 // Each aircraft adds 20 ms, so 50 aircraft take about one second.
                 System.Threading.Thread.Sleep(20);
             }
@@ -300,9 +298,7 @@ namespace GaltaRa.AIManager.Controller
                 int maxRandom = Properties.Settings.Default.Flightplan_Compiler_Activity_Max + 1;
                 foreach (Registration registration in iPlan.Flightplan.Schedule.Aircraft)
                 {
-                    int randomActivity = randomActivityLevel.Next(minRandom, maxRandom);
-
-                    registration.ActivityLevel = randomActivity;
+                    registration.ActivityLevel = randomActivityLevel.Next(minRandom, maxRandom);
                     System.Threading.Thread.Sleep(20);
                 }
 

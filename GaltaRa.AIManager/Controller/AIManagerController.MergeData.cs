@@ -114,17 +114,15 @@ namespace GaltaRa.AIManager.Controller
                                     fpApts.Add(airportFS);
                                     airportFS.Airlines.Add(installed.Flightplan);
 
-                                    Airport_FlightSimulator airport = airportFS;
-
                                     // This differs only when the match came through an alternate
                                     // code. The flightplan is then rewritten to the simulator's ID
                                     // and marked for recompilation.
-                                    if (airport_fp.ID != airport.ID)
+                                    if (airport_fp.ID != airportFS.ID)
                                     {
-                                        AIManagerLogger.logStackTrace("Fixed Airport: Old (" + airport_fp.ID + ") -> New (" + airport.ID + ")");
+                                        AIManagerLogger.logStackTrace("Fixed Airport: Old (" + airport_fp.ID + ") -> New (" + airportFS.ID + ")");
 
                                         //Fix airport id in flightplan if airport was found
-                                        installed.Flightplan.ReplaceAirport(airport, airport_fp.ID);
+                                        installed.Flightplan.ReplaceAirport(airportFS, airport_fp.ID);
                                         fpChanged = true;
                                     }
                                 }
