@@ -194,7 +194,7 @@ namespace GaltaRa.AIManager.Controller
                                 // Appending "" turns a missing or null value into an empty string,
                                 // so an absent key is handled the same way as an empty one and
                                 // removed below.
-                                string value = ((object)fltsim.CFG.AircraftCFGFile[fltsim.SectionName, keyName]) + "";
+                                string value = fltsim.CFG.AircraftCFGFile[fltsim.SectionName, keyName] + "";
 
                                 if (value != null)
                                 {
@@ -215,7 +215,7 @@ namespace GaltaRa.AIManager.Controller
                                         string value = null;
                                         try
                                         {
-                                            value = ((object)fltsim.CFG.AircraftCFGFile[fltsim.SectionName, keyName]) + "";
+                                            value = fltsim.CFG.AircraftCFGFile[fltsim.SectionName, keyName] + "";
                                         }
                                         catch { }
                                         if (value != null && value.TrimEnd(' ') == "")
@@ -393,9 +393,8 @@ namespace GaltaRa.AIManager.Controller
             {
                 string oldLocation = AIGAIM_AddonPath;
                 string newLocation = Path.Combine(dialog.SelectedPath, "AIGAIM - OCI");
-                // This local shadows the field of the same name. From here on it means the new
-                // OCI-Configuration folder.
-                string aigaim_addon_airplanesLocation = Path.Combine(newLocation, "OCI-Configuration");
+                // The OCI-Configuration folder inside the new location.
+                string ociConfigurationLocation = Path.Combine(newLocation, "OCI-Configuration");
 
 
 
@@ -440,8 +439,8 @@ namespace GaltaRa.AIManager.Controller
                 }
 
 
-                aigaim_addon.Path = aigaim_addon_airplanesLocation;
-                aigaim_addon.XMLFile = Path.Combine(aigaim_addon_airplanesLocation, "add-on.xml");
+                aigaim_addon.Path = ociConfigurationLocation;
+                aigaim_addon.XMLFile = Path.Combine(ociConfigurationLocation, "add-on.xml");
                 for (int i = 0; i < aigaim_addon.Components.Count; i++)
                 {
                     // Component paths are rewritten by plain text replacement of the old location
@@ -451,10 +450,10 @@ namespace GaltaRa.AIManager.Controller
 
                 // The add-on XML, the ini Path entry and the stored setting all point to the
                 // OCI-Configuration subfolder, not to newLocation itself.
-                aigaim_addon.saveXML(aigaim_addon_airplanesLocation);
-                aigaim_addon.AddonFile.ini[aigaim_addon.SectionName, "Path"] = aigaim_addon_airplanesLocation;
+                aigaim_addon.saveXML(ociConfigurationLocation);
+                aigaim_addon.AddonFile.ini[aigaim_addon.SectionName, "Path"] = ociConfigurationLocation;
                 aigaim_addon.AddonFile.ini.Save();
-                Settings.Default.OCI_LastValidPath_P3D = aigaim_addon_airplanesLocation;
+                Settings.Default.OCI_LastValidPath_P3D = ociConfigurationLocation;
                 Settings.Default.Save();
 
 
@@ -524,7 +523,7 @@ namespace GaltaRa.AIManager.Controller
 
         internal bool OCI_AllSimObjectContentUpToDate()
         {
-            // With no OCI SimObjects this returns true without running the visibility-library and
+            // With no OCI SimObjects this returns true without running the visual-library and
             // model-behaviour checks.
             if (SimObjects.Where(n => n != null && n.OCIInformation != null).Count() == 0)
                 return true;

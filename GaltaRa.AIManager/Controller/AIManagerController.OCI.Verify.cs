@@ -199,12 +199,12 @@ namespace GaltaRa.AIManager.Controller
                                 // URL it was actually fetched from.
                                 fp.ZIPSourceURL = oflp.URL;
                                 preparOCIInstalltion(fp);
-                                foreach (Variation_Setup Variation_Installed in fp.Schedule.Variations)
+                                foreach (Variation_Setup variation in fp.Schedule.Variations)
                                 {
                                     // The plan is queued once, at the first installed variation
                                     // that is a real paint and still has no replacement aircraft
                                     // after preparation.
-                                    if (Variation_Installed.Status == Status.INSTALLED && !Variation_Installed.Title.Contains("NO PAINT") && !Variation_Installed.Title.Contains("NO MODEL") && Variation_Installed.AircraftDataSet.Replacement == null)
+                                    if (variation.Status == Status.INSTALLED && !variation.Title.Contains("NO PAINT") && !variation.Title.Contains("NO MODEL") && variation.AircraftDataSet.Replacement == null)
                                     {
                                         faultyFlightplans.Add(fp);
                                         break;
@@ -315,8 +315,8 @@ namespace GaltaRa.AIManager.Controller
                 {
                     if (addon.Name.ToLower().Contains(Resources.P3DV4_ADDON_NAME_FSRebornProfessional.ToLower()))
                     {
-                        // The uninstaller folder is the parent of the single EFFECT component
-                        // path. Single throws if the addon has no EFFECT component or more than
+                        // The uninstaller folder is the parent of the single Effects component
+                        // path. Single throws if the addon has no Effects component or more than
                         // one, and the exception is not caught here.
                         String pathToUninstall = new FileInfo(Path.Combine(addon.Components.Where(n => n.Category == Category.Effects).Single().Path, "..", "UninstallEffects.exe")).DirectoryName;
                         String arguments = "/C \"UninstallEffects.exe Unistall_Key56453759D63\"";
@@ -507,9 +507,9 @@ namespace GaltaRa.AIManager.Controller
                                     foreach (String mandatoryTextureName in dbEntry.MandatoryTextureNames)
                                     {
                                         bool textureFileFound = false;
-                                        foreach (String fp in Directory.EnumerateFiles(textureDirectory))
+                                        foreach (String textureFile in Directory.EnumerateFiles(textureDirectory))
                                         {
-                                            if (new FileInfo(fp).Name.ToLower().StartsWith(mandatoryTextureName.ToLower()))
+                                            if (new FileInfo(textureFile).Name.ToLower().StartsWith(mandatoryTextureName.ToLower()))
                                             {
                                                 textureFileFound = true;
                                                 break;
